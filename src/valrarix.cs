@@ -1,0 +1,1346 @@
+using System;
+using System.Linq;
+
+internal class TUJLib
+{
+    public static int abs(int n)
+    {
+        int abs_result;
+        if (n > 0) {
+            abs_result = n;
+        } else {
+            abs_result = -n;
+        }
+        return abs_result ;
+    }
+
+    // 可変長配列
+    public static int[] arrayadd(int[] a, int v)
+    {
+        int n;
+        int[] b = null;
+        
+        n = 1;
+        if (a != null) {
+            n += a.Length;
+        }
+        b = arrayresize(a, n);
+        b[n - 1] = v;
+        {
+            int[] return__arrayadd = b;
+            return return__arrayadd;}
+    }
+    public static long[] arrayadd(long[] a, long[] b)
+    {
+        long[] arrayadd_result;
+        long[] c = null;
+        if (a == null) {
+            arrayadd_result = b;
+        } else if (b == null) {
+            arrayadd_result = a;
+        } else {
+            c = arrayresize(a, a.Length + b.Length);
+            JSystem.arraycopy(b, 0, c, a.Length, b.Length);
+            arrayadd_result = c;
+        }
+        return arrayadd_result ;
+    }
+    public static int[] arrayadd(int[] a, int[] b)
+    {
+        int[] arrayadd_result;
+        int[] result = null;
+        if (a == null) {
+            arrayadd_result = b;
+        } else if (b == null) {
+            arrayadd_result = a;
+        } else {
+            result = arrayresize(a, a.Length + b.Length);
+            JSystem.arraycopy(b, 0, result, a.Length, b.Length);
+            arrayadd_result = result;
+        }
+        return arrayadd_result ;
+    }
+    public static int[] arrayresize(int[] src, int length, int v)
+    {
+        int i;
+        int[] result = null;
+
+        result = new int[length];
+        i = 0;
+        //ループ開始　○
+        while (i < length) {
+            result[i] = v;
+            i++;
+        }
+        //ループ終了　○
+        int copyN;
+        if (src != null) {
+            if (length < src.Length) {
+                copyN = length;
+            } else {
+                copyN = src.Length;
+            }
+            JSystem.arraycopy(src, 0, result, 0, copyN);
+        }
+        {
+            int[] return__arrayresize = result;
+            return return__arrayresize;}
+    }
+    public static int[] arrayresize(int[] src, int length)
+    {
+        int[] return__arrayresize;
+        int[] result = arrayresize(src, length, 0);
+        return__arrayresize = result;
+        return return__arrayresize;
+    }
+    public static long[] arrayresize(long[] src, int length, long v)
+    {
+        int i;
+        long[] result = null;
+        result = new long[length];
+        i = 0;
+        //ループ開始　○
+        while (i < length) {
+            result[i] = v;
+            i++;
+        }
+        //ループ終了　○
+        int copyN;
+        if (src != null) {
+            if (length < src.Length) {
+                copyN = length;
+            } else {
+                copyN = src.Length;
+            }
+            JSystem.arraycopy(src, 0, result, 0, copyN);
+        }
+        {
+            long[] return__arrayresize = result;
+            return return__arrayresize;}
+    }
+    public static long[] arrayresize(long[] src,int length)
+    {
+        long[] return__arrayresize;
+        long[] result = arrayresize(src, length, 0L);
+        return__arrayresize = result;
+        return return__arrayresize;
+    }
+    public static int[] resizeArray(int[] src, int length, int v)
+    {
+        int i;
+        int[] result = null;
+        
+        result = new int[length];
+        i = 0;
+        //ループ開始　○
+        while (i < length) {
+            result[i] = v;
+            i++;
+        }
+        //ループ終了　○
+        int copyN;
+        if (src != null) {
+            if (length < src.Length) {
+                copyN = length;
+            } else {
+                copyN = src.Length;
+            }
+            JSystem.rj(src, 0, result, 0, copyN);
+        }
+        {
+            int[] return_resizeArray = result;
+            return return_resizeArray;}
+    }
+    public static int[] resizeArray(int[] src, int length)
+    {
+        int[] return_resizeArray;
+        int[] result = resizeArray(src, length, 0);
+        return_resizeArray = result;
+        return return_resizeArray;
+    }
+    public static short[] arrayresize(short[] src, int length, int v)
+    {
+        int i;
+        short[] result = null;
+
+        result = new short[length];
+        i = 0;
+        //ループ開始　○
+        while (i < length) {
+            result[i] = (short)v;
+            i++;
+        }
+        //ループ終了　○
+        int copyN;
+        if (src != null) {
+            if (length < src.Length) {
+                copyN = length;
+            } else {
+                copyN = src.Length;
+            }
+            JSystem.arraycopy(src, 0, result, 0, copyN);
+        }
+        {
+            short[] return__arrayresize = result;
+            return return__arrayresize;}
+    }
+    public static short[] arrayresize(short[] src, int length)
+    {
+        short[] return__arrayresize;
+        short[] result = arrayresize(src, length, 0);
+        return__arrayresize = result;
+        return return__arrayresize;
+    }
+    public static sbyte[] arrayresize( sbyte[] src, int length, int v)
+    {
+        int i;
+        sbyte[] result = null;
+
+        result = new sbyte[length];
+        i = 0;
+        //ループ開始　○
+        while (i < length) {
+            result[i] = (sbyte)v;
+            i++;
+        }
+        //ループ終了　○
+        int copyN;
+        if (src != null) {
+            if (length < src.Length) {
+                copyN = length;
+            } else {
+                copyN = src.Length;
+            }
+            JSystem.arraycopy(src, 0, result, 0, copyN);
+        }
+        {
+            sbyte[] return__arrayresize = result;
+            return return__arrayresize;}
+    }
+    public static sbyte[] arrayresize( sbyte[] src, int length)
+    {
+        sbyte[] return__arrayresize;
+        sbyte[] result = arrayresize(src, length, 0);
+        return__arrayresize = result;
+        return return__arrayresize;
+    }
+
+    // ベクトルの足し算
+    public static int[] addVector(int[] p, int[] v, int l)
+    {
+        int[] return_addVector;
+        if (p == null || v == null) {
+            return_addVector = null;
+        } else {
+            return_addVector = addVector(p, getVector_Len(v[0], v[1], l));
+        }
+        return return_addVector ;
+    }
+    public static int[] addVector(int[] p, int[] v)
+    {
+        p[0] += v[0];
+        p[1] += v[1];
+        {
+            int[] return_addVector = p;
+            return return_addVector;}
+    }
+
+    // 配列を合成する
+    public static int[] composeArray(int[] a, int[] b)
+    {
+        int i;
+        int n;
+        int[] result = null;
+
+        result = new int [a.Length + b.Length];
+        JSystem.arraycopy(a, 0, result, 0, a.Length);
+        n = a.Length;
+        //ループ開始　○
+        for (i = 0; i < b.Length; i++) {
+            if (searchIndex(a, b[i]) == -1) {
+                result[n] = b[i];
+                n++;
+            }
+        }
+        //ループ終了　○
+        {
+            int[] return__composeArray = arrayresize(result, n);
+            return return__composeArray;}
+    }
+
+    // 配列内の重複を取り除く
+    public static int[] eraseRepeat(int[] a)
+    {
+        int i;
+        int n;
+        int[] result = null;
+
+        result = new int[a.Length];
+        n = 0;
+        //ループ開始　○
+        for (i = 0; i < a.Length; i++) {
+            if (searchIndex(result, a[i], n) == -1) {
+                result[n] = a[i];
+                n++;
+            }
+        }
+        //ループ終了　○
+        { 
+            int[] return_eraseRepeat = arrayresize(result, n);
+            return return_eraseRepeat; }
+    }
+
+    // 配列から検索する
+    public static int searchIndex(int[] a, int x, int s)
+    {
+        int i;
+        int searchIndex_result = -1;
+        //ループ開始　×
+        for (i = 0; i < s; i++) {
+            if (a[i] == x) {
+                searchIndex_result = i;
+                break;
+            }
+        }
+        //ループ終了　×
+        return searchIndex_result;
+    }
+    public static int searchIndex(int[] a, int x)
+    {
+        int return__searchIndex;
+        int result = searchIndex(a, x, a.Length);
+        return__searchIndex = result;
+        return return__searchIndex;
+    }
+
+    // 二つの角度が互いにどれぐらい違うか？
+    public static int diffAngle90(int a, int b)
+    {
+        int result = diffAngle360(a, b) % 180;
+        int diffAngle90_result;
+        if (result < 180 - result) {
+            diffAngle90_result = result;
+        } else {
+            diffAngle90_result = 180 - result;
+        }
+        return diffAngle90_result;
+    }
+    public static int diffAngle360(int a, int b)
+    {
+        int sub2;
+        int sub = abs(a - b);
+        if (a < b) {
+            a += 360;
+        } else {
+            b += 360;
+        }
+        sub2 = abs(a - b);
+        int diffAngle360_result;
+        if (sub < sub2) {
+            diffAngle360_result = sub;
+        } else {
+            diffAngle360_result = sub2;
+        }
+        return diffAngle360_result;
+    }
+
+    // 角度を得る
+    public static int getAngle(int y0, int x0, int y1, int x1)
+    {
+        int return_getAngle = Math.atan2((int)(y1 - y0), (int)(x1 - x0)) * 360 / 4096;
+        return return_getAngle;
+    }
+    public static int getAngle16from360(int d)
+    {
+        int return_getAngle16from360 = (d + 11) * 16 / 360;
+        return return_getAngle16from360;
+    }
+    public static int getAngle360(int y, int x)
+    {
+        int return__getAngle360;
+        if (y == 0 && x == 0) {
+            return__getAngle360 = -1;
+        } else {
+            float a;
+            int p;
+
+            int gcd = getGCD(y, x);
+            y = y / gcd;
+            x = x / gcd;
+            a = y * y + x * x;
+            if (a == 0) {
+                return__getAngle360 = -1;
+            } else {
+                float cos = (float)( (float)x / (float)sqrt_f((float)a));
+                p = (int)(FastMath.acos(cos) + 0.5);
+                if (y >= 0) {
+                    return__getAngle360 = p;
+                } else {
+                    return__getAngle360 = 360 - p;
+                }
+            }
+        }
+        return return__getAngle360;
+    }
+    public static int getAngle360(int[] v)
+    {
+        int return__getAngle360;
+        int result = getAngle360(v[0], v[1]);
+        return__getAngle360 = result;
+        return return__getAngle360;
+    }
+    public static int getAngle8(int y, int x)
+    {
+        int return__getAngle8;
+        int result = (getAngle360(y, x) + 23) / 45;
+        return__getAngle8 = result;
+        return return__getAngle8;
+    }
+
+    // 線分の中心点を求める
+    public static int[] getCenter(int[] a, int[] b)
+    {
+        int[] result = null;
+
+        result = new int[2];
+        result[0] = (a[0] + b[0]) / 2;
+        result[1] = (a[1] + b[1]) / 2;
+        { 
+            int[] return_getCenter = result;
+            return return_getCenter; }
+    }
+
+    // 最大共約数を得る
+    public static int getGCD(int a, int b)
+    {
+        int w;
+        int n;
+        int return_getGCD;
+        if (a < 2 || b < 2) {
+            return_getGCD = 1;
+        } else if (a == b) {
+            return_getGCD = a;
+        } else {
+            //ループ開始　×
+            for (; ; ) {
+                w = getGCD_main(a, b);
+                if (w >= 0) {
+                    break;
+                }
+                if (a < b) {
+                    n = a;
+                } else {
+                    n = b;
+                }
+                a = n;
+                b = -w;
+            }
+            //ループ終了　×
+            return_getGCD = w;
+        }
+        return return_getGCD;
+    }
+    public static int getGCD_main(int a, int b)
+    {
+        int sub = abs(a - b);
+        int return_getGCD_main;
+        if (a < b) {
+            return_getGCD_main = a;
+        } else {
+            return_getGCD_main = b;
+        }
+        if (sub == return_getGCD_main) {
+            return_getGCD_main = sub;
+        } else {
+            return_getGCD_main = -sub;
+        }
+        return return_getGCD_main;
+    }
+
+    // 中心点とベクトルと長さから直線を求める
+    public static int[] getLine_CenterVectorLen(int y, int x, int w, int v, int l)
+    {
+        int[] result = null, result2 = null;
+
+        result = null;
+        result2 = getVector_Len(w, v, l);
+        result = new int[4];
+        result[0] = (int)(y + result2[0]);
+        result[1] = (int)(x + result2[1]);
+        result[2] = (int)(y - result2[0]);
+        result[3] = (int)(x - result2[1]);
+        { 
+            int[] return_getLine_CenterVectorLen = result;
+            return return_getLine_CenterVectorLen; }
+    }
+
+    // 中心点とベクトルと長さと幅から四角形を求める
+    public static int[] getPolygon_CenterVectorLenD(int y, int x, int w, int v, int l, int d)
+    {
+        int[] result = null;
+        int[] return_getPolygon_CenterVectorLenD;
+
+        result = null;
+        result = getLine_CenterVectorLen(y, x, w, v, l);
+        return_getPolygon_CenterVectorLenD = getPolygon_LineD(result[0], result[1], result[2], result[3], d);
+        return return_getPolygon_CenterVectorLenD;
+    }
+
+    // 線分から多角形を求める
+    public static int[] getPolygon_LineD(int y0, int x0, int y1, int x1, int d)
+    {
+        int[] result = null;
+
+        result = new int[8];
+        {
+            int len, xlen, x, ylen, dd, x2;
+            int[] return_getPolygon_LineD;
+
+            x2 = (int)(x1 - x0);
+            ylen = (int)(y1 - y0);
+            dd = (int)(d * d);
+            len = (int)(x2 * x2);
+            xlen = (int)(ylen * ylen);
+            x = (int)len + xlen;
+            if (x == 0) {
+                return_getPolygon_LineD = null;
+            } else {
+                x = (int)x * 2;
+                ylen = (int)(Math.sqrt(((int)(((int)(xlen * dd)) + x)) / (int)((int)x * 2)) * getSign(ylen));
+                x2 = (int)(Math.sqrt(((int)(((int)(len * dd)) + x)) / (int)((int)x * 2)) * getSign(x2));
+                result[0] = (int)(y0 - x2);
+                result[1] = (int)(x0 + ylen);
+                result[2] = (int)(y0 + x2);
+                result[3] = (int)(x0 - ylen);
+                result[4] = (int)(y1 + x2);
+                result[5] = (int)(x1 - ylen);
+                result[6] = (int)(y1 - x2);
+                result[7] = (int)(x1 + ylen);
+                return_getPolygon_LineD = result;
+            }
+            return return_getPolygon_LineD;
+        }
+    }
+
+    // ベクトルの長さ変更
+    public static int[] getVector_Len(int y, int x, int l)
+    {
+        int[] result = null;
+
+        result = new int[2];
+        {
+            float r;
+            int p;
+
+            p = (int)((int)(y * y) + (int)(x * x));
+            r = (float)l * (float)l;
+            result[0] = (int)(Math.sqrt((int)((float)(y * y) * r / (float)p)) * getSign(y));
+            result[1] = (int)(Math.sqrt((int)((float)(x * x) * r / (float)p)) * getSign(x));
+            { 
+                int[] return_getVector_Len = result;
+                return return_getVector_Len; }
+        }
+    }
+
+    // 線分の長さ
+    public static int getLength(int y0, int x0, int y1, int x1)
+    {
+        int n, x;
+
+        x = y1 - y0;
+        n = x1 - x0;
+        n = Math.sqrt((int)(x * x + n * n));
+        return n;
+    }
+
+    // 正負判定
+    public static int getSign(int n)
+    {
+        int getSign_result;
+        if (n > 0) {
+            getSign_result = 1;
+        } else if (n<0) {
+            getSign_result = -1;
+        } else {
+            getSign_result = 0;
+        }
+        return getSign_result;
+    }
+
+    // 内積
+    public static int getInnerProduct(int y0, int x0, int y1, int x1)
+    {
+        int return_getInnerProduct = y0 * y1 + x0 * x1;
+        return return_getInnerProduct;
+    }
+
+    // 線分の方程式
+    public static int[] getLineEquation_point(int y0, int x0, int y1, int x1)
+    {
+        int[] result = null;
+
+        result = new int[3];
+        result[0] = (int)(x1 - x0);
+        result[1] = (int)(y0 - y1);
+        result[2] = (int)(((int)(x0 * y1)) - ((int)(x1 * y0)));
+        if (result[0] < 0) {
+            result[0] = -result[0];
+            result[1] = -result[1];
+            result[2] = -result[2];
+        }
+        { 
+            int[] return_getLineEquation_point = result;
+            return return_getLineEquation_point; }
+    }
+    public static int[] getLineEquation_slant(int y, int x, int w, int v)
+    {
+        int[] result = null;
+
+        result = new int[3];
+        result[0] = w;
+        result[1] = v;
+        result[2] = (int)(((int)(-(int)(w * y))) - ((int)(v * x)));
+        { 
+            int[] return_getLineEquation_slant = result;
+            return return_getLineEquation_slant; }
+    }
+    public static int[] getPerpendicularLength2(int y, int x, int[] a)
+    {
+        int[] result = null, return_getPerpendicularLength2;
+
+        result = null;
+        result = new int[2];
+        result[0] = (int)((int)((int)((int)(a[0] * y)) + ((int)((int)(a[1] * x)))) + a[2]);
+        result[1] = (int)((int)((int)(a[0] * a[0])) + ((int)(a[1] * a[1])));
+        return_getPerpendicularLength2 = result;
+        return return_getPerpendicularLength2;
+    }
+
+    // 線分の交差点
+    public static long[] getPointOfIntersection(int[] a, int[] b)
+    {
+        long[] result = null;
+        long[] return_getPointOfIntersection;
+
+        result = null;
+        result = new long[3];
+        result[0] = (long)a[1] * (long)b[0] - (long)a[0] * (long)b[1];
+        result[1] = (long)a[2] * (long)b[1] - (long)a[1] * (long)b[2];
+        result[2] = (long)a[0] * (long)b[2] - (long)a[2] * (long)b[0];
+        if (result[0] == 0) {
+            return_getPointOfIntersection = null;
+        } else {
+            return_getPointOfIntersection = result;
+        }
+        return return_getPointOfIntersection;
+    }
+
+    // 交点を求める
+    public static long[] getCrossOfRect(int rfy, int rfx, int rty, int rtx, int lfy, int lfx, int lty, int ltx)
+    {
+        long[] result = null;
+
+        result = null;
+        result = arrayadd(result, getCrossOfSegment(rfy, rfx,rfy, rtx, lfy, lfx, lty, ltx));
+        result = arrayadd(result, getCrossOfSegment(rfy, rfx, rty, rfx, lfy, lfx, lty, ltx));
+        result = arrayadd(result, getCrossOfSegment(rfy, rtx, rty, rtx, lfy, lfx, lty, ltx));
+        result = arrayadd(result, getCrossOfSegment(rty, rfx, rty, rtx, lfy, lfx, lty, ltx));
+        { 
+            long[] return_getCrossOfRect = result;
+            return return_getCrossOfRect; }
+    }
+
+    // 交点を求める
+    public static long[] getCrossOfSegment(int fy0, int fx0, int ty0, int tx0, int fy1, int fx1, int ty1, int tx1)
+    {
+        long[] result = null, return_getCrossOfSegment = null;
+        int[] result2 = null, result3 = null;
+
+        result2 = null;
+        result3 = null;
+        result = null;
+        result2 = getLineEquation_point(fy0, fx0, ty0, tx0);
+        result3 = getLineEquation_point(fy1, fx1, ty1, tx1);
+        result = getPointOfIntersection(result2, result3);
+        if (result == null) {
+            return_getCrossOfSegment = null;
+        } else {
+            int cy_0, cx_0, a0, cy_1, cx_1, rr_0;
+            cy_0 = (int)((int)(fy0 + ty0) / 2);
+            cx_0 = (int)((int)(fx0 + tx0) / 2);
+            a0 = getLength(cy_0, cx_0, fy0, fx0);
+            cy_1 = (int)((int)(fy1 + ty1) / 2);
+            cx_1 = (int)((int)(fx1 + tx1) / 2);
+            rr_0 = getLength(cy_1, cx_1, fy1, fx1);
+            if (result[0] == 0)
+            {
+                return_getCrossOfSegment = null;
+                if (result2[2] == result3[2])
+                {
+                    if (isPointInCircle(fy1, fx1, cy_0, cx_0, a0) != 0
+                        || isPointInCircle(ty1, tx1, cy_0, cx_0, a0) != 0
+                        || isPointInCircle(fy0, fx0, cy_1, cx_1, rr_0) != 0
+                        || isPointInCircle(ty0, tx0, cy_1, cx_1, rr_0) != 0)
+                    {
+                        return_getCrossOfSegment = result;
+                    }
+                }
+            }
+            else
+            {
+                //各円の内部にあるかどうか
+                int cy, cx;
+                cy = (int)(result[1] / result[0]);
+                cx = (int)(result[2] / result[0]);
+                if (isPointInCircle(cy, cx, cy_0, cx_0, a0) == 0)
+                {
+                    return_getCrossOfSegment = null;
+                }
+                else if (isPointInCircle(cy, cx, cy_1, cx_1, rr_0) == 0)
+                {
+                    return_getCrossOfSegment = null;
+                }
+                else
+                {
+                    return_getCrossOfSegment = result;
+                }
+            }
+        }
+        return return_getCrossOfSegment;
+    }
+
+    public static long[] getCrossOfSegment(int[] a0, int[] a1)
+    {
+        long[] return_getCrossOfSegment = getCrossOfSegment((int)a0[0], (int)a0[1], (int)a0[2], (int)a0[3], (int)a1[0], (int)a1[1], (int)a1[2], (int)a1[3]);
+        return return_getCrossOfSegment;
+    }
+
+    // 桁数を得る
+    public static int getKeta(long n)
+    {
+        if (n < 0) {
+            n = -n;
+        }
+        int getKeta_result;
+        if (n < 10) {
+            getKeta_result = 1;
+        } else if (n < 100) {
+            getKeta_result = 2;
+        } else if (n < 1000) {
+            getKeta_result = 3;
+        } else if (n < 10000) {
+            getKeta_result = 4;
+        } else if (n < 100000) {
+            getKeta_result = 5;
+        } else if (n < 1000000) {
+            getKeta_result = 6;
+        } else if (n < 10000000) {
+            getKeta_result = 7;
+        } else if (n < 100000000) {
+            getKeta_result = 8;
+        } else if (n < 1000000000) {
+            getKeta_result = 9;
+        } else if (n < 10000000000L) {
+            getKeta_result = 10;
+        } else if (n < 100000000000L) {
+            getKeta_result = 11;
+        } else {
+            getKeta_result = 12;
+        }
+        return getKeta_result;
+    }
+
+    // ベクトルとベクトルが平行か？
+    public static byte isParallel(int[] v0, int[] v1)
+    {
+        byte isParallel_result;
+
+        int[] line1 = null, line2 = null;
+
+        line1 = null;
+        line2 = null;
+        line1 = TUJLib.getLineEquation_point(0, 0, v0[0], v0[1]);
+        line2 = TUJLib.getLineEquation_point(0, 0, v1[0], v1[1]);
+        if (TUJLib.getPointOfIntersection(line1, line2) == null) {
+            isParallel_result = 1;
+        } else {
+            isParallel_result = 0;
+        }
+        return isParallel_result;
+    }
+
+    // 円の内部にあるか
+    public static byte isPointInCircle(int y, int x, int cy, int cx, int r)
+    {
+        byte return_isPointInCircle;
+        if (TUJLib.getLength(y, x, cy, cx) <= r) {
+            return_isPointInCircle = 1;
+        } else {
+            return_isPointInCircle = 0;
+        }
+        return return_isPointInCircle;
+    }
+
+    // (x, y) に垂直な直線と座標(from)-座標(to) の交点
+    public static long[] getPointOfSlant(int y, int x, int fy, int fx, int ty, int tx)
+    {
+        int[] p0 = null;
+        int[] p1 = null;
+        {
+            long[] return_getPointOfSlant;
+            p0 = TUJLib.getLineEquation_point(fy, fx, ty, tx);
+            p1 = TUJLib.getLineEquation_slant(y, x, -p0[1], p0[0]);
+            return_getPointOfSlant = TUJLib.getPointOfIntersection(p0, p1);
+            return return_getPointOfSlant;
+        }
+    }
+
+    // 点が直線上に乗っているか？
+    //     a = 2 点間を通る直線を求める
+    //     b = ( x, y ) と a で垂線を求める
+    //     c = a と b の交点を求める
+    //     c.rx == x && c.ry == y を判定
+    public static byte isPointOnLine(int y, int x, int fy, int fx, int ty, int tx)
+    {
+        byte return_isPointOnLine;
+        int sy, sx, ey, ex;
+
+        long[] p = null;
+        sy = fy; sx = fx; ey = ty; ex = tx;
+        if (ey < sy)
+        {
+            ey = fy;
+            sy = ty;
+        }
+        if (ex < sx)
+        {
+            ex = fx;
+            sx = tx;
+        }
+        if (y < sy)
+        {
+            return_isPointOnLine = 0;
+        }
+        else if (ey < y)
+        {
+            return_isPointOnLine = 0;
+        }
+        else if (x < sx)
+        {
+            return_isPointOnLine = 0;
+        }
+        else if (ex < x)
+        {
+            return_isPointOnLine = 0;
+        }
+        else
+        {
+            p = getPointOfSlant(y, x, fy, fx, ty, tx);
+            if (p == null)
+            {
+                return_isPointOnLine = 0;
+            }
+            else if (y != p[1] / p[0])
+            {
+                return_isPointOnLine = 0;
+            }
+            else if (x != p[2] / p[0])
+            {
+                return_isPointOnLine = 0;
+            }
+            else
+            {
+                return_isPointOnLine = 1;
+            }
+        }
+        return return_isPointOnLine;
+    }
+
+    public static int m_strlen(sbyte[] a, int off, int len)
+    {
+        int i;
+        int return_m_strlen;
+        //ループ開始　○
+        for (i = 0; off + i < a.Length && i < len; i++) {
+            if (a[off + i] == 0) {
+                break;
+            }
+        }
+
+        //ループ終了　○
+        return_m_strlen = i;
+        return return_m_strlen;
+    }
+    public static int[] subVector(int[] v0, int[] v1)
+    {
+        v0[0] -= v1[0];
+        v0[1] -= v1[1];
+        {
+            int[] return_subVector = v0;
+            return return_subVector;
+        }
+    }
+    public static float sqrt_f(float f)
+    {
+        float return_sqrt_f = FastMath.sqrt((float)f);
+        return return_sqrt_f;
+    }
+    public static int toBitFromASB(sbyte[] asb, int n)
+    {
+        int return_toBitFromASB;
+        if (asb.Length * 8 <= n || n < 0) {
+            return_toBitFromASB = -1;
+        } else {
+            return_toBitFromASB = TUJLib.toBitFromSBYTE(asb[n / 8], n % 8);
+        }
+        return return_toBitFromASB;
+    }
+    public static int toBitFromSBYTE(sbyte sb, int n)
+    {
+        n = 1 << n;
+        int return_toBitFromSBYTE = (toUnsigned(sb) & n) / n;
+        return return_toBitFromSBYTE;
+    }
+    public static int toByteAry(sbyte[] sba, int idx, J_String s, int len)
+    {
+
+        sbyte[] b = null;
+        b = s.getBytes();
+        int n = len;
+        if (n < b.Length) {
+        } else {
+            n = b.Length;
+        }
+        len = n;
+        JSystem.arraycopy(b, 0, sba, idx, len);
+        return len;
+    }
+    public static sbyte[] toByteAryNull(sbyte[] sba, int idx, J_String s, int len)
+    {
+        {
+            sbyte[] return_toByteAryNull;
+            int n;
+            J_String s2 = new J_String(s);
+            n = TUJLib.toByteAry(sba, idx, s2, len);
+            if (n < len) {
+                sba[idx + n] = 0;
+            }
+            return_toByteAryNull = sba;
+            return return_toByteAryNull;
+        }
+    }
+    public static int toUnsigned(sbyte sb)
+    {
+        int result = sb;
+        if (sb < 0) {
+            result += 256;
+        }
+        return result;
+    }
+}
+internal partial class Graphics
+{
+    public unsafe HDC__*m_hDC;
+    public unsafe HDC__* m_hDCC;
+    public unsafe HDC__* m_hDCO;
+    public unsafe HBITMAP__* m_hBMP;
+    public int m_iColor;
+    public DJFont m_font;
+    public int m_iSizeY, m_iSizeX;
+    public unsafe Graphics(Graphics obj)
+    {
+        m_hDC = obj.m_hDC;
+        m_hDCC = obj.m_hDCC;
+        m_hDCO = obj.m_hDCO;
+        m_hBMP = obj.m_hBMP;
+        m_iColor = obj.m_iColor;
+        m_font = obj.m_font;
+        m_iSizeY = obj.m_iSizeY;
+        m_iSizeX = obj.m_iSizeX;
+    }
+    public Graphics()
+    {
+    }
+    public unsafe void op_Assign(Graphics obj)
+    {
+        m_hDC = obj.m_hDC;
+        m_hDCC = obj.m_hDCC;
+        m_hDCO = obj.m_hDCO;
+        m_hBMP = obj.m_hBMP;
+        m_iColor = obj.m_iColor;
+        m_font = obj.m_font;
+        m_iSizeY = obj.m_iSizeY;
+        m_iSizeX = obj.m_iSizeX;
+    }
+    public virtual unsafe void drawLine(int x1, int y1, int x2, int y2)
+    {
+        HPEN__* pen = Module1.CreatePen(0, 1, (uint)(m_iColor));
+        void* tmp = Module1.SelectObject(m_hDC, pen);
+        Module1.MoveToEx(m_hDC, (int)x1, (int)y1, null);
+        Module1.LineTo(m_hDC, (int)x2, (int)y2);
+        Module1.SelectObject(m_hDC, tmp);
+        Module1.DeleteObject(pen);
+        fillRect(x2, y2, 1, 1);
+    }
+    public virtual unsafe void drawString(sbyte* str, int x, int y)
+    {
+        Module1.SetTextColor(m_hDC, (uint)m_iColor);
+        HFONT__* tmp = (HFONT__*)(Module1.SelectObject(m_hDC, m_font.m_hf));
+        Module1.SetBkMode(m_hDC, 1);
+        Module1.TextOutA(m_hDC, x, y, str, Module1.lstrlenA(str));
+        Module1.SelectObject(m_hDC, tmp);
+    }
+    public static int getColorOfRGB(int r, int g, int b)
+    {
+        return (byte)(r) | (byte)(g) << 8 | (byte)(b) << 16;
+    }
+    public virtual unsafe void @lock()
+    {
+        if (m_hDCC == null)
+        {
+            m_hDCC = Module1.CreateCompatibleDC(m_hDCO);
+            m_hBMP = Module1.CreateCompatibleBitmap(m_hDCO, (int)m_iSizeX, (int)m_iSizeY);
+            Module1.SelectObject(m_hDCC, m_hBMP);
+            Module1.BitBlt(m_hDCC, 0, 0, m_iSizeX, m_iSizeY, m_hDC, 0, 0, 0xcc0020);
+        }
+        m_hDC = m_hDCC;
+    }
+    public virtual unsafe void unlock(byte forced)
+    {
+        Module1.BitBlt(m_hDCO, 0, 0, m_iSizeX, m_iSizeY, m_hDC, 0, 0, 0xcc0020);
+        m_hDC = m_hDCO;
+    }
+    public void setColor(int c)
+    {
+        m_iColor = (int)c;
+    }
+    public virtual void setFont(DJFont f)
+    {
+        m_font = f;
+    }
+    public void _wm_size(int y, int x)
+    {
+        m_iSizeY = (int)y;
+        m_iSizeX = (int)x;
+        _deleteDCC();
+    }
+    public unsafe void _deleteDCC()
+    {
+        if (m_hDCC != null)
+        {
+            Module1.DeleteObject(m_hBMP);
+            Module1.DeleteDC(m_hDCC);
+            m_hDCC = null;
+        }
+    }
+}
+internal class Vector3D
+{
+    public float m_x, m_y, m_z;
+    public Vector3D(Vector3D v)
+    {
+        m_x = v.m_x;
+        m_y = v.m_y;
+        m_z = v.m_z;
+    }
+    public Vector3D()
+    {
+    }
+    public Vector3D(float x, float y, float z)
+    {
+        m_x = x;
+        m_y = y;
+        m_z = z;
+    }
+    public void op_Assign(Vector3D v)
+    {
+        m_x = v.m_x;
+        m_y = v.m_y;
+        m_z = v.m_z;
+    }
+    public void cross(Vector3D v)
+    {
+        float y, z, tmp;
+        tmp = m_x;
+        z = m_y;
+        y = m_z;
+        m_x = (float)((z * v.m_z) - (y * v.m_y));
+        m_y = (float)((y * v.m_x) - (tmp * v.m_z));
+        m_z = (float)((tmp * v.m_y) - (z * v.m_x));
+    }
+    public float getX()
+    {
+        float return_getX = m_x;
+        return return_getX;
+    }
+    public float getY()
+    {
+        float return_getY = m_y;
+        return return_getY;
+    }
+    public float getZ()
+    {
+        float return_getZ = m_z;
+        return return_getZ;
+    }
+}
+internal class Transform
+{
+    public float m_fRotateX, m_fRotateY, m_fRotateZ, m_fRotateA;
+    public float m_fScaleX, m_fScaleY, m_fScaleZ;
+    public float m_fTranslateX, m_fTranslateY, m_fTranslateZ;
+    public Transform(Transform obj)
+    {
+    }
+    public Transform()
+    {
+        m_fScaleX = 1.0f;
+        m_fScaleY = 1.0f;
+        m_fScaleZ = 1.0f;
+    }
+    public void op_Assign(Transform t)
+    {
+    }
+    public void lookAt(Vector3D position, Vector3D look, Vector3D up)
+    {
+        Module1.gluLookAt(position.m_x, position.m_y, position.m_z, look.m_x, look.m_y, look.m_z, up.m_x, up.m_y, up.m_z);
+    }
+    public void rotate(float x, float y, float z, float angle)
+    {
+        m_fRotateX = x;
+        m_fRotateY = y;
+        m_fRotateZ = z;
+        m_fRotateA = angle;
+
+    }
+    public void scale(float x, float y, float z)
+    {
+        m_fScaleX = x;
+        m_fScaleY = y;
+        m_fScaleZ = z;
+    }
+    public void translate(float x, float y, float z)
+    {
+        m_fTranslateX = x;
+        m_fTranslateY = y;
+        m_fTranslateZ = z;
+    }
+}
+internal class Light
+{
+    public static int AMBIENT = 128, DIRECTIONAL = 129;
+    public readonly Vector3D m_v = new Vector3D();
+    public int m_iMode;
+    public float m_fIntensity;
+    public void op_Assign(Light obj)
+    {
+    }
+    public void setColor(int RGB)
+    {
+    }
+    public void setIntensity(float intensity)
+    {
+        m_fIntensity = intensity;
+    }
+    public void setMode(int mode)
+    {
+        m_iMode = mode;
+    }
+    public void setVector(Vector3D v)
+    {
+        m_v.op_Assign(v);
+    }
+}
+internal class Object3D
+{
+    public static int TYPE_PRIMITIVE = 6, TYPE_GROUP = 7;
+    public int m_iType;
+
+}
+internal class DrawableObject3D : Object3D
+{
+    public int m_iCnt;
+    public int[] m_color, m_normal, m_vertex;
+}
+internal class Primitive : DrawableObject3D
+{
+    public static int PRIMITIVE_LINES = 2, PRIMITIVE_TRIANGLES = 3, PRIMITIVE_QUADS = 4;
+    public static int COLOR_PER_PRIMITIVE = 1024, COLOR_PER_FACE = 2048;
+    public static int NORMAL_NONE = 0, NORMAL_PER_FACE = 512;
+    public int m_iPrimitiveType;
+    public Primitive(int type, int param, int n)
+    {
+        int type_= type;
+        this.m_iPrimitiveType = (int)type_;
+        m_iCnt = n;
+        m_iType = 6;
+        switch (type_)
+        {
+            case 2:
+                this.m_color = new int[n];
+                this.m_vertex = new int[n * 6];
+                break;
+            case 3:
+                this.m_color = new int[n];
+                this.m_vertex = new int[n * 9];
+                if ((param & 512) != 0)
+                {
+                    this.m_normal = new int[n * 3];
+                }
+                break;
+            case 4:
+                this.m_color = new int[n];
+                this.m_vertex = new int[n * 12];
+                if ((param & 512) != 0)
+                {
+                    this.m_normal = new int[n * 3];
+                }
+                break;
+        }
+    }
+    public Primitive()
+    {
+    }
+    public void op_Assign(Primitive p)
+    {
+    }
+    public int[] getColorArray()
+    {
+        int[] return_getColorArray = m_color;
+        return return_getColorArray;
+    }
+    public int[] getNormalArray()
+    {
+        int[] return_getNormalArray = m_normal;
+        return return_getNormalArray;
+    }
+    public int getPrimitiveType()
+    {
+        int return_getPrimitiveType = m_iPrimitiveType;
+        return return_getPrimitiveType;
+    }
+    public int[] getVertexArray()
+    {
+        int[] return_getVertexArray = m_vertex;
+        return return_getVertexArray;
+    }
+    public static void normalize(int[] ary, int index)
+    {
+        long tmp, x, z;
+        float norm;
+        tmp = ary[index];
+        x = ary[index + 1];
+        z = ary[index + 2];
+
+        norm = tmp * tmp + x * x + z * z;
+        norm = (float)(Math.sqrt((float)(0x1000000 / norm)));
+
+        ary[index] = (int)((float)tmp * norm);
+        ary[index + 1] = (int)((float)x * norm);
+        ary[index + 2] = (int)((float)z * norm);
+    }
+    public int size()
+    {
+        int return_size = m_color.Length;
+        return return_size;
+    }
+}
+internal class Group : DrawableObject3D
+{
+    public Object3D[] m_oa;
+    public int m_iNum;
+    public Group()
+    {
+        m_oa = new Object3D[256];
+        m_iNum = 0;
+        this.m_iType = 7;
+    }
+    public void addElement(Object3D obj)
+    {
+        this.m_oa[m_iNum] = obj;
+        m_iNum++;
+    }
+    public Object3D getElement(int index)
+    {
+        Object3D return_getElement = m_oa[index];
+        return return_getElement;
+    }
+    public int getNumElements()
+    {
+        int return_getNumElements = m_iNum;
+        return return_getNumElements;
+    }
+}
+internal partial class Graphics3D
+{
+    int m_bLightAMBIENT;
+    float m_fLightAMBIENT;
+    int m_bLightDIRECTIONAL;
+    float m_fLightDIRECTIONAL;
+    public static int m_iSY, m_iSX;
+    readonly Vector3D m_vLightDIRECTIONAL = new Vector3D();
+
+    public Graphics3D()
+    {
+        Module1.glEnable(2929);
+        Module1.glEnable(2884);
+        Module1.glCullFace(1029);
+        Module1.glClearColor(0.0f, 0.0f, 0.0f, 0.0f);
+        Module1.glClearDepth(1.0);
+        Module1.glEnable(16384);
+        Module1.glClear(16640);
+
+        Module1.glMatrixMode(5889);
+        Module1.glLoadIdentity();
+    }
+    public void flushBuffer()
+    {
+        this.m_bLightAMBIENT = 0;
+        this.m_bLightDIRECTIONAL = 0;
+    }
+    public void m_glNormal3iv(int[] v, int i)
+    {
+        Module1.glNormal3f((float)((((float)v[i]) / (float)((float)4096))), (float)((((float)v[i + 1]) / (float)((float)4096))), (float)((((float)v[i + 2]) / (float)((float)4096))));
+    }
+    public void m_glVertex3iv(int[] v, int i)
+    {
+        Module1.glVertex3i(v[i], v[i + 1], v[i + 2]);
+    }
+    public void renderObject3D(DrawableObject3D obj, Transform transform)
+    {
+        int i;
+        Group group = null;
+
+        int obj_m_iType = obj.m_iType;
+        switch (obj_m_iType)
+        {
+            case 6:
+                renderObject3D_Primitive((Primitive)(obj), transform);
+                break;
+            case 7:
+                group = (Group)(obj);
+                for (i = 0; i < group.getNumElements(); i++)
+                {
+                    renderObject3D((DrawableObject3D)(group.getElement(i)), transform);
+                }
+                break;
+        }
+    }
+    public void setParallelView(int width, int height)
+    {
+        Graphics3D.m_iSY = height;
+        Graphics3D.m_iSX = width;
+        Module1.glMatrixMode(5889);
+        Module1.glLoadIdentity();
+        Module1.glOrtho(-width / 2,
+        width / 2,
+         -height / 2,
+        height / 2, 0,
+        0x7fff);
+        Module1.glMatrixMode(5888);
+        Module1.glLoadIdentity();
+    }
+    public void setTransform(Transform t)
+    {
+    }
+}
