@@ -576,20 +576,20 @@ class Train
 		m_NP    = TUJLib.arrayresize(m_NP   , i);
 		m_aPaH  = TUJLib.arrayresize(m_aPaH , i * 16);
 		m_aPaO  = TUJLib.arrayresize(m_aPaO , i * 16);
-		m_SP    = TUJLib.rl(m_SP, i);
+		m_SP    = TUJLib.arrayresize(m_SP, i);
 		m_Typ   = TUJLib.arrayresize(m_Typ  , i);
-		m_Clr   = TUJLib.rl(m_Clr, i);
+		m_Clr   = TUJLib.arrayresize(m_Clr, i);
 		m_IncomeD = TUJLib.arrayresize(m_IncomeD, i);
 		m_IncomeM = TUJLib.arrayresize(m_IncomeM, i);
 		m_IncomeY = TUJLib.arrayresize(m_IncomeY, i);
-		m_aMY   = TUJLib.rl(m_aMY, i * 2);
-		m_aMX   = TUJLib.rl(m_aMX, i * 2);
-		m_aRY   = TUJLib.rl(m_aRY, i * 2);
-		m_aRX   = TUJLib.rl(m_aRX, i * 2);
+		m_aMY   = TUJLib.arrayresize(m_aMY, i * 2);
+		m_aMX   = TUJLib.arrayresize(m_aMX, i * 2);
+		m_aRY   = TUJLib.arrayresize(m_aRY, i * 2);
+		m_aRX   = TUJLib.arrayresize(m_aRX, i * 2);
 		m_DiaIdx  = TUJLib.arrayresize(m_DiaIdx , i    , -1);
 		m_aDiaFo  = TUJLib.arrayresize(m_aDiaFo , i * 512, -1);
-		m_aDiaAr  = TUJLib.rk(m_aDiaAr , i * 512, -1);
-		m_aDiaLe  = TUJLib.rk(m_aDiaLe , i * 512, -1);
+		m_aDiaAr  = TUJLib.arrayresize(m_aDiaAr , i * 512, -1);
+		m_aDiaLe  = TUJLib.arrayresize(m_aDiaLe , i * 512, -1);
 	}
     public static void resizeDia()
     {

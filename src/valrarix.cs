@@ -145,7 +145,7 @@ internal class TUJLib
             } else {
                 copyN = src.Length;
             }
-            JSystem.rj(src, 0, result, 0, copyN);
+            JSystem.arraycopy(src, 0, result, 0, copyN);
         }
         {
             int[] return_resizeArray = result;

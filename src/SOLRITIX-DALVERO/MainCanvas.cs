@@ -2604,7 +2604,7 @@ internal partial class MainCanvas : Canvas {
             case 3: {
                 TUWnd2.put(this.m_iWndBG);
                 TUWnd2.put(this.m_iWndTitleBG);
-                TUWnd.rq(this.m_iWndTitleLogin, 4, new J_String(this.LoginID));
+                TUWnd.setString(this.m_iWndTitleLogin, 4, new J_String(this.LoginID));
                 this.toAsterString(ref maskedPass, this.LoginPass);
                 TUWnd.setString(this.m_iWndTitleLogin, 5, maskedPass);
                 TUWnd2.put(this.m_iWndTitleLogin);
@@ -3304,6 +3304,11 @@ internal partial class MainCanvas : Canvas {
         for (int k = 0; k < Building.size(); k++) {
             if (Building.isValid(k) != 0) {
                 this.setMapIdx((int)Building.m_my[k], (int)Building.m_mx[k], k);
+            }
+        }
+        for (int k = 0; k < StBuild.size(); k++) {
+            if (StBuild.isValid(k) != 0) {
+                this.setMapIdx((int)StBuild.m_my[k], (int)StBuild.m_mx[k], k);
             }
         }
         for (int my = 0; my < 240; my++) {

@@ -127,10 +127,10 @@ internal partial class Station {
 	public static void resize(int i) {
 		m_Y = TUJLib.arrayresize(m_Y,i);
 		m_X = TUJLib.arrayresize(m_X,i);
-		m_PDH = TUJLib.rl(m_PDH,i);
-		m_PDO = TUJLib.rl(m_PDO,i);
-		m_PLM = TUJLib.rl(m_PLM,i);
-		m_PTM = TUJLib.rl(m_PTM,i);
+		m_PDH = TUJLib.arrayresize(m_PDH,i);
+		m_PDO = TUJLib.arrayresize(m_PDO,i);
+		m_PLM = TUJLib.arrayresize(m_PLM,i);
+		m_PTM = TUJLib.arrayresize(m_PTM,i);
 		m_aSS = TUJLib.arrayresize(m_aSS,i * 16);
 		m_sName = TUJLib.arrayresize(m_sName,i * 18);
 	}
