@@ -13,7 +13,7 @@ internal unsafe class DJFont
         {
             f.m_iHeight = 8;
         }
-        f.m_hf = Module1.CreateFontA(-f.m_iHeight, 0, 0, 0, 400, 0, 0, 0, 0, 0, 0, 0, 0, null);
+        f.m_hf = Module1.CreateFontA(-f.m_iHeight, f.m_iHeight / 2, 0, 0, 400, 0, 0, 0, 0, 0, 0, 0, 49, null);
         return f;
     }
 

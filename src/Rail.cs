@@ -68,6 +68,7 @@ class Rail
             m_iTX[n] = (short)x;
 
             Form.checkRail(n, Rail.length_um(n), n_o);
+            Train.checkRail(n, Rail.length_um(n), n_o);
         }
 
         return n_o;

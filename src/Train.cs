@@ -321,6 +321,46 @@ class Train
 		searchForm(n);
 	}
 
+	/// <summary>
+	/// 線路 b が長さ l で区切られ先が a になった: 乗っている列車の位置を合わせる (Form.checkRail と同じ)
+	/// </summary>
+	public static void checkRail(int b, long l, int a)
+	{
+		long L = l + Rail.length_um(a);
+
+		for (int i = 0; i < size() * 2; i++)
+		{
+			if (isArrange(i / 2) == 0 || (m_aRN[i] & 4095) != b)
+			{
+				continue;
+			}
+
+			if ((m_aRN[i] & 0x4000) == 0)
+			{
+				if (m_aRP[i] > l)
+				{
+					m_aRN[i] = (short)a;
+					m_aRP[i] -= l;
+				}
+			}
+
+			else if (L - m_aRP[i] <= l)
+			{
+				m_aRP[i] -= L - l;
+			}
+
+			else
+			{
+				m_aRN[i] = (short)(a | 0x4000);
+			}
+
+			if (i % 2 == 0)
+			{
+				searchForm(i / 2);
+			}
+		}
+	}
+
 	public static int checkCollision(int n)
 	{
 		int i;

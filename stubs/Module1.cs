@@ -217,9 +217,22 @@ internal static unsafe partial class Module1
         if (bStrikeOut != 0) style |= FontStyle.Strikeout;
         float size = cHeight == 0 ? 16 : System.Math.Abs(cHeight);
         string face = pszFaceName == null ? "" : Encoding.UTF8.GetString((byte*)pszFaceName, lstrlenA(pszFaceName));
+        FontFamily family = (iPitchAndFamily & 3) == 1 ? FontFamily.GenericMonospace : FontFamily.GenericSansSerif;
         Font font = face.Length == 0
-            ? new Font(FontFamily.GenericSansSerif, size, style, GraphicsUnit.Pixel)
+            ? new Font(family, size, style, GraphicsUnit.Pixel)
             : new Font(face, size, style, GraphicsUnit.Pixel);
+        if (cWidth > 0) {
+            // Like Win32, a width asks for characters of that average width: scale the font to it.
+            using (Bitmap b = new Bitmap(1, 1))
+            using (GdiGraphics g = GdiGraphics.FromImage(b)) {
+                float w = g.MeasureString("0123456789", font, PointF.Empty, StringFormat.GenericTypographic).Width / 10;
+                if (w > cWidth) {
+                    Font scaled = new Font(font.FontFamily, size * cWidth / w, style, GraphicsUnit.Pixel);
+                    font.Dispose();
+                    font = scaled;
+                }
+            }
+        }
         lock (locker) return (HFONT__*)Handle(Add(new FontObject { font = font }));
     }
 

@@ -5,7 +5,8 @@ using System.Text;
 
 internal class TUFile
 {
-    private const string DEFAULT_SERVER = "http://127.0.0.1:8080/";
+    // サーバのアドレス: 設定ファイル (appSettings の "Server") から。無ければ空で、通信しない (テストは書き換える)
+    public static string m_sServer = readServerSetting();
 
     // a に "ID=..&PASS=..&APL=..&CMD=..&PRM=.." を作る (値は URL エンコード, prm は null 可)
     public static void getPostHed(ref J_String a, J_String id, J_String pass, J_String apl, J_String cmd, J_String prm)
@@ -19,20 +20,23 @@ internal class TUFile
         a = new J_String(sb.ToString());
     }
 
-    // 設定ファイル (appSettings の "Server") のサーバアドレス
+    // サーバのアドレス (設定が無ければ null)
     public static J_String getServerURL()
     {
-        string s = null;
+        if (string.IsNullOrEmpty(m_sServer)) {
+            return null;
+        }
+        return new J_String(m_sServer);
+    }
+
+    private static string readServerSetting()
+    {
         try {
-            s = ConfigurationManager.AppSettings["Server"];
+            return ConfigurationManager.AppSettings["Server"];
         }
         catch (ConfigurationErrorsException) {
-            s = null;
+            return null;
         }
-        if (string.IsNullOrEmpty(s)) {
-            s = DEFAULT_SERVER;
-        }
-        return new J_String(s);
     }
 
     private static string escape(J_String s)
@@ -40,6 +44,17 @@ internal class TUFile
         if (s == null) {
             return "";
         }
-        return Uri.EscapeDataString(s.ToString());
+        // EscapeDataString は長い文字列 (セーブの Base64) を断るので区切って変換する
+        string t = s.ToString();
+        StringBuilder sb = new StringBuilder();
+        for (int i = 0; i < t.Length; ) {
+            int n = System.Math.Min(16384, t.Length - i);
+            if (n < t.Length - i && char.IsHighSurrogate(t[i + n - 1])) {
+                n--;
+            }
+            sb.Append(Uri.EscapeDataString(t.Substring(i, n)));
+            i += n;
+        }
+        return sb.ToString();
     }
 }

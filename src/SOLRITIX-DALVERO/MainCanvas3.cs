@@ -487,6 +487,7 @@ internal partial class MainCanvas {
         this.renewDiaPos();
         this.m_iDiaPS = 1;
         this.m_iDiaPF = -1;
+        this.putDiaLabel();
     }
 
     public void runDia(int iWnd) {
@@ -502,9 +503,10 @@ internal partial class MainCanvas {
         else if (r != 0) {
             this.m_bPointDia = this.m_bPointCmd = this.m_bFormDia = this.m_bFormCmd = 0;
         }
-        if (r != 0) {
-            this.repaint();
+        else {
+            this.putDiaLabel();
         }
+        this.repaint();
     }
 
     // 列車の一覧 (番号 m_iTrainS + m_iTrainC)

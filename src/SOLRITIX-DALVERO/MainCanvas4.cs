@@ -172,6 +172,19 @@ internal partial class MainCanvas {
         TUWnd.setString(this.m_iWndStationState, 3, new J_String("Last month " + Station.m_PLM[st]));
     }
 
+    // ダイヤの見出し: 今の区画の時刻と設定
+    public void putDiaLabel() {
+        int p = this.m_iDiaPos;
+        string v;
+        if (this.m_bPointDia != 0) {
+            v = Bunki.isStraight(this.searchPointIndexM(), p) != 0 ? "straight" : "branch";
+        }
+        else {
+            v = Form.getDD(this.searchFormIndex(), p) != 0 ? "stop" : "pass";
+        }
+        TUWnd.setString(this.m_iWndDiaM, 0, new J_String(String.Format("Timetable {0:00}:{1}0 {2}", p / 6, p % 6, v)));
+    }
+
     // ダイヤ: 144 区画 (10 分ごと) の値を、0 以外の続く区画ごとに塗る。今の区画に印
     public void putDiaData(sbyte[] a, int off) {
         int y = TUWnd.m_iaY[this.m_iWndDiaM] + this.getFontSize() + this.m_iDiaSizeY;
@@ -192,6 +205,5 @@ internal partial class MainCanvas {
         int p = this.m_iDiaPos;
         int py = y + (p >= 72 ? this.m_iDiaSizeY * 10 : 0);
         this.m_tug.m_g.drawRect(x + p % 72 * this.m_iDiaSizeX, py - 1, this.m_iDiaSizeX, this.m_iDiaSizeY * 4 + 1);
-        TUWnd.setString(this.m_iWndDiaM, 0, new J_String(String.Format("Timetable {0:00}:{1}0  {2}", p / 6, p % 6, a[off + p] != 0 ? (a == Form.m_DD ? "stop" : "branch") : (a == Form.m_DD ? "pass" : "straight"))));
     }
 }
