@@ -75,6 +75,8 @@ internal unsafe class MainWnd : System.Windows.Forms.Form
         f.ShowDialog(this);
         string s = box.Text;
         f.Dispose();
+        Activate();
+        Focus();
         return s;
     }
 

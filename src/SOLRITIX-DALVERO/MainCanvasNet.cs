@@ -23,7 +23,7 @@ internal partial class MainCanvas {
     }
 
     public void loginDone(int code, string[] a) {
-        this.m_bLogin = 1;
+        this.m_bLogin = this.isOK(a) ? 1 : 0;
         if (this.m_bLogin != 0) {
             this.m_iState = 7;
             this.putMsg("Logged in as " + this.toString(this.LoginID));

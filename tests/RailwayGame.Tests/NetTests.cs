@@ -130,9 +130,14 @@ public class NetTests : IDisposable
     public void NothingIsSentWithoutLogin()
     {
         MainCanvas c = Game.Start();
-        LogIn(c, "", "pw");                     // 空の ID は送らない
+        LogIn(c, "", "");                       // 空の ID は送らない
         Assert.Equal(5, c.m_iState);
         Assert.Equal("Enter an ID first", Text(c.m_iWndMsg, 0));
+        Keys(c, 0, 0, 4);
+        Type(c, "bob");
+        Keys(c, 1, 1, 4);                       // パスワードなし: サーバが断る
+        Assert.Equal(5, c.m_iState);
+        Assert.Equal(0, c.m_bLogin);
 
         c.m_sNickName = new J_String("Nobody");
         c.m_la[1] = 20000000L;

@@ -1,6 +1,7 @@
+using System.IO;
 using Xunit;
 
-public class TitleTests
+public class TitleTests : Fresh
 {
     [Fact]
     public void SelectStartOpensTheStartMenu()
@@ -11,5 +12,127 @@ public class TitleTests
         Assert.Equal(3, c.m_iState);
         Game.Press(c, 5);
         Assert.Equal(2, c.m_iState);
+    }
+
+    [Fact]
+    public void OtherOpensItsMenuByKeysAndStartByAMouseClick()
+    {
+        MainCanvas c = Game.Start();
+        Game.Press(c, 1);
+        Game.Press(c, 4);
+        Assert.Equal(4, c.m_iState);
+        Game.Press(c, 5);
+        Assert.Equal(2, c.m_iState);
+
+        int[] p = RowPoint(c.m_iWndTitleMenu, 0);   // point at "Start" and click it
+        c.m_iMouseY = c.m_iMouseLY = p[0];
+        c.m_iMouseX = c.m_iMouseLX = p[1];
+        c.m_bMouseMove = 1;
+        c.m_iMouseL = -1;
+        c.tick(16);
+        Assert.Equal(3, c.m_iState);
+    }
+
+    // 行 i の文字の中の一点 (画面の y, x)
+    static int[] RowPoint(int w, int i)
+    {
+        int t = TUWnd.getText(w, i);
+        return new[] { TUWnd.m_iaY[w] + TUW_Text.m_iaY[t] + 1, TUWnd.m_iaX[w] + TUW_Text.m_iaX[t] + 1 };
+    }
+
+    // 強調表示されている行 (前景色と背景色が入れ替わって背景色を持つ行)
+    static int Lit(int w)
+    {
+        int lit = -1;
+        for (int i = 0; i < TUWnd.getTextCount(w); i++) {
+            if (TUW_Text.m_iaBC[TUWnd.getText(w, i)] != -1) {
+                Assert.Equal(-1, lit);
+                lit = i;
+            }
+        }
+        return lit;
+    }
+
+    [Fact]
+    public void HighlightSwapsTheForeAndBackColours()
+    {
+        Game.Start();
+        int w = TUWnd2.add(0, 0, 100, 100, 0);
+        TUWnd2.addText(w, 0, 0, 255, 65280, new J_String("a"));
+        int t = TUWnd.getText(w, 0);
+        TUWnd.swapTextColor(w, 0);
+        Assert.Equal(65280, TUW_Text.m_iaFC[t]);
+        Assert.Equal(255, TUW_Text.m_iaBC[t]);
+        TUWnd.swapTextColor(w, 0);
+        Assert.Equal(255, TUW_Text.m_iaFC[t]);
+        Assert.Equal(65280, TUW_Text.m_iaBC[t]);
+        TUWnd.swapTextColor(w, 1);                  // no such row: nothing happens
+    }
+
+    [Fact]
+    public void CmdDownAndUpWrapAroundAtBothEnds()
+    {
+        MainCanvas c = Game.Start();
+        int w = c.m_iWndTitleHajime;                // four rows, the first lit
+        Assert.Equal(0, Lit(w));
+        TUWnd2.cmdUp(w);
+        Assert.Equal(3, TUWnd2.m_ia2Pos[w]);
+        Assert.Equal(3, Lit(w));
+        TUWnd2.cmdDown(w);
+        Assert.Equal(0, TUWnd2.m_ia2Pos[w]);
+        Assert.Equal(0, Lit(w));
+        TUWnd2.cmdDown(w);
+        Assert.Equal(1, Lit(w));
+    }
+
+    [Fact]
+    public void CmdSetSelectsTheRowUnderTheMouseOnly()
+    {
+        MainCanvas c = Game.Start();
+        int w = c.m_iWndTitleHajime;
+        int[] p = RowPoint(w, 2);
+        Assert.Equal(1, TUWnd2.cmdSet(w, p[0], p[1]));
+        Assert.Equal(2, TUWnd2.m_ia2Pos[w]);
+        Assert.Equal(2, Lit(w));
+        Assert.Equal(0, TUWnd2.cmdSet(w, p[0], p[1]));                      // already selected
+        Assert.Equal(0, TUWnd2.cmdSet(w, TUWnd.m_iaY[w] + 1, p[1]));        // in the window, above the rows
+        Assert.Equal(0, TUWnd2.cmdSet(w, TUWnd.m_iaY[w] - 1, p[1]));        // outside the window
+        Assert.Equal(0, TUWnd2.cmdSet(w, p[0], TUWnd.m_iaX[w] + TUWnd.m_iaV[w]));
+        Assert.Equal(2, TUWnd2.m_ia2Pos[w]);
+        Assert.Equal(2, Lit(w));
+    }
+
+    [Fact]
+    public void SaveStreamsRoundTripEachArrayTypeAndResizeToTheStoredLength()
+    {
+        MainCanvas c = Game.Start();
+        MemoryStream ms = new MemoryStream();
+        DataOutputStream dos = new DataOutputStream(ms);
+        sbyte[] b = { -128, 0, 127 };
+        short[] s = { short.MinValue, -1, short.MaxValue };
+        int[] i = { int.MinValue, -1, int.MaxValue };
+        long[] l = { long.MinValue, -1, long.MaxValue };
+        c.writeDOSAry(dos, b);
+        c.writeDOSAry(dos, s);
+        c.writeDOSAry(dos, i);
+        c.writeDOSAry(dos, l);
+        byte[] bytes = ms.ToArray();
+        Assert.Equal(4 + 3 + 4 + 6 + 4 + 12 + 4 + 24, bytes.Length);     // each array after its byte count
+        Assert.Equal(new byte[] { 0, 0, 0, 3, 128, 0, 127, 0, 0, 0, 6, 128, 0 }, Sub(bytes, 13));
+
+        DataInputStream dis = new DataInputStream(new MemoryStream(bytes));
+        sbyte[] b2 = new sbyte[3];
+        Assert.Same(b2, c.readDISAry(dis, b2));                           // same length: read in place
+        Assert.Equal(b, b2);
+        Assert.Equal(s, c.readDISAry(dis, new short[0]));                 // other lengths: a new array
+        Assert.Equal(i, c.readDISAry(dis, new int[7]));
+        Assert.Equal(l, c.readDISAry(dis, new long[1]));
+    }
+
+    static byte[] Sub(byte[] a, int n)
+    {
+        byte[] r = new byte[n];
+        System.Array.Copy(a, r, n);
+        return r;
     }
 }

@@ -1,0 +1,221 @@
+using System.Text;
+using Xunit;
+
+// 遊ぶ人の操作の足場: 新しいゲーム、草地だけの地図、メニュー、カーソル、文字入力、ウィンドウの文字
+// 各テストの前に: initFont は画面の大きさが変わった時だけフォントを作るので、新しい MainCanvas のために戻す
+public abstract class Fresh
+{
+    protected Fresh()
+    {
+        DJFont.m_iScr = 0;
+        MainCanvas.m_b2IME = 0;
+    }
+}
+
+internal static class Play
+{
+    public static MainCanvas NewGame()
+    {
+        MainCanvas c = Game.Start();
+        Game.Press(c, 4);   // Start
+        Game.Press(c, 4);   // New game
+        return c;
+    }
+
+    // 決まった形の世界を作るための、草地 (2) だけで建物のない地図
+    public static MainCanvas Bare()
+    {
+        MainCanvas c = NewGame();
+        for (int i = 0; i < 57600; i++) {
+            c.m_sbaMapTyp[i] = 2;
+            c.m_sbaMapVal[i] = 0;
+        }
+        Building.resize(0);
+        return c;
+    }
+
+    // 開いているメニュー w の行 row へ下キーで動かして決定
+    public static void Pick(MainCanvas c, int w, int row)
+    {
+        for (int k = 0; k < 20 && TUWnd2.m_ia2Pos[w] != row; k++) {
+            Game.Press(c, 1);
+        }
+        Game.Press(c, 4);
+    }
+
+    // 地図で決定してコマンドのウィンドウを開き、group (0 Track 1 Station 2 Train 3 Land 4 Functions) の item を選ぶ
+    public static void Cmd(MainCanvas c, int group, int item)
+    {
+        Game.Press(c, 4);
+        Pick(c, c.m_iWndCmd, group);
+        int[] sub = { c.m_iWndCRail, c.m_iWndCStation, c.m_iWndCTrain, c.m_iWndCTochi, c.m_iWndCFunc };
+        Pick(c, sub[group], item);
+    }
+
+    // 地図のカーソル (i = 1) か線路のカーソル (i = 3) をキーで (y, x) へ
+    public static void MoveTo(MainCanvas c, int y, int x, int i = 1)
+    {
+        for (int k = 0; k < 300 && c.m_swa[i] != y; k++) {
+            Game.Press(c, c.m_swa[i] < y ? 0 : 1);
+        }
+        for (int k = 0; k < 300 && c.m_swa[i + 1] != x; k++) {
+            Game.Press(c, c.m_swa[i + 1] < x ? 3 : 2);
+        }
+    }
+
+    // 線路の計画 (始点 f、線路のカーソル t) をそのまま建設する
+    public static void Lay(MainCanvas c, int fy, int fx, int ty, int tx)
+    {
+        c.m_iFY = fy;
+        c.m_iFX = fx;
+        c.m_swa[3] = (short)ty;
+        c.m_swa[4] = (short)tx;
+        c.constructRail();
+    }
+
+    // 窓口 (Main) と同じく、文字入力の答えを processIMEEvent に渡して一コマ進める
+    public static unsafe void Type(MainCanvas c, string s)
+    {
+        Assert.Equal(1, MainCanvas.m_b2IME);
+        MainCanvas.m_b2IME = 2;
+        byte[] b = Encoding.UTF8.GetBytes(s + "\0");
+        fixed (byte* p = b) {
+            c.processIMEEvent((sbyte*)p);
+        }
+        c.tick(16);
+    }
+
+    public static string Text(int w, int i)
+    {
+        return TUW_Text.m_saS[TUWnd.getText(w, i)].ToString();
+    }
+
+    public static int Count(MainCanvas c, int from, int to)
+    {
+        int n = 0;
+        foreach (sbyte t in c.m_sbaMapTyp) {
+            if (t >= from && t <= to) {
+                n++;
+            }
+        }
+        return n;
+    }
+}
+
+public class MapTests : Fresh
+{
+    [Fact]
+    public void NewGameFromTheTitleShowsAMapWithTownsDateAndFund()
+    {
+        MainCanvas c = Play.NewGame();
+        Assert.Equal(11, c.m_iState);
+        Assert.True(Play.Count(c, 3, 3) > 1900);
+        Assert.True(Play.Count(c, 9, 20) >= 128);
+        Assert.True(Play.Count(c, 21, 32) >= 48);
+        Assert.Equal(3000000L, c.m_la[1]);
+        Assert.Equal("Fund $3,000,000", Play.Text(c.m_iWndFund, 0));
+        Assert.Equal("1970/01/01", Play.Text(c.m_iWndDate, 0));
+        Assert.Equal("06:00", Play.Text(c.m_iWndTime, 0));
+    }
+
+    [Fact]
+    public void TheClockRunsWithTheTicksStopsWhilePausedAndEndsTheGame()
+    {
+        MainCanvas c = Play.NewGame();
+        long t = c.m_la[0];
+        c.tick(10000);                              // 10 s of play = 1 hour of game
+        Assert.Equal(t + 10000L * MainCanvas.TIME_RATE, c.m_la[0]);
+        Assert.Equal("07:00", Play.Text(c.m_iWndTime, 0));
+        Assert.Equal(24 * 3600000, c.nextFrame(24 * 3600000));
+        Assert.Equal("1970/01/02", Play.Text(c.m_iWndDate, 0));
+
+        Game.Press(c, 14);                          // '5' pauses
+        t = c.m_la[0];
+        c.tick(10000);
+        Assert.Equal(0, c.nextFrame(60000));
+        Assert.Equal(t, c.m_la[0]);
+        Game.Press(c, 14);                          // and runs again
+        Assert.True(c.m_la[0] > t);
+
+        c.m_la[0] = MainCanvas.END_TIME - 1000;     // the end: the clock stops there, ranking screen
+        c.tick(16);
+        Assert.Equal(12, c.m_iState);
+        Assert.Equal(MainCanvas.END_TIME, c.m_la[0]);
+    }
+
+    [Fact]
+    public void TheMapCursorStaysOnTheMap()
+    {
+        MainCanvas c = Play.NewGame();
+        c.m_swa[1] = 239;
+        c.m_swa[2] = 239;
+        Game.Press(c, 0);
+        Game.Press(c, 3);
+        Assert.Equal(239, c.m_swa[1]);
+        Assert.Equal(239, c.m_swa[2]);
+        c.m_swa[1] = 0;
+        c.m_swa[2] = 0;
+        Game.Press(c, 1);
+        Game.Press(c, 2);
+        Assert.Equal(0, c.m_swa[1]);
+        Assert.Equal(0, c.m_swa[2]);
+
+        // the mouse over the sea beyond the corner of the map (scrolled to the corner)
+        c.m_swa[5] = 0;
+        c.m_swa[6] = 0;
+        c.m_iMouseY = 470;
+        c.m_iMouseX = 10;
+        c.m_bMouseMove = 1;
+        c.tick(16);
+        Assert.InRange(c.m_swa[1], 0, 239);
+        Assert.InRange(c.m_swa[2], 0, 239);
+    }
+
+    [Fact]
+    public void ZoomKeepsTheBlockSizeWithinItsLimits()
+    {
+        MainCanvas c = Play.NewGame();
+        Assert.Equal(7, c.m_swa[0]);                // a new game starts zoomed out
+        Assert.Equal(480 * 8 / 7 / 20, c.m_iBlockSize);
+        Game.Press(c, 12);                          // '3' zooms out: not beyond 7
+        Assert.Equal(7, c.m_swa[0]);
+        for (int k = 0; k < 8; k++) {
+            Game.Press(c, 10);                      // '1' zooms in: down to 1
+        }
+        Assert.Equal(1, c.m_swa[0]);
+        Assert.Equal(480 * 8 / 20, c.m_iBlockSize);
+        Assert.Equal(0, c.renewBlockSize(0));       // unchanged
+        Assert.Equal(1, c.renewBlockSize(-1));      // below 1 it turns round to 7
+        Assert.Equal(7, c.m_swa[0]);
+
+        c.m_iHeight = 30;                           // a tiny window: never below 2 pixels
+        c.m_iWidth = 30;
+        c.resize();
+        Assert.Equal(2, c.m_iBlockSize);
+    }
+
+    [Fact]
+    public void CreateMapMakesForestHomesAndOffices()
+    {
+        MainCanvas c = Game.Start();
+        c.RND_type = 4321;
+        c.createMap();
+        int forest = Play.Count(c, 3, 3), homes = Play.Count(c, 9, 20), offices = Play.Count(c, 21, 32);
+        Assert.True(forest >= 1901, "forest " + forest);   // 2 seeds, 500 grown, 400 scattered, 1000 spread
+        Assert.InRange(homes, 128, 131);                   // in fours around town centres
+        Assert.Equal(homes, Play.Count(c, 9, 10));         // level 1-2
+        Assert.Equal(48, offices);
+        Assert.Equal(48, Play.Count(c, 21, 22));
+        Assert.Equal(57600, Play.Count(c, 2, 3) + homes + offices);
+        Assert.Equal(homes + offices, Building.size());
+        for (int i = 0; i < Building.size(); i++) {
+            Assert.Equal(Building.m_type[i], c.getMapTyp(Building.m_my[i], Building.m_mx[i]));
+            Assert.Equal(i, c.getMapIdx(Building.m_my[i], Building.m_mx[i]));
+        }
+        int[] seen = new int[57600];
+        foreach (int k in c.RndMap) {
+            seen[k]++;
+        }
+        Assert.All(seen, n => Assert.Equal(1, n));          // the develop order visits every cell once
+    }
+}
