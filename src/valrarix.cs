@@ -352,7 +352,7 @@ internal class TUJLib
     }
     public static int getAngle16from360(int d)
     {
-        int return_getAngle16from360 = (d + 11) * 16 / 360;
+        int return_getAngle16from360 = (d + 11) * 16 / 360 % 16;
         return return_getAngle16from360;
     }
     public static int getAngle360(int y, int x)

@@ -912,6 +912,8 @@ internal partial class MainCanvas : Canvas {
                 this.m_bMouseMove = 0;
                 this.m_swa[1] = (short)this.getMYfromSY(this.getHeight() - this.m_iMouseY - 1);
                 this.m_swa[2] = (short)this.getMXfromSX(this.m_iMouseX);
+                this.m_swa[1] = (short)System.Math.Min(239, System.Math.Max(0, (int)this.m_swa[1]));
+                this.m_swa[2] = (short)System.Math.Min(239, System.Math.Max(0, (int)this.m_swa[2]));
                 this.repaint();
             }
         }
@@ -1060,6 +1062,8 @@ internal partial class MainCanvas : Canvas {
                 snap = 32;
                 ry = ry / snap * snap;
                 rx = rx / snap * snap;
+                ry = System.Math.Min(15328, System.Math.Max(0, ry));
+                rx = System.Math.Min(15328, System.Math.Max(0, rx));
                 if (ry % 64 == 0 || rx % 64 == 0) {
                     this.m_swa[3] = (short)ry;
                     this.m_swa[4] = (short)rx;
@@ -1801,6 +1805,7 @@ internal partial class MainCanvas : Canvas {
     }
 
     public void extendRail(int d, int s) {
+        this.m_sqwCost = 0L;
         if (d < 0) {
             return;
         }

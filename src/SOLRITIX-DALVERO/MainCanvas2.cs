@@ -65,7 +65,7 @@ internal partial class MainCanvas {
         this.m_iWndTitleHajime = this.addMenu(200, 60, 360, "New game", "Continue 1", "Continue 2", "Continue (auto)");
         this.m_iWndTitleSonotaA = this.addMenu(240, 120, 240, "Log in", "Ranking");
         this.m_iWndTitleSonotaB = this.addMenu(240, 120, 240, "Net save", "Ranking", "Log out");
-        this.m_iWndTitleLogin = this.addWnd(150, 40, 78 | F, 400);
+        this.m_iWndTitleLogin = this.addWnd(100, 40, 78 | F, 400);
         this.addText(this.m_iWndTitleLogin, 20, 6, "ID");
         this.addText(this.m_iWndTitleLogin, 34, 6, "Password");
         this.addText(this.m_iWndTitleLogin, 6, 6, "Log in");
@@ -102,9 +102,9 @@ internal partial class MainCanvas {
         this.m_iWndTrainStateB = this.addWnd(80 | F, 240, 48 | F, 240, "", "", "");
         this.m_iWndBuyTrain = this.addWnd(120, 20, 48 | F, 440, "", "", "");
         this.m_iWndRank = this.addWnd(140, 40, 48 | F, 400, "", "", "");
-        this.m_iWndEntryMain = this.addWnd(80, 40, 48 | F, 400, "Enter the ranking", "Nickname:", "");
+        this.m_iWndEntryMain = this.addWnd(0, 0, 480, 480, "Enter the ranking", "Nickname:", "");
         this.m_iWndEntryCmd = this.addMenu(260, 120, 240, "Nickname", "Send", "Cancel");
-        this.m_iWndRankResultMain = this.addWnd(20, 20, 146 | F, 440, "", "", "", "", "", "", "", "", "", "", "");
+        this.m_iWndRankResultMain = this.addWnd(0, 0, 480, 480, "", "", "", "", "", "", "", "", "", "", "");
         this.m_iWndRankResultCmd = this.addMenu(400, 120, 240, "Back to title");
         this.m_iWndYesNo = TUWnd2.add(0, 170, 20 | F, 140, 8240);
         TUWnd2.m_iaF[this.m_iWndYesNo] = WHITE;

@@ -10,7 +10,6 @@ internal partial class MainCanvas {
         if (MainCanvas.m_b2IME == 3) {
             this.setStationName(this.m_iIMEStation, this.takeIME());
         }
-        int before = this.getHour();
         if (this.nextFrame(ms * TIME_RATE) != 0) {
             this.renewBooks();
             this.repaint();

@@ -71,7 +71,7 @@ internal partial class MainCanvas {
         int straight = -1;
         int branch = -1;
         for (int i = 0; i < ends.Length; i++) {
-            if ((ends[i] & 0x0fff) == (nb & 0x0fff)) {
+            if ((ends[i] & 0x0fff) == (nb & 0x0fff) || Rail.diffAngle360(ends[i], nb) > 90) {
                 continue;
             }
             if (straight == -1 || Rail.diffAngle360(ends[i], nb) < Rail.diffAngle360(straight, nb)) {

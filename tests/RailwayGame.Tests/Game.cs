@@ -7,6 +7,7 @@ internal static class Game
 {
     public static MainCanvas Start()
     {
+        DJFont.m_iScr = 0;
         MainCanvas c = new MainCanvas();
         c.m_iWidth = 480;
         c.m_iHeight = 480;

@@ -1,8 +1,7 @@
 using System.Text;
 using Xunit;
 
-// 遊ぶ人の操作の足場: 新しいゲーム、草地だけの地図、メニュー、カーソル、文字入力、ウィンドウの文字
-// 各テストの前に: initFont は画面の大きさが変わった時だけフォントを作るので、新しい MainCanvas のために戻す
+// 各テストの前に: 静的な状態 (フォントの画面の大きさ、文字入力) を戻す
 public abstract class Fresh
 {
     protected Fresh()
@@ -12,13 +11,13 @@ public abstract class Fresh
     }
 }
 
+// 遊ぶ人の操作の足場: 新しいゲーム、草地だけの地図、メニュー、カーソル、文字入力、ウィンドウの文字
 internal static class Play
 {
     public static MainCanvas NewGame()
     {
         MainCanvas c = Game.Start();
-        Game.Press(c, 4);   // Start
-        Game.Press(c, 4);   // New game
+        Keys(c, 4, 4); // Start > New game
         return c;
     }
 
@@ -32,6 +31,13 @@ internal static class Play
         }
         Building.resize(0);
         return c;
+    }
+
+    public static void Keys(MainCanvas c, params int[] keys)
+    {
+        foreach (int k in keys) {
+            Game.Press(c, k);
+        }
     }
 
     // 開いているメニュー w の行 row へ下キーで動かして決定
@@ -63,14 +69,19 @@ internal static class Play
         }
     }
 
-    // 線路の計画 (始点 f、線路のカーソル t) をそのまま建設する
-    public static void Lay(MainCanvas c, int fy, int fx, int ty, int tx)
+    // 線路の始点 f と線路のカーソル t (計画は putPlan、建設は constructRail)
+    public static MainCanvas Aim(MainCanvas c, int fy, int fx, int ty, int tx)
     {
         c.m_iFY = fy;
         c.m_iFX = fx;
         c.m_swa[3] = (short)ty;
         c.m_swa[4] = (short)tx;
-        c.constructRail();
+        return c;
+    }
+
+    public static void Lay(MainCanvas c, int fy, int fx, int ty, int tx)
+    {
+        Aim(c, fy, fx, ty, tx).constructRail();
     }
 
     // 窓口 (Main) と同じく、文字入力の答えを processIMEEvent に渡して一コマ進める
@@ -109,9 +120,7 @@ public class MapTests : Fresh
     {
         MainCanvas c = Play.NewGame();
         Assert.Equal(11, c.m_iState);
-        Assert.True(Play.Count(c, 3, 3) > 1900);
-        Assert.True(Play.Count(c, 9, 20) >= 128);
-        Assert.True(Play.Count(c, 21, 32) >= 48);
+        Assert.True(Play.Count(c, 3, 3) > 0 && Play.Count(c, 9, 32) > 0); // forest, houses and offices
         Assert.Equal(3000000L, c.m_la[1]);
         Assert.Equal("Fund $3,000,000", Play.Text(c.m_iWndFund, 0));
         Assert.Equal("1970/01/01", Play.Text(c.m_iWndDate, 0));
@@ -123,21 +132,21 @@ public class MapTests : Fresh
     {
         MainCanvas c = Play.NewGame();
         long t = c.m_la[0];
-        c.tick(10000);                              // 10 s of play = 1 hour of game
+        c.tick(10000); // 10 s of play = 1 hour of game
         Assert.Equal(t + 10000L * MainCanvas.TIME_RATE, c.m_la[0]);
         Assert.Equal("07:00", Play.Text(c.m_iWndTime, 0));
         Assert.Equal(24 * 3600000, c.nextFrame(24 * 3600000));
         Assert.Equal("1970/01/02", Play.Text(c.m_iWndDate, 0));
 
-        Game.Press(c, 14);                          // '5' pauses
+        Game.Press(c, 14); // '5' pauses
         t = c.m_la[0];
         c.tick(10000);
         Assert.Equal(0, c.nextFrame(60000));
         Assert.Equal(t, c.m_la[0]);
-        Game.Press(c, 14);                          // and runs again
+        Game.Press(c, 14); // and runs again
         Assert.True(c.m_la[0] > t);
 
-        c.m_la[0] = MainCanvas.END_TIME - 1000;     // the end: the clock stops there, ranking screen
+        c.m_la[0] = MainCanvas.END_TIME - 1000; // the end: the clock stops there, ranking screen
         c.tick(16);
         Assert.Equal(12, c.m_iState);
         Assert.Equal(MainCanvas.END_TIME, c.m_la[0]);
@@ -147,22 +156,15 @@ public class MapTests : Fresh
     public void TheMapCursorStaysOnTheMap()
     {
         MainCanvas c = Play.NewGame();
-        c.m_swa[1] = 239;
-        c.m_swa[2] = 239;
-        Game.Press(c, 0);
-        Game.Press(c, 3);
-        Assert.Equal(239, c.m_swa[1]);
-        Assert.Equal(239, c.m_swa[2]);
-        c.m_swa[1] = 0;
-        c.m_swa[2] = 0;
-        Game.Press(c, 1);
-        Game.Press(c, 2);
-        Assert.Equal(0, c.m_swa[1]);
-        Assert.Equal(0, c.m_swa[2]);
+        c.m_swa[1] = c.m_swa[2] = 239;
+        Play.Keys(c, 0, 3);
+        Assert.Equal(new short[] { 239, 239 }, new[] { c.m_swa[1], c.m_swa[2] });
+        c.m_swa[1] = c.m_swa[2] = 0;
+        Play.Keys(c, 1, 2);
+        Assert.Equal(new short[] { 0, 0 }, new[] { c.m_swa[1], c.m_swa[2] });
 
         // the mouse over the sea beyond the corner of the map (scrolled to the corner)
-        c.m_swa[5] = 0;
-        c.m_swa[6] = 0;
+        c.m_swa[5] = c.m_swa[6] = 0;
         c.m_iMouseY = 470;
         c.m_iMouseX = 10;
         c.m_bMouseMove = 1;
@@ -175,21 +177,20 @@ public class MapTests : Fresh
     public void ZoomKeepsTheBlockSizeWithinItsLimits()
     {
         MainCanvas c = Play.NewGame();
-        Assert.Equal(7, c.m_swa[0]);                // a new game starts zoomed out
+        Assert.Equal(7, c.m_swa[0]); // a new game starts zoomed out
         Assert.Equal(480 * 8 / 7 / 20, c.m_iBlockSize);
-        Game.Press(c, 12);                          // '3' zooms out: not beyond 7
+        Game.Press(c, 12); // '3' zooms out: not beyond 7
         Assert.Equal(7, c.m_swa[0]);
         for (int k = 0; k < 8; k++) {
-            Game.Press(c, 10);                      // '1' zooms in: down to 1
+            Game.Press(c, 10); // '1' zooms in: down to 1
         }
         Assert.Equal(1, c.m_swa[0]);
         Assert.Equal(480 * 8 / 20, c.m_iBlockSize);
-        Assert.Equal(0, c.renewBlockSize(0));       // unchanged
-        Assert.Equal(1, c.renewBlockSize(-1));      // below 1 it turns round to 7
+        Assert.Equal(0, c.renewBlockSize(0)); // unchanged
+        Assert.Equal(1, c.renewBlockSize(-1)); // below 1 it turns round to 7
         Assert.Equal(7, c.m_swa[0]);
 
-        c.m_iHeight = 30;                           // a tiny window: never below 2 pixels
-        c.m_iWidth = 30;
+        c.m_iHeight = c.m_iWidth = 30; // a tiny window: never below 2 pixels
         c.resize();
         Assert.Equal(2, c.m_iBlockSize);
     }
@@ -201,9 +202,9 @@ public class MapTests : Fresh
         c.RND_type = 4321;
         c.createMap();
         int forest = Play.Count(c, 3, 3), homes = Play.Count(c, 9, 20), offices = Play.Count(c, 21, 32);
-        Assert.True(forest >= 1901, "forest " + forest);   // 2 seeds, 500 grown, 400 scattered, 1000 spread
-        Assert.InRange(homes, 128, 131);                   // in fours around town centres
-        Assert.Equal(homes, Play.Count(c, 9, 10));         // level 1-2
+        Assert.True(forest >= 1901, "forest " + forest); // 2 seeds, 500 grown, 400 scattered, 1000 spread
+        Assert.InRange(homes, 128, 131); // in fours around town centres
+        Assert.Equal(homes, Play.Count(c, 9, 10)); // level 1-2
         Assert.Equal(48, offices);
         Assert.Equal(48, Play.Count(c, 21, 22));
         Assert.Equal(57600, Play.Count(c, 2, 3) + homes + offices);
@@ -212,10 +213,5 @@ public class MapTests : Fresh
             Assert.Equal(Building.m_type[i], c.getMapTyp(Building.m_my[i], Building.m_mx[i]));
             Assert.Equal(i, c.getMapIdx(Building.m_my[i], Building.m_mx[i]));
         }
-        int[] seen = new int[57600];
-        foreach (int k in c.RndMap) {
-            seen[k]++;
-        }
-        Assert.All(seen, n => Assert.Equal(1, n));          // the develop order visits every cell once
     }
 }

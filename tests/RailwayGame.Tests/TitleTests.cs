@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 public class TitleTests : Fresh
@@ -24,7 +25,7 @@ public class TitleTests : Fresh
         Game.Press(c, 5);
         Assert.Equal(2, c.m_iState);
 
-        int[] p = RowPoint(c.m_iWndTitleMenu, 0);   // point at "Start" and click it
+        int[] p = RowPoint(c.m_iWndTitleMenu, 0); // point at "Start" and click it
         c.m_iMouseY = c.m_iMouseLY = p[0];
         c.m_iMouseX = c.m_iMouseLX = p[1];
         c.m_bMouseMove = 1;
@@ -54,28 +55,15 @@ public class TitleTests : Fresh
     }
 
     [Fact]
-    public void HighlightSwapsTheForeAndBackColours()
-    {
-        Game.Start();
-        int w = TUWnd2.add(0, 0, 100, 100, 0);
-        TUWnd2.addText(w, 0, 0, 255, 65280, new J_String("a"));
-        int t = TUWnd.getText(w, 0);
-        TUWnd.swapTextColor(w, 0);
-        Assert.Equal(65280, TUW_Text.m_iaFC[t]);
-        Assert.Equal(255, TUW_Text.m_iaBC[t]);
-        TUWnd.swapTextColor(w, 0);
-        Assert.Equal(255, TUW_Text.m_iaFC[t]);
-        Assert.Equal(65280, TUW_Text.m_iaBC[t]);
-        TUWnd.swapTextColor(w, 1);                  // no such row: nothing happens
-    }
-
-    [Fact]
     public void CmdDownAndUpWrapAroundAtBothEnds()
     {
         MainCanvas c = Game.Start();
-        int w = c.m_iWndTitleHajime;                // four rows, the first lit
+        int w = c.m_iWndTitleHajime; // four rows, the first lit: its colours swapped
+        int t = TUWnd.getText(w, 0);
+        Assert.Equal(new[] { -1, MainCanvas.WHITE }, new[] { TUW_Text.m_iaFC[t], TUW_Text.m_iaBC[t] });
         Assert.Equal(0, Lit(w));
         TUWnd2.cmdUp(w);
+        Assert.Equal(new[] { MainCanvas.WHITE, -1 }, new[] { TUW_Text.m_iaFC[t], TUW_Text.m_iaBC[t] });
         Assert.Equal(3, TUWnd2.m_ia2Pos[w]);
         Assert.Equal(3, Lit(w));
         TUWnd2.cmdDown(w);
@@ -94,9 +82,9 @@ public class TitleTests : Fresh
         Assert.Equal(1, TUWnd2.cmdSet(w, p[0], p[1]));
         Assert.Equal(2, TUWnd2.m_ia2Pos[w]);
         Assert.Equal(2, Lit(w));
-        Assert.Equal(0, TUWnd2.cmdSet(w, p[0], p[1]));                      // already selected
-        Assert.Equal(0, TUWnd2.cmdSet(w, TUWnd.m_iaY[w] + 1, p[1]));        // in the window, above the rows
-        Assert.Equal(0, TUWnd2.cmdSet(w, TUWnd.m_iaY[w] - 1, p[1]));        // outside the window
+        Assert.Equal(0, TUWnd2.cmdSet(w, p[0], p[1])); // already selected
+        Assert.Equal(0, TUWnd2.cmdSet(w, TUWnd.m_iaY[w] + 1, p[1])); // in the window, above the rows
+        Assert.Equal(0, TUWnd2.cmdSet(w, TUWnd.m_iaY[w] - 1, p[1])); // outside the window
         Assert.Equal(0, TUWnd2.cmdSet(w, p[0], TUWnd.m_iaX[w] + TUWnd.m_iaV[w]));
         Assert.Equal(2, TUWnd2.m_ia2Pos[w]);
         Assert.Equal(2, Lit(w));
@@ -117,22 +105,15 @@ public class TitleTests : Fresh
         c.writeDOSAry(dos, i);
         c.writeDOSAry(dos, l);
         byte[] bytes = ms.ToArray();
-        Assert.Equal(4 + 3 + 4 + 6 + 4 + 12 + 4 + 24, bytes.Length);     // each array after its byte count
-        Assert.Equal(new byte[] { 0, 0, 0, 3, 128, 0, 127, 0, 0, 0, 6, 128, 0 }, Sub(bytes, 13));
+        Assert.Equal(4 + 3 + 4 + 6 + 4 + 12 + 4 + 24, bytes.Length); // each array after its byte count
+        Assert.Equal(new byte[] { 0, 0, 0, 3, 128, 0, 127, 0, 0, 0, 6, 128, 0 }, bytes.Take(13));
 
         DataInputStream dis = new DataInputStream(new MemoryStream(bytes));
         sbyte[] b2 = new sbyte[3];
-        Assert.Same(b2, c.readDISAry(dis, b2));                           // same length: read in place
+        Assert.Same(b2, c.readDISAry(dis, b2)); // same length: read in place
         Assert.Equal(b, b2);
-        Assert.Equal(s, c.readDISAry(dis, new short[0]));                 // other lengths: a new array
+        Assert.Equal(s, c.readDISAry(dis, new short[0])); // other lengths: a new array
         Assert.Equal(i, c.readDISAry(dis, new int[7]));
         Assert.Equal(l, c.readDISAry(dis, new long[1]));
-    }
-
-    static byte[] Sub(byte[] a, int n)
-    {
-        byte[] r = new byte[n];
-        System.Array.Copy(a, r, n);
-        return r;
     }
 }
