@@ -27,39 +27,18 @@ public class NetTests : IDisposable
         m_srv.Stop();
     }
 
-    // 窓と同じく文字入力に答える
-    private static unsafe void Type(MainCanvas c, string s)
-    {
-        Assert.Equal(1, MainCanvas.m_b2IME);
-        MainCanvas.m_b2IME = 2;
-        byte[] b = Encoding.UTF8.GetBytes(s + "\0");
-        fixed (byte* p = b) {
-            c.processIMEEvent((sbyte*)p);
-        }
-        c.tick(16);
-    }
 
-    private static string Text(int wnd, int i)
-    {
-        return TUW_Text.m_saS[TUWnd.getText(wnd, i)].ToString();
-    }
 
-    private static void Keys(MainCanvas c, params int[] keys)
-    {
-        foreach (int k in keys) {
-            Game.Press(c, k);
-        }
-    }
 
     private static void LogIn(MainCanvas c, string id, string pass)
     {
-        Keys(c, 1, 4, 4);                       // タイトル > その他 > ログイン
+        Play.Keys(c, 1, 4, 4);                       // タイトル > その他 > ログイン
         Assert.Equal(5, c.m_iState);
-        Keys(c, 0, 0, 4);                       // ID の行
-        Type(c, id);
-        Keys(c, 1, 4);                          // パスワードの行
-        Type(c, pass);
-        Keys(c, 1, 4);                          // Yes
+        Play.Keys(c, 0, 0, 4);                       // ID の行
+        Play.Type(c, id);
+        Play.Keys(c, 1, 4);                          // パスワードの行
+        Play.Type(c, pass);
+        Play.Keys(c, 1, 4);                          // Yes
     }
 
     [Fact]
@@ -76,27 +55,27 @@ public class NetTests : IDisposable
         c.m_la[1] = 20000000L;
         c.tick(16);
         Assert.Equal(12, c.m_iState);
-        Keys(c, 4);                             // Yes: エントリー
+        Play.Keys(c, 4);                             // Yes: エントリー
         Assert.Equal(13, c.m_iState);
-        Keys(c, 4);
-        Type(c, "Tester");
-        Assert.Equal("Tester", Text(c.m_iWndEntryMain, 2));
-        Keys(c, 1, 4);                          // 送信
+        Play.Keys(c, 4);
+        Play.Type(c, "Tester");
+        Assert.Equal("Tester", Play.Text(c.m_iWndEntryMain, 2));
+        Play.Keys(c, 1, 4);                          // 送信
         Assert.Equal(15, c.m_iState);
-        Assert.Equal("Ranking - your entry is #1", Text(c.m_iWndRankResultMain, 0));
-        Assert.StartsWith("1. Tester", Text(c.m_iWndRankResultMain, 1));
-        Keys(c, 4);
+        Assert.Equal("Ranking - your entry is #1", Play.Text(c.m_iWndRankResultMain, 0));
+        Assert.StartsWith("1. Tester", Play.Text(c.m_iWndRankResultMain, 1));
+        Play.Keys(c, 4);
         Assert.Equal(2, c.m_iState);
 
         string path = MainCanvas.getSavePath(MainCanvas.NET_SAVE_SLOT);
         byte[] old = File.Exists(path) ? File.ReadAllBytes(path) : null;
         try {
             c.saveGame(MainCanvas.NET_SAVE_SLOT, 0);
-            Keys(c, 4);                         // その他 (ログイン中)
+            Play.Keys(c, 4);                         // その他 (ログイン中)
             Assert.Equal(7, c.m_iState);
-            Keys(c, 4);                         // ネットセーブ
+            Play.Keys(c, 4);                         // ネットセーブ
             Assert.Equal(File.ReadAllBytes(path), m_srv.GetSave("alice"));
-            Assert.Equal("The autosave is saved on the server", Text(c.m_iWndMsg, 0));
+            Assert.Equal("The autosave is saved on the server", Play.Text(c.m_iWndMsg, 0));
         }
         finally {
             if (old != null) {
@@ -132,25 +111,25 @@ public class NetTests : IDisposable
         MainCanvas c = Game.Start();
         LogIn(c, "", "");                       // 空の ID は送らない
         Assert.Equal(5, c.m_iState);
-        Assert.Equal("Enter an ID first", Text(c.m_iWndMsg, 0));
-        Keys(c, 0, 0, 4);
-        Type(c, "bob");
-        Keys(c, 1, 1, 4);                       // パスワードなし: サーバが断る
+        Assert.Equal("Enter an ID first", Play.Text(c.m_iWndMsg, 0));
+        Play.Keys(c, 0, 0, 4);
+        Play.Type(c, "bob");
+        Play.Keys(c, 1, 1, 4);                       // パスワードなし: サーバが断る
         Assert.Equal(5, c.m_iState);
         Assert.Equal(0, c.m_bLogin);
 
         c.m_sNickName = new J_String("Nobody");
         c.m_la[1] = 20000000L;
         c.endGame();
-        Keys(c, 4, 1, 4);                       // エントリー > 送信
+        Play.Keys(c, 4, 1, 4);                       // エントリー > 送信
         Assert.Equal(13, c.m_iState);
-        Assert.Equal("Log in first (Title > Other > Log in)", Text(c.m_iWndEntryMain, 0));
+        Assert.Equal("Log in first (Title > Other > Log in)", Play.Text(c.m_iWndEntryMain, 0));
         c.showRanking();
-        Assert.Equal("", Text(c.m_iWndRankResultMain, 1));
+        Assert.Equal("", Play.Text(c.m_iWndRankResultMain, 1));
 
         c.setSByteA(c.LoginID, 0, 15, new J_String("bob"));
         c.saveGameNet();
-        Assert.Equal("Log in first", Text(c.m_iWndMsg, 0));
+        Assert.Equal("Log in first", Play.Text(c.m_iWndMsg, 0));
         Assert.Null(m_srv.GetSave("bob"));
     }
 }
