@@ -616,6 +616,7 @@ class Train
 		m_NP    = TUJLib.arrayresize(m_NP   , i);
 		m_aPaH  = TUJLib.arrayresize(m_aPaH , i * 16);
 		m_aPaO  = TUJLib.arrayresize(m_aPaO , i * 16);
+		Station.m_aSS = TUJLib.arrayresize(Station.m_aSS, i * 16);
 		m_SP    = TUJLib.arrayresize(m_SP, i);
 		m_Typ   = TUJLib.arrayresize(m_Typ  , i);
 		m_Clr   = TUJLib.arrayresize(m_Clr, i);

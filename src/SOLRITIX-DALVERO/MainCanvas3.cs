@@ -56,7 +56,10 @@ internal partial class MainCanvas {
         }
         else if (this.m_iArrow != -1) {
             int r = this.checkArrowKey();
-            if (r == 1) {
+            if (r == 1 && Rail.searchArrowM((int)this.m_swa[1], (int)this.m_swa[2], this.getVY(this.m_iArrow), this.getVX(this.m_iArrow)) == -1) {
+                this.putMsg("Cannot place the train that way");
+            }
+            else if (r == 1) {
                 Train.setRail(this.m_iTrainSel, (int)this.m_swa[1], (int)this.m_swa[2], this.getVY(this.m_iArrow), this.getVX(this.m_iArrow));
                 this.closeAll();
                 this.putMsg("Train placed");

@@ -174,21 +174,24 @@ public class TrainTests : Fresh
                 c.constructBuilding(y, 120 + dx, 32);
             }
         }
-        c.buyTrain();
-        Train.setRail(0, 100, 102, 0, -2); // it stops at A, waits and takes the people aboard
-        for (int k = 0; k < 60 && Train.getTakeP(0) == 0; k++) {
+        for (int k = 0; k < 3; k++) {
+            c.buyTrain(); // more trains than stations: the third one carries the people
+        }
+        const int t = 2;
+        Train.setRail(t, 100, 102, 0, -2); // it stops at A, waits and takes the people aboard
+        for (int k = 0; k < 60 && Train.getTakeP(t) == 0; k++) {
             c.advanceTrain(5000);
         }
-        Assert.InRange(Train.getTakeP(0), 250, 255);
-        c.takeTrain(0); // no room left
-        Assert.InRange(Train.getTakeP(0), 250, 255);
+        Assert.InRange(Train.getTakeP(t), 250, 255);
+        c.takeTrain(t); // no room left
+        Assert.InRange(Train.getTakeP(t), 250, 255);
 
-        Train.setRail(0, 100, 100, 0, -2); // 200 from A get off at B, 20 cells away
-        Train.m_aPaH[0] = 200;
-        Station.m_aSS[0] = (sbyte)a;
+        Train.setRail(t, 100, 100, 0, -2); // 200 from A get off at B, 20 cells away
+        Train.m_aPaH[t * 16] = 200;
+        Station.m_aSS[t * 16] = (sbyte)a;
         long fund = c.m_la[1];
-        c.trainGetOff(0, b);
-        Assert.Equal(0, Train.getTakeP(0));
+        c.trainGetOff(t, b);
+        Assert.Equal(0, Train.getTakeP(t));
         Assert.Equal(fund + 20 * 200 / 5, c.m_la[1]);
         Assert.Equal(200, Station.m_PTM[a]);
     }

@@ -131,7 +131,6 @@ internal partial class Station {
 		m_PDO = TUJLib.arrayresize(m_PDO,i);
 		m_PLM = TUJLib.arrayresize(m_PLM,i);
 		m_PTM = TUJLib.arrayresize(m_PTM,i);
-		m_aSS = TUJLib.arrayresize(m_aSS,i * 16);
 		m_sName = TUJLib.arrayresize(m_sName,i * 18);
 	}
 	public static int searchIndex(int y,int x) {
