@@ -40,7 +40,7 @@ internal unsafe class MainWnd : System.Windows.Forms.Form
     public void onTick(object sender, EventArgs e)
     {
         uint now = Module1.timeGetTime();
-        m_canvas.tick((int)(now - m_dwLast));
+        m_canvas.tick((int)System.Math.Min(now - m_dwLast, 1000u));
         m_dwLast = now;
         m_timer.Interval = m_canvas.getRRate();
         if (MainCanvas.m_b2IME == 1)

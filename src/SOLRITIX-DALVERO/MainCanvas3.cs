@@ -105,7 +105,7 @@ internal partial class MainCanvas {
         this.m_bMouseClick = 1;
         switch (this.m_iCmdNow) {
             case 0:
-                if (this.searchPointIndexM() != -1) {
+                if (Bunki.isValid(this.searchPointIndexM()) != 0) {
                     this.m_bPointDia = this.m_bPointCmd = 1;
                     this.openDia();
                 }
@@ -248,8 +248,6 @@ internal partial class MainCanvas {
     // Yes/No の答え (1 = Yes)
     public void answerYesNo(int r) {
         this.m_iMsgWait = 0;
-        int my = (int)this.m_swa[1];
-        int mx = (int)this.m_swa[2];
         if (this.m_bBuyTrain != 0) {
             this.m_bBuyTrain = 0;
             if (r == 1) {
@@ -288,10 +286,13 @@ internal partial class MainCanvas {
                     break;
                 case CMD_TRAIN_SELL:
                     this.sellTrain(this.m_iTrainSel);
-                    this.m_iCmdNow = 0;
                     this.putTrainList();
+                    this.m_bTrainCmd = 0;
                     break;
             }
+        }
+        if (this.m_iCmdNow == CMD_TRAIN_SELL) {
+            this.m_iCmdNow = 0;
         }
         if (this.m_iCmdNow == CMD_RAIL) {
             this.m_bCursorR = 1;
@@ -354,9 +355,8 @@ internal partial class MainCanvas {
         }
         else if (this.m_bCFCBalance != 0) {
             r = MainCanvas.m_sbaKey[4] == 1 || MainCanvas.m_sbaKey[5] == 1 || this.isMouseClickL() != 0 || this.m_iMouseR == 1 ? 1 : 0;
-            this.m_bCFCBalance = 0;
-            if (r == 0) {
-                this.m_bCFCBalance = 1;
+            if (r != 0) {
+                this.m_bCFCBalance = 0;
             }
         }
         else if (this.m_bCRail != 0) {
@@ -457,8 +457,7 @@ internal partial class MainCanvas {
                 this.putMsg("Saved in slot " + (r - 6));
                 break;
             case 9:
-                this.m_sba[2] = (sbyte)(this.m_sba[2] > 0 ? 0 : 1);
-                this.putMsg(this.m_sba[2] > 0 ? "Paused" : "Running");
+                this.togglePause();
                 break;
             case 10:
                 this.closeAll();
@@ -566,11 +565,6 @@ internal partial class MainCanvas {
                 this.m_iTrainIdx = n;
                 this.m_bTrainLock = r == 5 ? 1 : 0;
                 break;
-            default:
-                if (r != 0) {
-                    this.m_bTrainCmd = 0;
-                }
-                break;
         }
         if (r != 0) {
             this.m_bTrainCmd = r >= 2 && r <= 4 ? 1 : 0;
@@ -592,12 +586,17 @@ internal partial class MainCanvas {
             this.repaint();
         }
         if (MainCanvas.m_sbaKey[14] == 1) {
-            this.m_sba[2] = (sbyte)(this.m_sba[2] > 0 ? 0 : 1);
-            this.putMsg(this.m_sba[2] > 0 ? "Paused" : "Running");
+            this.togglePause();
         }
         if (MainCanvas.m_sbaKey[16] == 1 && this.m_iCmdNow == 0) {
             this.openTrainList();
         }
+    }
+
+    // 一時停止 (m_sba[2] > 0 で時計が止まる)
+    public void togglePause() {
+        this.m_sba[2] = (sbyte)(this.m_sba[2] > 0 ? 0 : 1);
+        this.putMsg(this.m_sba[2] > 0 ? "Paused" : "Running");
     }
 
     // 日・月・年が変わったら帳簿を締める
@@ -613,16 +612,12 @@ internal partial class MainCanvas {
         if (day != this.m_iBeforeDay) {
             this.m_iBeforeDay = day;
             this.m_sdwa[0] = this.m_sdwa[6] = 0;
-            for (int t = 0; t < Train.size(); t++) {
-                Train.m_IncomeD[t] = 0L;
-            }
+            Array.Clear(Train.m_IncomeD, 0, Train.m_IncomeD.Length);
         }
         if (c.@get(Calendar.MONTH) != this.m_iBeforeMonth) {
             this.m_iBeforeMonth = c.@get(Calendar.MONTH);
             this.m_sdwa[1] = this.m_sdwa[7] = 0;
-            for (int t = 0; t < Train.size(); t++) {
-                Train.m_IncomeM[t] = 0L;
-            }
+            Array.Clear(Train.m_IncomeM, 0, Train.m_IncomeM.Length);
             for (int s = 0; s < Station.size(); s++) {
                 Station.m_PLM[s] = Station.m_PTM[s];
                 Station.m_PTM[s] = 0;
@@ -631,9 +626,7 @@ internal partial class MainCanvas {
         if (c.@get(Calendar.YEAR) != this.m_iBeforeYear) {
             this.m_iBeforeYear = c.@get(Calendar.YEAR);
             this.m_sdwa[2] = this.m_sdwa[8] = 0;
-            for (int t = 0; t < Train.size(); t++) {
-                Train.m_IncomeY[t] = 0L;
-            }
+            Array.Clear(Train.m_IncomeY, 0, Train.m_IncomeY.Length);
         }
     }
 }
