@@ -64,19 +64,13 @@ internal partial class MainCanvas {
             this.m_tug.setColor(Train.m_Clr[t]);
             this.m_tug.drawLineD(this.getSXfromRX(Train.m_aRX[t2]), this.getPYfromRY(Train.m_aRY[t2]), this.getSXfromRX(Train.m_aRX[t2 + 1]), this.getPYfromRY(Train.m_aRY[t2 + 1]), blk / 2 + 3);
         }
-        if (this.m_bPutRail3D == 0 && this.m_iFY != -1 && this.m_iFT == 0 && this.m_bCursorR == 0) {
-            this.putPlan();
-        }
     }
 
     // 地図のセルのカーソル (土地の選択中は範囲と値段も)
     public void putCursorM(Graphics g) {
         if (this.m_iFY != -1 && this.m_iFT != 0) {
             this.selectRegion(this.m_iFY, this.m_iFX, (int)this.m_swa[1], (int)this.m_swa[2], this.m_iCmdNow == CMD_TOCHI_BUY ? -1 : -2);
-            if (this.m_iMsgWait == 0) {
-                TUWnd.setString(this.m_iWndMsg, 0, this.toMoney(this.m_sqwCost));
-                TUWnd2.put(this.m_iWndMsg);
-            }
+            this.putCost();
         }
         if (this.m_sba[6] == 1 || this.m_bTrainLock != 0) {
             return;
@@ -89,14 +83,19 @@ internal partial class MainCanvas {
         g.drawRect(x - 1, y - 1, blk + 2, blk + 2);
     }
 
+    // 計画・範囲の値段をメッセージのウィンドウに
+    public void putCost() {
+        if (this.m_iMsgWait == 0) {
+            TUWnd.setString(this.m_iWndMsg, 0, this.toMoney(this.m_sqwCost));
+            TUWnd2.put(this.m_iWndMsg);
+        }
+    }
+
     // 線路の点のカーソル (始点が決まっていれば計画も)
     public void putCursorR(Graphics g) {
         if (this.m_iFY != -1) {
             this.putPlan();
-            if (this.m_iMsgWait == 0) {
-                TUWnd.setString(this.m_iWndMsg, 0, this.toMoney(this.m_sqwCost));
-                TUWnd2.put(this.m_iWndMsg);
-            }
+            this.putCost();
         }
         if (this.m_sba[6] == 1) {
             return;
