@@ -519,18 +519,24 @@ internal partial class MainCanvas : Canvas {
         this.m_sbaMapVal = new sbyte[57600];
         this.RndMap = new int[57600];
         this.m_sbaSelectRegion = new sbyte[57600];
+        this.resizeModel();
+        this.BuyTrainClr = new int[28];
+        this.LoginID = new sbyte[(15)];
+        this.LoginPass = new sbyte[(15)];
+        this.Plugin = new sbyte[3];
+        return;
+    }
+
+    // 駅・ホーム・列車・線路・建物・分岐の配列を空にする
+    public void resizeModel() {
         Station.resize(0);
         StBuild.resize(0);
         Form.resize(0);
         Train.resize(0);
         Rail.resize(0);
         Building.resize(0);
+        Bunki.resize(0);
         Bunki.init(256);
-        this.BuyTrainClr = new int[28];
-        this.LoginID = new sbyte[(15)];
-        this.LoginPass = new sbyte[(15)];
-        this.Plugin = new sbyte[3];
-        return;
     }
 
     public unsafe void getPostHed(ref J_String a, sbyte* apl, sbyte* cmd, J_String prm) {

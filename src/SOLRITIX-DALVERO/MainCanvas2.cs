@@ -112,20 +112,9 @@ internal partial class MainCanvas {
         this.addText(this.m_iWndYesNo, 6, 40, "No");
     }
 
-    // 新しいゲームの初期状態 (MainCanvas のコンストラクタと同じく配列を空にする)
+    // 新しいゲームの初期状態
     public void resetGame() {
-        Station.resize(0);
-        StBuild.resize(0);
-        Form.resize(0);
-        Train.resize(0);
-        Rail.resize(0);
-        Building.resize(0);
-        Bunki.m_sbaDia = null;
-        Bunki.m_y = null;
-        Bunki.m_x = null;
-        Bunki.m_my = null;
-        Bunki.m_mx = null;
-        Bunki.init(256);
+        this.resizeModel();
         for (int k = 0; k < 28; k++) {
             this.BuyTrainClr[k] = 16711680 >> (k % 3 * 8);
         }
