@@ -46,7 +46,8 @@ internal class TUW_Text {
 			m_tug.m_g.fillRect(x + m_iaX[n],y + m_iaY[n],m_iaV[n],m_iaW[n]);
 		}
 		m_tug.setColor(fc < 0 ? 0 : fc);
-		sbyte[] b = TUJLib.arrayresize(m_saS[n].getBytes(),m_saS[n].getBytes().Length + 1);
+		sbyte[] s = m_saS[n].getBytes();
+		sbyte[] b = TUJLib.arrayresize(s,s.Length + 1);
 		fixed(sbyte* p = b) {
 			m_tug.m_g.drawString(p,x + m_iaX[n],y + m_iaY[n]);
 		}
