@@ -89,7 +89,7 @@ internal partial class MainCanvas {
         return straight == -1 ? -2 : straight;
     }
 
-    // 駅のまわりの家 (kind 0) か会社 (kind 1) の人が乗る。遠いほど少ない
+    // 駅のまわりの家 (kind 0) か会社 (kind 1) の人が乗る。遠いほど少ない。16 分の 1 人の単位で返し、建物の out は人で数える
     public int takeTrain_main(int y, int x, int l, int kind) {
         int typ = this.getMapTyp(y, x);
         int level;
@@ -102,11 +102,11 @@ internal partial class MainCanvas {
         else {
             return 0;
         }
-        int count = (100 - this.getBuildingOut(y, x)) * this.pow_2(level) * (16 - l) / (this.RND_get(32) + 128);
+        int count = (100 - this.getBuildingOut(y, x)) * this.pow_2(level) * (16 - l) * 16 / (this.RND_get(32) + 128);
         if (count <= 0) {
             return 0;
         }
-        this.addBuildingOut(y, x, count * 8 / this.pow_2(level) + 1);
+        this.addBuildingOut(y, x, (count >> 4) * 8 / this.pow_2(level) + 1);
         return count;
     }
 

@@ -164,6 +164,39 @@ public class TrainTests : Fresh
     }
 
     [Fact]
+    public void AStationAmidHomesBoardsWhatTheirOffersAddUpTo()
+    {
+        MainCanvas c = Play.Bare();
+        Play.Lay(c, R, 98 * 64, R, 104 * 64);
+        c.m_swa[1] = 100;
+        c.m_swa[2] = 100;
+        c.constructForm();
+        int[,] homes = { { 99, 1 }, { 101, 1 }, { 102, 2 } }; // (y, 100) and the ring, in takeTrain's order
+        for (int i = 0; i < 3; i++) {
+            c.constructBuilding(homes[i, 0], 100, 9);
+        }
+        c.buyTrain();
+        Train.setRail(0, 100, 102, 0, -2);
+        for (int k = 0; k < 60 && Train.m_SP[0] >= 0; k++) {
+            c.advanceTrain(1000); // until it stops at the platform
+        }
+        int type = c.RND_type, count = c.RND_count;
+        sbyte[] out0 = (sbyte[])Building.m_out.Clone();
+        c.takeTrain(0);
+        int aboard = Train.getTakeP(0);
+
+        c.RND_type = type; // the same offers again, one home at a time
+        c.RND_count = count;
+        Building.m_out = out0;
+        int offers = 0;
+        for (int i = 0; i < 3; i++) {
+            offers += c.takeTrain_main(homes[i, 0], 100, homes[i, 1], 0);
+        }
+        Assert.Equal(offers >> 4, aboard);
+        Assert.True(aboard >= 3 * 100 * 14 / 160, "an empty home within 2 cells offers 100 * 14 / 160 people at least");
+    }
+
+    [Fact]
     public void BoardingIsBoundedByTheRoomAndAlightingByThoseAboard()
     {
         MainCanvas c = Line();
