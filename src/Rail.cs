@@ -719,7 +719,10 @@ class Rail
         }
 
         Rail.erase(searchMP(my, mx));
-        Form.remove(my, mx);
+        if (Form.searchIndex(my, mx) != -1)
+        {
+            Station.removeForm(my, mx);
+        }
 
         return TUJLib.arrayresize(an, j);
     }

@@ -534,6 +534,9 @@ internal partial class MainCanvas {
         else if (r == -1) {
             this.closeAll();
         }
+        if (r != 0) {
+            this.repaint();
+        }
     }
 
     public void runTrainCmd() {

@@ -97,6 +97,29 @@ public class BuildTests : Fresh
     }
 
     [Fact]
+    public void RemovingTheTrackUnderALonePlatformRemovesItsStation()
+    {
+        MainCanvas c = Play.Bare();
+        Play.Lay(c, Y, X, Y, X + 4 * 64);
+        Play.MoveTo(c, 120, 121);
+        Play.Cmd(c, 1, 1); // Station > Build platform, away from any station
+        Game.Press(c, 4);
+        Play.Type(c, "Delta");
+        Game.Press(c, 5);
+        Play.MoveTo(c, 121, 121); // (select on a platform opens its timetable)
+        Play.Cmd(c, 0, 1); // Track > Remove track on the platform, Yes: the platform goes with it
+        Play.MoveTo(c, 120, 121);
+        Play.Keys(c, 4, 4, 5);
+        Assert.Equal(-1, Form.searchIndex(120, 121));
+        Assert.Equal(-1, Station.searchStIndex(120, 121));
+
+        Play.Cmd(c, 1, 0); // Station > Build station on the same cell
+        Play.Keys(c, 4, 4);
+        Play.Type(c, "Eps");
+        Assert.Equal("Eps", Station.getName(120, 121).ToString());
+    }
+
+    [Fact]
     public void BuyAndSellARegionOfLand()
     {
         MainCanvas c = Play.Bare();
