@@ -34,7 +34,6 @@ internal static unsafe partial class Module1
         public BrushObject brush;
         public FontObject font;
         public Color textColor = Color.Black;
-        public Color bkColor = Color.White;
         public int bkMode = 2;
         public int x, y;
     }
@@ -50,19 +49,10 @@ internal static unsafe partial class Module1
     {
         var s = new Dictionary<int, GdiObject>();
         s[0] = new BrushObject { color = Color.White };
-        s[1] = new BrushObject { color = Color.FromArgb(192, 192, 192) };
-        s[2] = new BrushObject { color = Color.FromArgb(128, 128, 128) };
-        s[3] = new BrushObject { color = Color.FromArgb(64, 64, 64) };
-        s[4] = new BrushObject { color = Color.Black };
         s[5] = new BrushObject { none = true };
-        s[6] = new PenObject { color = Color.White, width = 1 };
         s[7] = new PenObject { color = Color.Black, width = 1 };
-        s[8] = new PenObject { none = true };
-        var font = new FontObject(); // its Font is made on first use (see FontOf)
-        foreach (int i in new[] { 10, 11, 12, 13, 14, 16, 17 }) s[i] = font;
-        foreach (GdiObject o in s.Values) {
-            if (!o.stock) Add(o).stock = true;
-        }
+        s[13] = new FontObject(); // its Font is made on first use (see FontOf)
+        foreach (GdiObject o in s.Values) Add(o).stock = true;
         return s;
     }
 
@@ -210,17 +200,10 @@ internal static unsafe partial class Module1
         uint bItalic, uint bUnderline, uint bStrikeOut, uint iCharSet, uint iOutPrecision, uint iClipPrecision,
         uint iQuality, uint iPitchAndFamily, sbyte* pszFaceName)
     {
-        FontStyle style = FontStyle.Regular;
-        if (cWeight >= 700) style |= FontStyle.Bold;
-        if (bItalic != 0) style |= FontStyle.Italic;
-        if (bUnderline != 0) style |= FontStyle.Underline;
-        if (bStrikeOut != 0) style |= FontStyle.Strikeout;
+        FontStyle style = cWeight >= 700 ? FontStyle.Bold : FontStyle.Regular;
         float size = cHeight == 0 ? 16 : System.Math.Abs(cHeight);
-        string face = pszFaceName == null ? "" : Encoding.UTF8.GetString((byte*)pszFaceName, lstrlenA(pszFaceName));
         FontFamily family = (iPitchAndFamily & 3) == 1 ? FontFamily.GenericMonospace : FontFamily.GenericSansSerif;
-        Font font = face.Length == 0
-            ? new Font(family, size, style, GraphicsUnit.Pixel)
-            : new Font(face, size, style, GraphicsUnit.Pixel);
+        Font font = new Font(family, size, style, GraphicsUnit.Pixel);
         if (cWidth > 0) {
             // Like Win32, a width asks for characters of that average width: scale the font to it.
             using (Bitmap b = new Bitmap(1, 1))
@@ -286,18 +269,6 @@ internal static unsafe partial class Module1
         }
     }
 
-    // Not Win32: the bitmap selected into a memory DC (null for a window DC), so that tests and the
-    // window host can read its pixels.
-    public static Bitmap GetBitmap(HDC__* hdc)
-    {
-        lock (locker) {
-            DcObject dc = Get<DcObject>(hdc);
-            if (dc == null || dc.bitmap == null) return null;
-            dc.g.Flush();
-            return dc.bitmap.bitmap;
-        }
-    }
-
     // --- gdi32: drawing ---
 
     public static int MoveToEx(HDC__* hdc, int x, int y, POINT* lppt)
@@ -305,7 +276,6 @@ internal static unsafe partial class Module1
         lock (locker) {
             DcObject dc = Get<DcObject>(hdc);
             if (dc == null) return 0;
-            if (lppt != null) *lppt = new POINT { x = dc.x, y = dc.y };
             dc.x = x;
             dc.y = y;
             return 1;
@@ -413,10 +383,6 @@ internal static unsafe partial class Module1
             string s = Encoding.UTF8.GetString((byte*)lpString, c);
             Font font = FontOf(dc.font);
             if (textFormat == null) textFormat = StringFormat.GenericTypographic;
-            if (dc.bkMode == 2) {
-                SizeF size = dc.g.MeasureString(s, font, PointF.Empty, textFormat);
-                Fill(dc, dc.bkColor, x, y, (int)System.Math.Ceiling(size.Width), (int)System.Math.Ceiling(size.Height));
-            }
             using (var brush = new SolidBrush(dc.textColor)) dc.g.DrawString(s, font, brush, x, y, textFormat);
             return 1;
         }
@@ -447,17 +413,11 @@ internal static unsafe partial class Module1
             var srcRect = new GdiRectangle(l, t, r - l, b - t);
             var dstRect = new GdiRectangle(x + l - x1, y + t - y1, r - l, b - t);
             src.g.Flush();
-            bool self = dst.bitmap == src.bitmap;
-            if (self) {
-                image = image.Clone(srcRect, image.PixelFormat);
-                srcRect = new GdiRectangle(0, 0, r - l, b - t);
-            }
             dst.g.CompositingMode = CompositingMode.SourceCopy;
             dst.g.PixelOffsetMode = PixelOffsetMode.Half;
             dst.g.DrawImage(image, dstRect, srcRect, GraphicsUnit.Pixel);
             dst.g.PixelOffsetMode = PixelOffsetMode.None;
             dst.g.CompositingMode = CompositingMode.SourceOver;
-            if (self) image.Dispose();
             return 1;
         }
     }

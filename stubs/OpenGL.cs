@@ -11,7 +11,6 @@ internal static unsafe partial class Module1
     public static int m_iVertexCount;
 
     public static void glEnable(uint cap) { }
-    public static void glDisable(uint cap) { }
     public static void glCullFace(uint mode) { }
     public static void glClearColor(float r, float g, float b, float a) { }
     public static void glClearDepth(double d) { }

@@ -8,7 +8,6 @@ internal class Calendar
     public const int DAY_OF_MONTH = 6;
     public const int HOUR_OF_DAY = 7;
     public const int MINUTE = 8;
-    public const int DAY_OF_WEEK = 9;    // 0 = 日曜
 
     private static readonly DateTime EPOCH = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
@@ -43,8 +42,6 @@ internal class Calendar
             return m_dt.Hour;
         case MINUTE:
             return m_dt.Minute;
-        case DAY_OF_WEEK:
-            return (int)m_dt.DayOfWeek;
         }
         throw new ArgumentOutOfRangeException("field", field, "Calendar.get: unknown field");
     }

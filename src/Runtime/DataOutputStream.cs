@@ -4,19 +4,16 @@ using System.IO;
 internal class DataOutputStream
 {
     private Stream m_s;
-    private int m_iSize;
 
     public DataOutputStream(Stream s)
     {
         m_s = s;
-        m_iSize = 0;
     }
 
     // 下位 8 ビットを書く
     public void writeByte(int v)
     {
         m_s.WriteByte((byte)v);
-        m_iSize++;
     }
 
     // 下位 16 ビットを書く
@@ -38,12 +35,6 @@ internal class DataOutputStream
     {
         writeInt((int)(v >> 32));
         writeInt((int)v);
-    }
-
-    // 書いたバイト数
-    public int size()
-    {
-        return m_iSize;
     }
 
     public void close()

@@ -14,14 +14,12 @@ internal class HttpConnection
 
     private const int TIMEOUT = 5000;
 
-    // postData が null なら GET, それ以外は POST
+    // postData を POST する
     public HttpConnection(J_String url, sbyte[] postData)
     {
         m_sURL = url.ToString();
-        if (postData != null) {
-            m_baPost = new byte[postData.Length];
-            Buffer.BlockCopy(postData, 0, m_baPost, 0, postData.Length);
-        }
+        m_baPost = new byte[postData.Length];
+        Buffer.BlockCopy(postData, 0, m_baPost, 0, postData.Length);
         m_baResponse = new byte[0];
         m_iResponseCode = 0;
     }
@@ -33,16 +31,11 @@ internal class HttpConnection
             HttpWebRequest req = (HttpWebRequest)WebRequest.Create(m_sURL);
             req.Timeout = TIMEOUT;
             req.ReadWriteTimeout = TIMEOUT;
-            if (m_baPost != null) {
-                req.Method = "POST";
-                req.ContentType = "application/x-www-form-urlencoded";
-                req.ContentLength = m_baPost.Length;
-                using (Stream s = req.GetRequestStream()) {
-                    s.Write(m_baPost, 0, m_baPost.Length);
-                }
-            }
-            else {
-                req.Method = "GET";
+            req.Method = "POST";
+            req.ContentType = "application/x-www-form-urlencoded";
+            req.ContentLength = m_baPost.Length;
+            using (Stream s = req.GetRequestStream()) {
+                s.Write(m_baPost, 0, m_baPost.Length);
             }
             using (HttpWebResponse res = (HttpWebResponse)req.GetResponse()) {
                 readResponse(res);

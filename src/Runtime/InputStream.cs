@@ -10,15 +10,6 @@ internal class InputStream
         m_iPos = 0;
     }
 
-    // 次の 1 バイト (0..255), 終わりなら -1
-    public int read()
-    {
-        if (m_iPos >= m_ba.Length) {
-            return -1;
-        }
-        return m_ba[m_iPos++];
-    }
-
     // b に詰めて読んだ数を返す, 終わりなら -1
     public int read(sbyte[] b)
     {

@@ -64,7 +64,7 @@ internal partial class MainCanvas {
         this.m_iWndTitleMenu = this.addMenu(240, 160, 160, "Start", "Other");
         this.m_iWndTitleHajime = this.addMenu(200, 60, 360, "New game", "Continue 1", "Continue 2", "Continue (auto)");
         this.m_iWndTitleSonotaA = this.addMenu(240, 120, 240, "Log in", "Ranking");
-        this.m_iWndTitleSonotaB = this.addMenu(240, 120, 240, "Net save", "Ranking", "Log out");
+        this.m_iWndTitleSonotaB = this.addMenu(240, 120, 240, "Net save", "Ranking");
         this.m_iWndTitleLogin = this.addWnd(100, 40, 78 | F, 400);
         this.addText(this.m_iWndTitleLogin, 20, 6, "ID");
         this.addText(this.m_iWndTitleLogin, 34, 6, "Password");
@@ -292,11 +292,6 @@ internal partial class MainCanvas {
         }
         else if (r == 2) {
             this.showRanking();
-        }
-        else if (r == 3) {
-            this.m_bLogin = 0;
-            this.m_iState = 2;
-            this.putMsg("Logged out");
         }
         else if (r < 0) {
             this.m_iState = 2;

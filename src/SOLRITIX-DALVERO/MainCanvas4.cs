@@ -153,9 +153,6 @@ internal partial class MainCanvas {
         string[] rgb = { "", "[R]", "[G]", "[B]" };
         TUWnd.setString(this.m_iWndBuyTrain, 1, new J_String("Colour " + rgb[this.m_iBuyTrainClr] + " R" + this.getClrR(c) + " G" + this.getClrG(c) + " B" + this.getClrB(c)));
         TUWnd.setString(this.m_iWndBuyTrain, 2, new J_String("Up/down: row, left/right: change"));
-        this.m_tug.setColor(c);
-        int f = this.getFontSize();
-        this.m_tug.m_g.fillRect(TUWnd.m_iaX[this.m_iWndBuyTrain] + TUWnd.m_iaV[this.m_iWndBuyTrain] - f * 2, TUWnd.m_iaY[this.m_iWndBuyTrain] + f, f, f);
     }
 
     // 駅のウィンドウ: 名前と乗客

@@ -13,7 +13,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 
@@ -156,9 +155,6 @@ namespace StandInServer
                     byte[] b = Convert.FromBase64String(prm);
                     m_saves[id] = b;
                     answer = "OK " + b.Length;
-                    using (SHA256 sha = SHA256.Create()) {
-                        Console.WriteLine("SAVE " + id + ": " + b.Length + " bytes, SHA-256 " + BitConverter.ToString(sha.ComputeHash(b)).Replace("-", "").ToLower());
-                    }
                 }
                 catch (FormatException) {
                     answer = "NG Bad save data";

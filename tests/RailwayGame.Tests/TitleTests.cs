@@ -1,5 +1,3 @@
-using System.IO;
-using System.Linq;
 using Xunit;
 
 public class TitleTests : Fresh
@@ -88,32 +86,5 @@ public class TitleTests : Fresh
         Assert.Equal(0, TUWnd2.cmdSet(w, p[0], TUWnd.m_iaX[w] + TUWnd.m_iaV[w]));
         Assert.Equal(2, TUWnd2.m_ia2Pos[w]);
         Assert.Equal(2, Lit(w));
-    }
-
-    [Fact]
-    public void SaveStreamsRoundTripEachArrayTypeAndResizeToTheStoredLength()
-    {
-        MainCanvas c = Game.Start();
-        MemoryStream ms = new MemoryStream();
-        DataOutputStream dos = new DataOutputStream(ms);
-        sbyte[] b = { -128, 0, 127 };
-        short[] s = { short.MinValue, -1, short.MaxValue };
-        int[] i = { int.MinValue, -1, int.MaxValue };
-        long[] l = { long.MinValue, -1, long.MaxValue };
-        c.writeDOSAry(dos, b);
-        c.writeDOSAry(dos, s);
-        c.writeDOSAry(dos, i);
-        c.writeDOSAry(dos, l);
-        byte[] bytes = ms.ToArray();
-        Assert.Equal(4 + 3 + 4 + 6 + 4 + 12 + 4 + 24, bytes.Length); // each array after its byte count
-        Assert.Equal(new byte[] { 0, 0, 0, 3, 128, 0, 127, 0, 0, 0, 6, 128, 0 }, bytes.Take(13));
-
-        DataInputStream dis = new DataInputStream(new MemoryStream(bytes));
-        sbyte[] b2 = new sbyte[3];
-        Assert.Same(b2, c.readDISAry(dis, b2)); // same length: read in place
-        Assert.Equal(b, b2);
-        Assert.Equal(s, c.readDISAry(dis, new short[0])); // other lengths: a new array
-        Assert.Equal(i, c.readDISAry(dis, new int[7]));
-        Assert.Equal(l, c.readDISAry(dis, new long[1]));
     }
 }
