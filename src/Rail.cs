@@ -679,6 +679,7 @@ class Rail
             {
                 continue;
             }
+            int j0 = j;
 
             x = divisionSegment(i, fy, fx, fy, tx);	// 四角で上の削除対象の線路を区切る
             if (x != -1)
@@ -716,6 +717,10 @@ class Rail
                 j++;
             }
 
+            if (j != j0)
+            {
+                i = -1;	// 区切りでできた線路が前の空きに入ることもあるので、初めから見直す
+            }
         }
 
         Rail.erase(searchMP(my, mx));

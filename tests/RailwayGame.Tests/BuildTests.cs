@@ -120,6 +120,22 @@ public class BuildTests : Fresh
     }
 
     [Fact]
+    public void EachRemovalAlongALineTakesOnlyItsOwnCell()
+    {
+        MainCanvas c = Play.Bare();
+        Play.Lay(c, Y, X, Y, X + 20 * 64); // cells 120..139
+        foreach (int mx in new[] { 133, 137, 135 }) {
+            Play.MoveTo(c, 120, mx);
+            Play.Cmd(c, 0, 1); // Track > Remove track, Yes
+            Play.Keys(c, 4, 4, 5);
+            Assert.Empty(Rail.searchMP(120, mx));
+        }
+        foreach (int mx in new[] { 132, 134, 136, 138, 139 }) {
+            Assert.NotEmpty(Rail.searchMP(120, mx));
+        }
+    }
+
+    [Fact]
     public void BuyAndSellARegionOfLand()
     {
         MainCanvas c = Play.Bare();
