@@ -3,6 +3,8 @@ internal class Canvas
 {
     public int m_iWidth, m_iHeight;
     public int m_iKeypadState;
+    public int m_iKeypadDown;	// 前に読まれてから押されたキー: 次の getKeypadState() に一度は出る
+    public int m_iKeypadLast;	// 前に読まれた状態
     public System.Action m_repaint;
 
     public int getWidth()
@@ -17,7 +19,11 @@ internal class Canvas
 
     public int getKeypadState()
     {
-        return m_iKeypadState;
+        // 前の読みにも出ていたキーがまた押されたら、今回は離れたと見せ、次の読みで押されたと出す
+        int again = m_iKeypadDown & m_iKeypadLast;
+        m_iKeypadLast = (m_iKeypadState | m_iKeypadDown) & ~again;
+        m_iKeypadDown = again;
+        return m_iKeypadLast;
     }
 
     public void repaint()

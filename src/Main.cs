@@ -65,6 +65,7 @@ internal unsafe class MainWnd : System.Windows.Forms.Form
         f.Text = "Input";
         f.ClientSize = new System.Drawing.Size(300, 70);
         box.SetBounds(10, 10, 280, 24);
+        box.UseSystemPasswordChar = m_canvas.m_iIME == 3;	// パスワードの行
         ok.SetBounds(210, 40, 80, 24);
         ok.Text = "OK";
         ok.DialogResult = DialogResult.OK;
@@ -148,6 +149,7 @@ internal unsafe class MainWnd : System.Windows.Forms.Form
 
     protected override void OnKeyDown(KeyEventArgs e)
     {
+        m_canvas.m_iKeypadDown |= toKeyBit(e.KeyCode) & ~m_canvas.m_iKeypadState;	// 押し続けの繰り返しは数えない
         m_canvas.m_iKeypadState |= toKeyBit(e.KeyCode);
     }
 

@@ -14,6 +14,25 @@ public class TitleTests : Fresh
     }
 
     [Fact]
+    public void KeysPressedAndReleasedBetweenTicksOfOneSecondEachActOnce()
+    {
+        MainCanvas c = Game.Start();
+        System.Action<int> tap = key => { // down and up as the window takes them, then a 1000 ms tick
+            c.m_iKeypadDown |= MainCanvas.m_iaKA[key] & ~c.m_iKeypadState;
+            c.m_iKeypadState |= MainCanvas.m_iaKA[key];
+            c.m_iKeypadState &= ~MainCanvas.m_iaKA[key];
+            c.tick(1000);
+        };
+        tap(4);
+        Assert.Equal(3, c.m_iState);
+        tap(1);
+        tap(1); // pressed again right after the tick that saw the first
+        c.tick(1000);
+        c.tick(1000);
+        Assert.Equal(2, TUWnd2.m_ia2Pos[c.m_iWndTitleHajime]);
+    }
+
+    [Fact]
     public void OtherOpensItsMenuByKeysAndStartByAMouseClick()
     {
         MainCanvas c = Game.Start();
