@@ -17,6 +17,13 @@ internal class Canvas
         return m_iHeight;
     }
 
+    // キーが押された (ウィンドウから)。押し続けの繰り返しは数えない
+    public void keyPressed(int bit)
+    {
+        m_iKeypadDown |= bit & ~m_iKeypadState;
+        m_iKeypadState |= bit;
+    }
+
     public int getKeypadState()
     {
         // 前の読みにも出ていたキーがまた押されたら、今回は離れたと見せ、次の読みで押されたと出す

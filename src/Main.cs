@@ -149,8 +149,7 @@ internal unsafe class MainWnd : System.Windows.Forms.Form
 
     protected override void OnKeyDown(KeyEventArgs e)
     {
-        m_canvas.m_iKeypadDown |= toKeyBit(e.KeyCode) & ~m_canvas.m_iKeypadState;	// 押し続けの繰り返しは数えない
-        m_canvas.m_iKeypadState |= toKeyBit(e.KeyCode);
+        m_canvas.keyPressed(toKeyBit(e.KeyCode));
     }
 
     protected override void OnKeyUp(KeyEventArgs e)

@@ -18,8 +18,7 @@ public class TitleTests : Fresh
     {
         MainCanvas c = Game.Start();
         System.Action<int> tap = key => { // down and up as the window takes them, then a 1000 ms tick
-            c.m_iKeypadDown |= MainCanvas.m_iaKA[key] & ~c.m_iKeypadState;
-            c.m_iKeypadState |= MainCanvas.m_iaKA[key];
+            c.keyPressed(MainCanvas.m_iaKA[key]);
             c.m_iKeypadState &= ~MainCanvas.m_iaKA[key];
             c.tick(1000);
         };
