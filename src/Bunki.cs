@@ -257,7 +257,7 @@ class Bunki
     {
         for (int i = 0; i < size(); i++)
         {
-            if (m_my[i] == my && m_mx[i] == mx)
+            if (isValid(i) != 0 && m_my[i] == my && m_mx[i] == mx)
             {
                 return i;
             }

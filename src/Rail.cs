@@ -32,6 +32,10 @@ class Rail
         int fn;
 
         int n = searchIndexM(my, mx);
+        if (n < 0)
+        {
+            return -1;
+        }
 
         fn = Station.addForm(n, getPosMC_um(n, my, mx), my, mx);
 
@@ -78,6 +82,10 @@ class Rail
     {
         int[] rs = null;
         rs = getRailAll(y, x);
+        if (rs == null)
+        {
+            return;
+        }
         for (int i = 0; i < rs.Length; i++)
         {
             division(rs[i], y, x);
@@ -114,7 +122,7 @@ class Rail
     public static int[] getAll_Region(int fy, int fx, int ty, int tx)
     {
         int[] rm_n = null;
-        rm_n = TUJLib.composeArray(Rail.getAll_Cross(fy, fx, ty, fx), Rail.getAll_Cross(fy, fx, fy, fx));
+        rm_n = TUJLib.composeArray(Rail.getAll_Cross(fy, fx, ty, fx), Rail.getAll_Cross(fy, fx, fy, tx));
         rm_n = TUJLib.composeArray(Rail.getAll_Cross(fy, tx, ty, tx), rm_n);
         rm_n = TUJLib.composeArray(Rail.getAll_Cross(ty, fx, ty, tx), rm_n);
 
@@ -952,6 +960,10 @@ class Rail
 
         for (int i = 0; i < size(); i++)
         {
+            if (isValid(i) == 0)
+            {
+                continue;
+            }
             if (m_iFY[i] == y && m_iFX[i] == x)
             {
                 rm_n[j] = i | 0x4000;

@@ -930,7 +930,7 @@ class Train
 	{
 		int n2 = n * 2;
 
-		m_aRP[n2] = Rail.getPos(rb ^ 0x4000, y, x);
+		m_aRP[n2] = (long)Rail.getPos(rb ^ 0x4000, y, x) * 1152 * 1000 * 250;
 		Rail.searchNext(rb);
 	}
 	public static int size()

@@ -264,6 +264,21 @@ public class BuildTests : Fresh
     }
 
     [Fact]
+    public void RemovalsWhereNothingStandsAndPlatformsOffASingleTrackChangeNothing()
+    {
+        MainCanvas c = Play.Bare();
+        Play.Lay(c, Y, X, Y, X + 4 * 64);
+        Play.Lay(c, Y, X + 128, Y + 96, X + 320); // a branch into (120, 122)
+        Station.removeForm(100, 100); // no platform, no building, no track at (100, 100)
+        Station.removeStBuild(100, 100);
+        Rail.division(100 * 64, 100 * 64);
+        Assert.Equal(-1, Rail.addForm(100, 100)); // no track
+        Assert.Equal(-1, Rail.addForm(120, 122)); // two tracks
+        Assert.Equal(3, Valid());
+        Assert.Equal(-1, Form.searchIndex(120, 122));
+    }
+
+    [Fact]
     public void SelectRegionPricesLandByWhatStandsOnIt()
     {
         MainCanvas c = Play.Bare();

@@ -101,6 +101,21 @@ public class TrainTests : Fresh
     }
 
     [Fact]
+    public void APointsTimetableOpensInACellWhereAnotherPointWasRemoved()
+    {
+        MainCanvas c = Line();
+        Play.Lay(c, R, 110 * 64, R + 128, 114 * 64); // a point at the west edge of (100, 110), branching into it
+        Play.Lay(c, R, 111 * 64, R - 128, 107 * 64); // and one at its east edge
+        Play.MoveTo(c, 100, 109);
+        Play.Cmd(c, 0, 1); // Track > Remove track west of it, Yes: the first point goes
+        Play.Keys(c, 4, 4, 5);
+        Play.MoveTo(c, 100, 110);
+        Game.Press(c, 4);
+        Assert.Equal(1, c.m_bPointDia);
+        Assert.Equal(Bunki.searchIndex(R, 111 * 64), c.searchPointIndexM());
+    }
+
+    [Fact]
     public void APointSendsFacingTrainsByItsTimetableAndTrailingTrainsOnToTheTrunk()
     {
         MainCanvas c = Line();

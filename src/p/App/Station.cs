@@ -97,14 +97,14 @@ internal partial class Station {
 	}
 	public static void removeForm(int my,int mx) {
 		int p = Form.remove(my,mx);
-		if(m_Y[p] != my || m_X[p] != mx) {
+		if(p == -1 || m_Y[p] != my || m_X[p] != mx) {
 			return;
 		}
 		changeStation(p);
 	}
 	public static void removeStBuild(int my,int mx) {
 		int p = StBuild.remove(my,mx);
-		if(m_Y[p] != my || m_X[p] != mx) {
+		if(p == -1 || m_Y[p] != my || m_X[p] != mx) {
 			return;
 		}
 		changeStation(p);
