@@ -795,8 +795,6 @@ internal partial class MainCanvas : Canvas {
             result = 0;
         }
         else {
-            this.m_la[3] = this.m_la[3] + (long)(cost * 8 / 10);
-            this.addFund(-(long)cost);
             int limit;
             int number = this.m_iTrainC + this.m_iTrainS;
             int maxTrains;
@@ -817,6 +815,8 @@ internal partial class MainCanvas : Canvas {
                 result = 0;
             }
             else {
+                this.m_la[3] = this.m_la[3] + (long)(cost * 8 / 10);
+                this.addFund(-(long)cost);
                 if (Train.size() <= slot) {
                     Train.resize(slot + 1);
                 }
@@ -1162,7 +1162,7 @@ internal partial class MainCanvas : Canvas {
 
     public int checkTrainListKey() {
         int result;
-        int maxTrains = 50;
+        int maxTrains = this.isPlugin(2) != 0 ? 1000 : 50;	// buyTrain と同じ上限
         if ((MainCanvas.m_sbaKey[0] & 1) == 1) {
             TUW_Text.swapColor(TUWnd.getText(this.m_iWndTrainList, this.m_iTrainC));
             int previous = this.m_iTrainC;
@@ -1815,9 +1815,9 @@ internal partial class MainCanvas : Canvas {
         if (d < 0) {
             return;
         }
-        d = TUJLib.getAngle16from360(d);
-        int vy = this.getVY(d);
-        int vx = this.getVX(d);
+        int d16 = TUJLib.getAngle16from360(d);
+        int vy = this.getVY(d16);
+        int vx = this.getVX(d16);
         if (this.m_iFY % 64 == 0 && this.m_iFX % 64 == 0) {
             if (this.abs(vy) + this.abs(vx) == 2) {
                 if (vx == 0) {

@@ -183,6 +183,8 @@ public class BuildTests : Fresh
         Assert.Equal(new[] { Y, X }, new[] { c.m_iFY, c.m_iFX });
         Play.Lay(c, Y + 640, X, Y + 608, X + 640); // aimed a little south of east: the nearest way is east
         Assert.Equal(new[] { Y + 640, X + 640 }, new[] { c.m_iFY, c.m_iFX });
+        Play.Lay(c, 5120, 9600, 5760, 9504); // from a corner, a little west of north: it leans west
+        Assert.True(c.m_iFX < 9600);
     }
 
     [Fact]
