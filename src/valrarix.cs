@@ -392,7 +392,7 @@ internal class TUJLib
     public static int getAngle8(int y, int x)
     {
         int return__getAngle8;
-        int result = (getAngle360(y, x) + 23) / 45;
+        int result = (getAngle360(y, x) + 23) / 45 % 8;
         return__getAngle8 = result;
         return return__getAngle8;
     }
@@ -1028,8 +1028,8 @@ internal partial class Graphics
     {
         if (m_hDCC != null)
         {
+            Module1.DeleteDC(m_hDCC);	// 選択中のビットマップは消せないので DC から先に
             Module1.DeleteObject(m_hBMP);
-            Module1.DeleteDC(m_hDCC);
             m_hDCC = null;
         }
     }

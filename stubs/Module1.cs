@@ -17,8 +17,7 @@ internal struct RECT { public int left, top, right, bottom; }
 internal static unsafe partial class Module1
 {
     // What a handle stands for. "selected" counts the DCs an object is selected into: an object
-    // deleted while selected (Graphics._deleteDCC deletes its bitmap before its DC) is freed when
-    // the last DC lets it go.
+    // deleted while selected is freed when the last DC lets it go.
     private class HandleObject { public long id; }
     private class GdiObject : HandleObject { public bool stock, deleted; public int selected; }
     private sealed class PenObject : GdiObject { public Color color; public int width; public bool none; }
