@@ -1,4 +1,4 @@
-// Graphics の残り半分: 塗りつぶしと枠
+// Graphics: 塗りつぶしと枠
 internal partial class Graphics
 {
     public unsafe void fillRect(int x, int y, int w, int h)

@@ -1,6 +1,6 @@
 using System;
 
-// MainCanvas の残り半分: ゲーム画面 (状態 11) の操作
+// MainCanvas: ゲーム画面 (状態 11) の操作
 internal partial class MainCanvas {
     // m_iCmdNow: 地図のカーソルで選ぶ命令
     public const int CMD_RAIL = 1, CMD_RAIL_REMOVE = 2, CMD_STBUILD = 3, CMD_FORM = 4, CMD_STBUILD_REMOVE = 5;

@@ -1,6 +1,6 @@
 using System;
 
-// MainCanvas の残り半分: 開始、ウィンドウの作成、毎フレームの処理 (キー・マウス・時計) と各画面の操作
+// MainCanvas: 開始、ウィンドウの作成、毎フレームの処理 (キー・マウス・時計)、タイトルの画面、日付と資金のウィンドウ
 internal partial class MainCanvas {
     public const int F = 1 << 13;
     public const int WHITE = 16777215;

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-// MainCanvas の残り半分: 列車の運行、セーブとコンティニュー、3D の物体
+// MainCanvas: 列車の運行、セーブとコンティニュー、3D の物体
 internal partial class MainCanvas {
     // 列車を ms だけ進める。線路の端・分岐・ホーム・衝突を扱い、進めた時間を返す
     public int advanceTrain(int ms) {

@@ -1,4 +1,4 @@
-// Station の残り半分: 駅の追加
+// Station: 駅の追加
 internal partial class Station {
 	public static int add(int my,int mx) {
 		int n = 0;

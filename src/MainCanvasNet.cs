@@ -3,7 +3,7 @@ using System.IO;
 using System.Text;
 using System.Threading;
 
-// MainCanvas の残り半分: ネット (ログイン、ランキング、ネットセーブ) とゲームの終わり
+// MainCanvas: ネット (ログイン、ランキング、ネットセーブ) とゲームの終わり
 // サーバの答え: 1 行目が "OK", "OK 値" か "NG 理由"、ランキングは続く行に "名前\t資産" (資産の多い順)
 internal partial class MainCanvas {
     // ネットセーブで送るスロット (自動セーブ)

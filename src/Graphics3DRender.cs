@@ -1,4 +1,4 @@
-// Graphics3D の残り半分: 光源とプリミティブの描画 (GL の呼び出し)
+// Graphics3D: 光源とプリミティブの描画 (GL の呼び出し)
 internal partial class Graphics3D
 {
     public unsafe void addLight(Light light, Transform transform)

@@ -1,6 +1,6 @@
 using System;
 
-// MainCanvas の残り半分: 地図・カーソル・各ウィンドウの中身の描画
+// MainCanvas: 地図・カーソル・各ウィンドウの中身の描画
 internal partial class MainCanvas {
     // 地図の種類ごとの色 (0 自社の土地 1 空き地 2 草地 3 森 4 線路 5-7 道路 8 駅舎)
     public static readonly int[] m_iaMapClr = { 13156432, 11575424, 6332480, 2121760, 9474160, 8421504, 8421504, 8421504, 12599360 };
