@@ -10,7 +10,7 @@ class Bunki
     public static int add(int y, int x, int d)
     {
         int n;
-        int[] rm_n = null;
+        int[] rails = null;
 
         n = addIndex();
         if (n == -1)
@@ -24,16 +24,16 @@ class Bunki
         {
             m_sbaDia[n * 18 + i] = 0;
         }
-        rm_n = Rail.getRailAll(y, x);
+        rails = Rail.getRailAll(y, x);
 
         int dd;
-        if ((Rail.getAngle360(rm_n[0], y, x) % 180) == (d % 180))
+        if ((Rail.getAngle360(rails[0], y, x) % 180) == (d % 180))
         {
-            dd = Rail.getAngle360(rm_n[1], y, x);
+            dd = Rail.getAngle360(rails[1], y, x);
         }
-        else if ((Rail.getAngle360(rm_n[1], y, x) % 180) == (d % 180))
+        else if ((Rail.getAngle360(rails[1], y, x) % 180) == (d % 180))
         {
-            dd = Rail.getAngle360(rm_n[0], y, x);
+            dd = Rail.getAngle360(rails[0], y, x);
         }
         else
         {
@@ -101,22 +101,22 @@ class Bunki
             }
         }
 
-        int[] m_n = null;
-        m_n = Rail.getRailAll(y, x);
+        int[] rails = null;
+        rails = Rail.getRailAll(y, x);
 
-        if (m_n == null)
+        if (rails == null)
         {
             return 0;
         }
 
-        for (int i = 0; i < m_n.Length; i++)
+        for (int i = 0; i < rails.Length; i++)
         {
-            if (TUJLib.diffAngle90(d, Rail.getAngle360(m_n[i], y, x)) > 30)
+            if (TUJLib.diffAngle90(d, Rail.getAngle360(rails[i], y, x)) > 30)
             {
                 return 0;
             }
 
-            if (Rail.isPointOnLine(m_n[i], y, x) != 0 && Rail.isPointOnLine(m_n[i], w, v) != 0)
+            if (Rail.isPointOnLine(rails[i], y, x) != 0 && Rail.isPointOnLine(rails[i], w, v) != 0)
             {
                 return 0;
             }

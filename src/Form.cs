@@ -10,12 +10,12 @@ internal class Form {
 		if(st == -1) {
 			return -1;
 		}
-		int p3 = 0;
-		while(p3 < size()) {
-			if(isValid(p3) == 0) {
+		int n = 0;
+		while(n < size()) {
+			if(isValid(n) == 0) {
 				break;
 			}
-			p3 = p3 + 1;
+			n = n + 1;
 		}
 		p = 0;
 		while(p < size()) {
@@ -24,20 +24,20 @@ internal class Form {
 			}
 			p = p + 1;
 		}
-		if(p3 == size()) {
-			resize(p3 + 1);
+		if(n == size()) {
+			resize(n + 1);
 		}
-		m_st[p3] = (short)st;
-		m_rail[p3] = (short)rn;
-		m_rp[p3] = rp;
+		m_st[n] = (short)st;
+		m_rail[n] = (short)rn;
+		m_rp[n] = rp;
 		int i = 0;
 		while(i < 36 * 4) {
-			m_DD[p3 * 144 + i] = 2;
+			m_DD[n * 144 + i] = 2;
 			i = i + 1;
 		}
-		m_my[p3] = (short)my;
-		m_mx[p3] = (short)mx;
-		return p3;
+		m_my[n] = (short)my;
+		m_mx[n] = (short)mx;
+		return n;
 	}
 	public static void changeStation(int f,int t) {
 		int i = 0;

@@ -215,7 +215,7 @@ internal partial class MainCanvas : Canvas {
         return result;
     }
 
-    public int m_scanKey(int ms) {
+    public int scanKey(int ms) {
         int state = this.getKeypadState();
         for (int key = 0; key < 19; key++) {
             if ((state & MainCanvas.m_iaKA[key]) == 0) {
@@ -252,7 +252,7 @@ internal partial class MainCanvas : Canvas {
         return state;
     }
 
-    public int m_strlen(sbyte[] a) {
+    public int strlen(sbyte[] a) {
         int length = 0;
         for (; length < a.Length; length++) {
             if (a[length] == 0) {
@@ -504,7 +504,7 @@ internal partial class MainCanvas : Canvas {
     }
 
     public J_String toString(sbyte[] a) {
-        J_String text = new J_String(a, 0, this.m_strlen(a));
+        J_String text = new J_String(a, 0, this.strlen(a));
         return text;
     }
 

@@ -11,7 +11,7 @@ internal partial class MainCanvas {
 
     // ログイン画面の Yes: ID が空なら送らない。状態 6 (接続中) で送り、答えでタイトルの「その他」へ
     public void login() {
-        if (this.m_strlen(this.LoginID) == 0) {
+        if (this.strlen(this.LoginID) == 0) {
             this.putMsg("Enter an ID first");
             this.startWndYesNo();
             return;

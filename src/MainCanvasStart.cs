@@ -2,7 +2,8 @@ using System;
 
 // MainCanvas: 開始、ウィンドウの作成、毎フレームの処理 (キー・マウス・時計)、タイトルの画面、日付と資金のウィンドウ
 internal partial class MainCanvas {
-    public const int F = 1 << 13;
+    // TUWnd2 の座標の bit 13: 値を文字の高さの 12 分の 1 の単位で読む
+    public const int FONT_UNITS = 1 << 13;
     public const int WHITE = 16777215;
     public const long END_TIME = 165542400000L;
     // 実時間 1 ms をゲーム時間 360 ms として進める (1 秒で 6 分)
@@ -49,64 +50,64 @@ internal partial class MainCanvas {
     }
 
     public void addText(int n, int y, int x, string s) {
-        TUWnd2.addText(n, y | F, x | F, WHITE, new J_String(s));
+        TUWnd2.addText(n, y | FONT_UNITS, x | FONT_UNITS, WHITE, new J_String(s));
     }
 
     public int addMenu(int y, int x, int w, params string[] items) {
-        int n = this.addWnd(y, x, (items.Length * 14 + 8) | F, w, items);
+        int n = this.addWnd(y, x, (items.Length * 14 + 8) | FONT_UNITS, w, items);
         TUWnd2.startCmd(n);
         return n;
     }
 
     public void createWindows() {
         this.m_iWndBG = TUWnd2.add(0, 0, 480, 480, 1056800);
-        this.m_iWndTitleBG = this.addWnd(60, 60, 36 | F, 360, "Railway Builder", "Lay track, run trains, grow towns");
+        this.m_iWndTitleBG = this.addWnd(60, 60, 36 | FONT_UNITS, 360, "Railway Builder", "Lay track, run trains, grow towns");
         this.m_iWndTitleMenu = this.addMenu(240, 160, 160, "Start", "Other");
         this.m_iWndTitleHajime = this.addMenu(200, 60, 360, "New game", "Continue 1", "Continue 2", "Continue (auto)");
         this.m_iWndTitleSonotaA = this.addMenu(240, 120, 240, "Log in", "Ranking");
         this.m_iWndTitleSonotaB = this.addMenu(240, 120, 240, "Net save", "Ranking");
-        this.m_iWndTitleLogin = this.addWnd(100, 40, 78 | F, 400);
+        this.m_iWndTitleLogin = this.addWnd(100, 40, 78 | FONT_UNITS, 400);
         this.addText(this.m_iWndTitleLogin, 20, 6, "ID");
         this.addText(this.m_iWndTitleLogin, 34, 6, "Password");
         this.addText(this.m_iWndTitleLogin, 6, 6, "Log in");
         this.addText(this.m_iWndTitleLogin, 62, 6, "Select a row to type");
         this.addText(this.m_iWndTitleLogin, 20, 60, "");
         this.addText(this.m_iWndTitleLogin, 34, 60, "");
-        this.m_iWndDate = this.addWnd(0, 0, 18 | F, 160, "");
-        this.m_iWndTime = this.addWnd(0, 360, 18 | F, 120, "");
-        this.m_iWndFund = this.addWnd(0, 0, 80 | F, 240);
+        this.m_iWndDate = this.addWnd(0, 0, 18 | FONT_UNITS, 160, "");
+        this.m_iWndTime = this.addWnd(0, 360, 18 | FONT_UNITS, 120, "");
+        this.m_iWndFund = this.addWnd(0, 0, 80 | FONT_UNITS, 240);
         this.addText(this.m_iWndFund, 6, 6, "");
         this.addText(this.m_iWndFund, 32, 6, "");
         this.addText(this.m_iWndFund, 58, 6, "");
-        this.m_iWndCmd = this.addMenu(30 | F, 0, 150, "Track", "Station", "Train", "Land", "Functions");
-        this.m_iWndCRail = this.addMenu(30 | F, 150, 200, "Lay track", "Remove track");
-        this.m_iWndCStation = this.addMenu(30 | F, 150, 220, "Build station", "Build platform", "Remove station", "Remove platform");
-        this.m_iWndCTrain = this.addMenu(30 | F, 150, 200, "Train list");
-        this.m_iWndCTochi = this.addMenu(30 | F, 150, 200, "Buy land", "Sell land");
-        this.m_iWndCFunc = this.addMenu(30 | F, 150, 200, "Fund display", "Balance", "Refresh rate", "Font size", "2D/3D", "Autosave", "Save 1", "Save 2", "Pause", "Title");
-        this.m_iWndCFCPut = this.addMenu(30 | F, 280, 200, "Off", "Fund", "Fund, assets", "Fund, assets, total", "Total");
-        this.m_iWndCFCBalance = this.addWnd(30 | F, 200, 120 | F, 280, "", "", "", "", "", "", "", "");
-        this.m_iWndCFCRRate = this.addMenu(30 | F, 280, 200, "16 ms", "20 ms", "40 ms", "50 ms", "100 ms", "200 ms", "1000 ms");
-        this.m_iWndCFCFont = this.addMenu(30 | F, 280, 200, "Medium", "Small", "Tiny");
-        this.m_iWndMsg = this.addWnd(336, 10, 20 | F, 460, "");
+        this.m_iWndCmd = this.addMenu(30 | FONT_UNITS, 0, 150, "Track", "Station", "Train", "Land", "Functions");
+        this.m_iWndCRail = this.addMenu(30 | FONT_UNITS, 150, 200, "Lay track", "Remove track");
+        this.m_iWndCStation = this.addMenu(30 | FONT_UNITS, 150, 220, "Build station", "Build platform", "Remove station", "Remove platform");
+        this.m_iWndCTrain = this.addMenu(30 | FONT_UNITS, 150, 200, "Train list");
+        this.m_iWndCTochi = this.addMenu(30 | FONT_UNITS, 150, 200, "Buy land", "Sell land");
+        this.m_iWndCFunc = this.addMenu(30 | FONT_UNITS, 150, 200, "Fund display", "Balance", "Refresh rate", "Font size", "2D/3D", "Autosave", "Save 1", "Save 2", "Pause", "Title");
+        this.m_iWndCFCPut = this.addMenu(30 | FONT_UNITS, 280, 200, "Off", "Fund", "Fund, assets", "Fund, assets, total", "Total");
+        this.m_iWndCFCBalance = this.addWnd(30 | FONT_UNITS, 200, 120 | FONT_UNITS, 280, "", "", "", "", "", "", "", "");
+        this.m_iWndCFCRRate = this.addMenu(30 | FONT_UNITS, 280, 200, "16 ms", "20 ms", "40 ms", "50 ms", "100 ms", "200 ms", "1000 ms");
+        this.m_iWndCFCFont = this.addMenu(30 | FONT_UNITS, 280, 200, "Medium", "Small", "Tiny");
+        this.m_iWndMsg = this.addWnd(336, 10, 20 | FONT_UNITS, 460, "");
         this.m_iWndPointCmd = this.addMenu(290, 10, 180, "Straight", "Branch", "Close");
         this.m_iWndFormCmd = this.addMenu(290, 10, 180, "Stop", "Pass", "Close");
-        this.m_iWndDiaM = this.addWnd(30 | F, 0, 140, 480, "Timetable");
-        this.m_iWndStationName = this.addWnd(290, 200, 18 | F, 280, "");
-        this.m_iWndStationNameS = this.addWnd(290, 200, 18 | F, 280, "");
-        this.m_iWndStationState = this.addWnd(330, 200, 62 | F, 280, "", "", "", "");
-        this.m_iWndStationCmd = this.addMenu(30 | F, 0, 180, "Rename", "Close");
-        this.m_iWndTrainList = this.addWnd(30 | F, 0, 120 | F, 330, "", "", "", "", "", "", "", "");
-        this.m_iWndTrainCmd = this.addMenu(30 | F, 330, 150, "Place", "Reverse", "Take off", "Sell", "Follow", "State", "Close");
-        this.m_iWndTrainState = this.addWnd(30 | F, 240, 48 | F, 240, "", "", "");
-        this.m_iWndTrainStateB = this.addWnd(80 | F, 240, 48 | F, 240, "", "", "");
-        this.m_iWndBuyTrain = this.addWnd(120, 20, 48 | F, 440, "", "", "");
-        this.m_iWndRank = this.addWnd(140, 40, 48 | F, 400, "", "", "");
+        this.m_iWndDiaM = this.addWnd(30 | FONT_UNITS, 0, 140, 480, "Timetable");
+        this.m_iWndStationName = this.addWnd(290, 200, 18 | FONT_UNITS, 280, "");
+        this.m_iWndStationNameS = this.addWnd(290, 200, 18 | FONT_UNITS, 280, "");
+        this.m_iWndStationState = this.addWnd(330, 200, 62 | FONT_UNITS, 280, "", "", "", "");
+        this.m_iWndStationCmd = this.addMenu(30 | FONT_UNITS, 0, 180, "Rename", "Close");
+        this.m_iWndTrainList = this.addWnd(30 | FONT_UNITS, 0, 120 | FONT_UNITS, 330, "", "", "", "", "", "", "", "");
+        this.m_iWndTrainCmd = this.addMenu(30 | FONT_UNITS, 330, 150, "Place", "Reverse", "Take off", "Sell", "Follow", "State", "Close");
+        this.m_iWndTrainState = this.addWnd(30 | FONT_UNITS, 240, 48 | FONT_UNITS, 240, "", "", "");
+        this.m_iWndTrainStateB = this.addWnd(80 | FONT_UNITS, 240, 48 | FONT_UNITS, 240, "", "", "");
+        this.m_iWndBuyTrain = this.addWnd(120, 20, 48 | FONT_UNITS, 440, "", "", "");
+        this.m_iWndRank = this.addWnd(140, 40, 48 | FONT_UNITS, 400, "", "", "");
         this.m_iWndEntryMain = this.addWnd(0, 0, 480, 480, "Enter the ranking", "Nickname:", "");
         this.m_iWndEntryCmd = this.addMenu(260, 120, 240, "Nickname", "Send", "Cancel");
         this.m_iWndRankResultMain = this.addWnd(0, 0, 480, 480, "", "", "", "", "", "", "", "", "", "", "");
         this.m_iWndRankResultCmd = this.addMenu(400, 120, 240, "Back to title");
-        this.m_iWndYesNo = TUWnd2.add(0, 170, 20 | F, 140, 8240);
+        this.m_iWndYesNo = TUWnd2.add(0, 170, 20 | FONT_UNITS, 140, 8240);
         TUWnd2.m_iaF[this.m_iWndYesNo] = WHITE;
         this.addText(this.m_iWndYesNo, 6, 8, "Yes");
         this.addText(this.m_iWndYesNo, 6, 40, "No");
@@ -188,7 +189,7 @@ internal partial class MainCanvas {
 
     // 毎フレームの処理: キーを調べ、今の画面の操作をし、時計を進める
     public void tick(int ms) {
-        this.m_scanKey(ms);
+        this.scanKey(ms);
         if (MainCanvas.m_b2IME == 0 || MainCanvas.m_b2IME == 3) {
             switch (this.m_iState) {
                 case 2: this.runTitle(); break;
@@ -326,7 +327,7 @@ internal partial class MainCanvas {
 
     // 星印で隠したパスワード
     public void toAsterString(ref J_String a, sbyte[] s) {
-        a = new J_String(new string('*', this.m_strlen(s)));
+        a = new J_String(new string('*', this.strlen(s)));
     }
 
     // 月日時の文字列 (欄の数は画面の幅による)

@@ -56,26 +56,26 @@ class Rail
     /// <returns></returns>
     public static int division(int n, int y, int x)
     {
-        int n_o;
+        int added;
         if (y == m_iFY[n] && x == m_iFX[n])
         {
-            n_o = -1;
+            added = -1;
         }
         else if (y == m_iTY[n] && x == m_iTX[n])
         {
-            n_o = -1;
+            added = -1;
         }
         else
         {
-            n_o = Rail.add(y, x, m_iTY[n], m_iTX[n]);
+            added = Rail.add(y, x, m_iTY[n], m_iTX[n]);
             m_iTY[n] = (short)y;
             m_iTX[n] = (short)x;
 
-            Form.checkRail(n, Rail.length_um(n), n_o);
-            Train.checkRail(n, Rail.length_um(n), n_o);
+            Form.checkRail(n, Rail.length_um(n), added);
+            Train.checkRail(n, Rail.length_um(n), added);
         }
 
-        return n_o;
+        return added;
     }
 
     public static void division(int y, int x)
@@ -94,15 +94,15 @@ class Rail
 
     public static int[] getAllAngle16(int my, int mx)
     {
-        int[] m_n = null;
+        int[] rails = null;
         int[] na = null;
 
-        m_n = searchMP(my, mx);
+        rails = searchMP(my, mx);
 
-        na = new int[m_n.Length * 2];
-        for (int i = 0; i < m_n.Length; i++)
+        na = new int[rails.Length * 2];
+        for (int i = 0; i < rails.Length; i++)
         {
-            int a = getAngle360(m_n[i]);
+            int a = getAngle360(rails[i]);
             na[i * 2] = TUJLib.getAngle16from360(a);
             na[i * 2 + 1] = TUJLib.getAngle16from360((a + 180) % 360);
         }
@@ -121,21 +121,21 @@ class Rail
     /// <returns></returns>
     public static int[] getAll_Region(int fy, int fx, int ty, int tx)
     {
-        int[] rm_n = null;
-        rm_n = TUJLib.composeArray(Rail.getAll_Cross(fy, fx, ty, fx), Rail.getAll_Cross(fy, fx, fy, tx));
-        rm_n = TUJLib.composeArray(Rail.getAll_Cross(fy, tx, ty, tx), rm_n);
-        rm_n = TUJLib.composeArray(Rail.getAll_Cross(ty, fx, ty, tx), rm_n);
+        int[] rails = null;
+        rails = TUJLib.composeArray(Rail.getAll_Cross(fy, fx, ty, fx), Rail.getAll_Cross(fy, fx, fy, tx));
+        rails = TUJLib.composeArray(Rail.getAll_Cross(fy, tx, ty, tx), rails);
+        rails = TUJLib.composeArray(Rail.getAll_Cross(ty, fx, ty, tx), rails);
 
-        return rm_n;
+        return rails;
     }
 
     public static int[] getAll_Cross(int fy, int fx, int ty, int tx)
     {
         int i;
-        int[] gai_n = null;
+        int[] rails = null;
         int j;
 
-        gai_n = new int[size()];
+        rails = new int[size()];
 
         j = 0;
         for (i = 0; i < size(); i++)
@@ -147,13 +147,13 @@ class Rail
 
             if (TUJLib.getCrossOfSegment(fy, fx, ty, tx, m_iFY[i], m_iFX[i], m_iTY[i], m_iTX[i]) != null)
             {
-                gai_n[j] = i;
+                rails[j] = i;
                 j++;
             }
 
         }
 
-        return TUJLib.arrayresize(gai_n, j);
+        return TUJLib.arrayresize(rails, j);
     }
 
     /// <summary>
@@ -377,9 +377,9 @@ class Rail
 
     public static int[] getRailAll(int[] yx)
     {
-        int[] rm_n = getRailAll(yx[0], yx[1]);
+        int[] rails = getRailAll(yx[0], yx[1]);
 
-        return rm_n;
+        return rails;
     }
 
     public static int[] getEndYX(int nb)
@@ -568,13 +568,13 @@ class Rail
     /// <returns></returns>
     public static byte isParallel(int n, int w, int v)
     {
-        int[] wav = null;
-        wav = new int[2];
+        int[] wv = null;
+        wv = new int[2];
 
-        wav[0] = w;
-        wav[1] = v;
+        wv[0] = w;
+        wv[1] = v;
 
-        return TUJLib.isParallel(getVector(n), wav);
+        return TUJLib.isParallel(getVector(n), wv);
     }
 
     public static byte isPointOnLine(int n, int y, int x)
@@ -670,7 +670,7 @@ class Rail
     {
         int j = 0;
         int[] an = null;
-        int x;
+        int cut;
 
         an = new int[256];
 
@@ -689,39 +689,39 @@ class Rail
             }
             int j0 = j;
 
-            x = divisionSegment(i, fy, fx, fy, tx);	// 四角で上の削除対象の線路を区切る
-            if (x != -1)
+            cut = divisionSegment(i, fy, fx, fy, tx);	// 四角で上の削除対象の線路を区切る
+            if (cut != -1)
             {
                 an[j] = i;
                 j++;
-                an[j] = x;
+                an[j] = cut;
                 j++;
             }
 
-            x = divisionSegment(i, fy, fx, ty, fx);  // 四角で左側の削除対象の線路を区切る
-            if (x != -1)
+            cut = divisionSegment(i, fy, fx, ty, fx);  // 四角で左側の削除対象の線路を区切る
+            if (cut != -1)
             {
                 an[j] = i;
                 j++;
-                an[j] = x;
+                an[j] = cut;
                 j++;
             }
 
-            x = divisionSegment(i, fy, tx, ty, tx);	// 四角で右側の削除対象の線路を区切る
-            if (x != -1)
+            cut = divisionSegment(i, fy, tx, ty, tx);	// 四角で右側の削除対象の線路を区切る
+            if (cut != -1)
             {
                 an[j] = i;
                 j++;
-                an[j] = x;
+                an[j] = cut;
                 j++;
             }
 
-            x = divisionSegment(i, ty, fx, ty, tx);	// 四角で下の削除対象の線路を区切る
-            if (x != -1)
+            cut = divisionSegment(i, ty, fx, ty, tx);	// 四角で下の削除対象の線路を区切る
+            if (cut != -1)
             {
                 an[j] = i;
                 j++;
-                an[j] = x;
+                an[j] = cut;
                 j++;
             }
 
@@ -767,17 +767,17 @@ class Rail
 
     public static byte isSetCross(int y, int x, int d)
     {
-        int[] m_n = null;
+        int[] rails = null;
 
-        m_n = getRailAll(y, x);
-        if (m_n == null)
+        rails = getRailAll(y, x);
+        if (rails == null)
         {
             return 0;
         }
 
-        for (int i = 0; i < m_n.Length; i++)
+        for (int i = 0; i < rails.Length; i++)
         {
-            if (TUJLib.diffAngle90(getAngle360(m_n[i]), d) <= 30)
+            if (TUJLib.diffAngle90(getAngle360(rails[i]), d) <= 30)
             {
                 return 0;
             }
@@ -927,21 +927,21 @@ class Rail
     /// <returns></returns>
     public static int searchIndexM(int my, int mx)
     {
-        int[] rm_n = null;
+        int[] rails = null;
 
-        rm_n = searchMP(my, mx);
+        rails = searchMP(my, mx);
 
-        if (rm_n == null)
+        if (rails == null)
         {
             return -1;
         }
 
-        if (rm_n.Length != 1)
+        if (rails.Length != 1)
         {
-            return -rm_n.Length - 1;
+            return -rails.Length - 1;
         }
 
-        return rm_n[0];
+        return rails[0];
     }
 
     /// <summary>
@@ -952,10 +952,10 @@ class Rail
     /// <returns></returns>
     public static int[] searchRailEnd(int y, int x)
     {
-        int[] rm_n = null;
+        int[] rails = null;
         int j;
 
-        rm_n = new int[16];
+        rails = new int[16];
         j = 0;
 
         for (int i = 0; i < size(); i++)
@@ -966,17 +966,17 @@ class Rail
             }
             if (m_iFY[i] == y && m_iFX[i] == x)
             {
-                rm_n[j] = i | 0x4000;
+                rails[j] = i | 0x4000;
                 j++;
             }
             if (m_iTY[i] == y && m_iTX[i] == x)
             {
-                rm_n[j] = i;
+                rails[j] = i;
                 j++;
             }
         }
 
-        return TUJLib.arrayresize(rm_n, j);
+        return TUJLib.arrayresize(rails, j);
     }
 
     public static int[] searchRailEnd(int[] yx)
@@ -998,16 +998,16 @@ class Rail
     {
         int j, i, o;
 
-        int[] gai_n = null;
-        int[] rm_n = null;
+        int[] cell = null;
+        int[] rails = null;
 
-        gai_n = Rail.searchMP(y, x);
-        if (gai_n == null)
+        cell = Rail.searchMP(y, x);
+        if (cell == null)
         {
             return null;
         }
 
-        rm_n = new int[size()];
+        rails = new int[size()];
 
         j = 0;
         for (i = 0; i < size(); i++)
@@ -1021,11 +1021,11 @@ class Rail
                 continue;
             }
 
-            for (o = 0; o < gai_n.Length; o++)
+            for (o = 0; o < cell.Length; o++)
             {
-                if (gai_n[o] == i)
+                if (cell[o] == i)
                 {
-                    rm_n[j] = i;
+                    rails[j] = i;
                     j++;
                 }
             }
@@ -1038,16 +1038,16 @@ class Rail
         }
         else
         {
-            return TUJLib.arrayresize(rm_n, j);
+            return TUJLib.arrayresize(rails, j);
         }
     }
 
     public static int[] searchMP(int my, int mx)
     {
 
-        int[] rm_n = Rail.getAll_Region(my * 64 + 2, mx * 64 + 2, my * 64 + 64 - 2, mx * 64 + 64 - 2);
+        int[] rails = Rail.getAll_Region(my * 64 + 2, mx * 64 + 2, my * 64 + 64 - 2, mx * 64 + 64 - 2);
 
-        return rm_n;
+        return rails;
     }
 
     /// <summary>
@@ -1056,24 +1056,24 @@ class Rail
     public static int searchNext(int nb)
     {
         int[] yx = null;
-        int[] rm_n = null;
+        int[] rails = null;
         yx = Rail.getEndYX(nb);
-        rm_n = searchRailEnd(yx);
+        rails = searchRailEnd(yx);
 
-        if (rm_n.Length == 1)
+        if (rails.Length == 1)
         {
             return -2;
         }
 
-        if (rm_n.Length == 2)
+        if (rails.Length == 2)
         {
-            if ((rm_n[0] & 0x0fff) == (nb & 0x0fff))
+            if ((rails[0] & 0x0fff) == (nb & 0x0fff))
             {
-                return rm_n[1];
+                return rails[1];
             }
             else
             {
-                return rm_n[0];
+                return rails[0];
             }
         }
         else

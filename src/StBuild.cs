@@ -6,20 +6,20 @@ internal class StBuild {
 		if(s == -1) {
 			return -1;
 		}
-		int n2 = 0;
-		while(n2 < size()) {
-			if(m_st[n2] == -1) {
+		int n = 0;
+		while(n < size()) {
+			if(m_st[n] == -1) {
 				break;
 			}
-			n2 = n2 + 1;
+			n = n + 1;
 		}
-		if(n2 == size()) {
-			resize(n2 + 1);
+		if(n == size()) {
+			resize(n + 1);
 		}
-		m_st[n2] = (short)s;
-		m_my[n2] = (short)y;
-		m_mx[n2] = (short)x;
-		return n2;
+		m_st[n] = (short)s;
+		m_my[n] = (short)y;
+		m_mx[n] = (short)x;
+		return n;
 	}
 	public static void changeStation(int f,int t) {
 		int i = 0;

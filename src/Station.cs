@@ -20,7 +20,7 @@ internal partial class Station {
 		return c;
 	}
 	public static J_String getName(int n) {
-		J_String c = new J_String(m_sName,n * 18,TUJLib.m_strlen(m_sName,n * 18,18));
+		J_String c = new J_String(m_sName,n * 18,TUJLib.strlen(m_sName,n * 18,18));
 		return c;
 	}
 	public static J_String getName_Form(int n) {
@@ -28,15 +28,15 @@ internal partial class Station {
 		return c;
 	}
 	public static int getStIndexNeighbor(int my,int mx) {
-		int[] A = null;
-		A = searchStIndexNeighbor(my,mx);
+		int[] neighbors = null;
+		neighbors = searchStIndexNeighbor(my,mx);
 		int n;
-		if(A == null) {
+		if(neighbors == null) {
 			n = add(my,mx);
-		} else if(A.Length != 1) {
+		} else if(neighbors.Length != 1) {
 			n = integrate(my,mx);
 		} else {
-			n = A[0];
+			n = neighbors[0];
 		}
 		return n;
 	}

@@ -460,15 +460,15 @@ internal class TUJLib
     // 中心点とベクトルと長さから直線を求める
     public static int[] getLine_CenterVectorLen(int y, int x, int w, int v, int l)
     {
-        int[] result = null, result2 = null;
+        int[] result = null, vec = null;
 
         result = null;
-        result2 = getVector_Len(w, v, l);
+        vec = getVector_Len(w, v, l);
         result = new int[4];
-        result[0] = (int)(y + result2[0]);
-        result[1] = (int)(x + result2[1]);
-        result[2] = (int)(y - result2[0]);
-        result[3] = (int)(x - result2[1]);
+        result[0] = (int)(y + vec[0]);
+        result[1] = (int)(x + vec[1]);
+        result[2] = (int)(y - vec[0]);
+        result[3] = (int)(x - vec[1]);
         { 
             int[] return_getLine_CenterVectorLen = result;
             return return_getLine_CenterVectorLen; }
@@ -477,12 +477,12 @@ internal class TUJLib
     // 中心点とベクトルと長さと幅から四角形を求める
     public static int[] getPolygon_CenterVectorLenD(int y, int x, int w, int v, int l, int d)
     {
-        int[] result = null;
+        int[] line = null;
         int[] return_getPolygon_CenterVectorLenD;
 
-        result = null;
-        result = getLine_CenterVectorLen(y, x, w, v, l);
-        return_getPolygon_CenterVectorLenD = getPolygon_LineD(result[0], result[1], result[2], result[3], d);
+        line = null;
+        line = getLine_CenterVectorLen(y, x, w, v, l);
+        return_getPolygon_CenterVectorLenD = getPolygon_LineD(line[0], line[1], line[2], line[3], d);
         return return_getPolygon_CenterVectorLenD;
     }
 
@@ -493,29 +493,29 @@ internal class TUJLib
 
         result = new int[8];
         {
-            int len, xlen, x, ylen, dd, x2;
+            int dx2, dy2, l2, dy, dd, dx;
             int[] return_getPolygon_LineD;
 
-            x2 = (int)(x1 - x0);
-            ylen = (int)(y1 - y0);
+            dx = (int)(x1 - x0);
+            dy = (int)(y1 - y0);
             dd = (int)(d * d);
-            len = (int)(x2 * x2);
-            xlen = (int)(ylen * ylen);
-            x = (int)len + xlen;
-            if (x == 0) {
+            dx2 = (int)(dx * dx);
+            dy2 = (int)(dy * dy);
+            l2 = (int)dx2 + dy2;
+            if (l2 == 0) {
                 return_getPolygon_LineD = null;
             } else {
-                x = (int)x * 2;
-                ylen = (int)(Math.sqrt(((int)(((int)(xlen * dd)) + x)) / (int)((int)x * 2)) * getSign(ylen));
-                x2 = (int)(Math.sqrt(((int)(((int)(len * dd)) + x)) / (int)((int)x * 2)) * getSign(x2));
-                result[0] = (int)(y0 - x2);
-                result[1] = (int)(x0 + ylen);
-                result[2] = (int)(y0 + x2);
-                result[3] = (int)(x0 - ylen);
-                result[4] = (int)(y1 + x2);
-                result[5] = (int)(x1 - ylen);
-                result[6] = (int)(y1 - x2);
-                result[7] = (int)(x1 + ylen);
+                l2 = (int)l2 * 2;
+                dy = (int)(Math.sqrt(((int)(((int)(dy2 * dd)) + l2)) / (int)((int)l2 * 2)) * getSign(dy));
+                dx = (int)(Math.sqrt(((int)(((int)(dx2 * dd)) + l2)) / (int)((int)l2 * 2)) * getSign(dx));
+                result[0] = (int)(y0 - dx);
+                result[1] = (int)(x0 + dy);
+                result[2] = (int)(y0 + dx);
+                result[3] = (int)(x0 - dy);
+                result[4] = (int)(y1 + dx);
+                result[5] = (int)(x1 - dy);
+                result[6] = (int)(y1 - dx);
+                result[7] = (int)(x1 + dy);
                 return_getPolygon_LineD = result;
             }
             return return_getPolygon_LineD;
@@ -654,33 +654,33 @@ internal class TUJLib
     public static long[] getCrossOfSegment(int fy0, int fx0, int ty0, int tx0, int fy1, int fx1, int ty1, int tx1)
     {
         long[] result = null, return_getCrossOfSegment = null;
-        int[] result2 = null, result3 = null;
+        int[] line0 = null, line1 = null;
 
-        result2 = null;
-        result3 = null;
+        line0 = null;
+        line1 = null;
         result = null;
-        result2 = getLineEquation_point(fy0, fx0, ty0, tx0);
-        result3 = getLineEquation_point(fy1, fx1, ty1, tx1);
-        result = getPointOfIntersection(result2, result3);
+        line0 = getLineEquation_point(fy0, fx0, ty0, tx0);
+        line1 = getLineEquation_point(fy1, fx1, ty1, tx1);
+        result = getPointOfIntersection(line0, line1);
         if (result == null) {
             return_getCrossOfSegment = null;
         } else {
-            int cy_0, cx_0, a0, cy_1, cx_1, rr_0;
+            int cy_0, cx_0, r0, cy_1, cx_1, r1;
             cy_0 = (int)((int)(fy0 + ty0) / 2);
             cx_0 = (int)((int)(fx0 + tx0) / 2);
-            a0 = getLength(cy_0, cx_0, fy0, fx0);
+            r0 = getLength(cy_0, cx_0, fy0, fx0);
             cy_1 = (int)((int)(fy1 + ty1) / 2);
             cx_1 = (int)((int)(fx1 + tx1) / 2);
-            rr_0 = getLength(cy_1, cx_1, fy1, fx1);
+            r1 = getLength(cy_1, cx_1, fy1, fx1);
             if (result[0] == 0)
             {
                 return_getCrossOfSegment = null;
-                if (result2[2] == result3[2])
+                if (line0[2] == line1[2])
                 {
-                    if (isPointInCircle(fy1, fx1, cy_0, cx_0, a0) != 0
-                        || isPointInCircle(ty1, tx1, cy_0, cx_0, a0) != 0
-                        || isPointInCircle(fy0, fx0, cy_1, cx_1, rr_0) != 0
-                        || isPointInCircle(ty0, tx0, cy_1, cx_1, rr_0) != 0)
+                    if (isPointInCircle(fy1, fx1, cy_0, cx_0, r0) != 0
+                        || isPointInCircle(ty1, tx1, cy_0, cx_0, r0) != 0
+                        || isPointInCircle(fy0, fx0, cy_1, cx_1, r1) != 0
+                        || isPointInCircle(ty0, tx0, cy_1, cx_1, r1) != 0)
                     {
                         return_getCrossOfSegment = result;
                     }
@@ -692,11 +692,11 @@ internal class TUJLib
                 int cy, cx;
                 cy = (int)(result[1] / result[0]);
                 cx = (int)(result[2] / result[0]);
-                if (isPointInCircle(cy, cx, cy_0, cx_0, a0) == 0)
+                if (isPointInCircle(cy, cx, cy_0, cx_0, r0) == 0)
                 {
                     return_getCrossOfSegment = null;
                 }
-                else if (isPointInCircle(cy, cx, cy_1, cx_1, rr_0) == 0)
+                else if (isPointInCircle(cy, cx, cy_1, cx_1, r1) == 0)
                 {
                     return_getCrossOfSegment = null;
                 }
@@ -856,7 +856,7 @@ internal class TUJLib
         return return_isPointOnLine;
     }
 
-    public static int m_strlen(sbyte[] a, int off, int len)
+    public static int strlen(sbyte[] a, int off, int len)
     {
         int i;
         int return_m_strlen;
@@ -1060,13 +1060,13 @@ internal class Vector3D
     }
     public void cross(Vector3D v)
     {
-        float y, z, tmp;
-        tmp = m_x;
-        z = m_y;
-        y = m_z;
-        m_x = (float)((z * v.m_z) - (y * v.m_y));
-        m_y = (float)((y * v.m_x) - (tmp * v.m_z));
-        m_z = (float)((tmp * v.m_y) - (z * v.m_x));
+        float z, y, x;
+        x = m_x;
+        y = m_y;
+        z = m_z;
+        m_x = (float)((y * v.m_z) - (z * v.m_y));
+        m_y = (float)((z * v.m_x) - (x * v.m_z));
+        m_z = (float)((x * v.m_y) - (y * v.m_x));
     }
     public float getX()
     {
@@ -1226,17 +1226,17 @@ internal class Primitive : DrawableObject3D
     }
     public static void normalize(int[] ary, int index)
     {
-        long tmp, x, z;
+        long x, y, z;
         float norm;
-        tmp = ary[index];
-        x = ary[index + 1];
+        x = ary[index];
+        y = ary[index + 1];
         z = ary[index + 2];
 
-        norm = tmp * tmp + x * x + z * z;
+        norm = x * x + y * y + z * z;
         norm = (float)(Math.sqrt((float)(0x1000000 / norm)));
 
-        ary[index] = (int)((float)tmp * norm);
-        ary[index + 1] = (int)((float)x * norm);
+        ary[index] = (int)((float)x * norm);
+        ary[index + 1] = (int)((float)y * norm);
         ary[index + 2] = (int)((float)z * norm);
     }
     public int size()

@@ -39,15 +39,15 @@ internal class TUWnd {
 		return n;
 	}
 	public static void put(int n) {
-		int A = m_iaY[n];
-		int B = m_iaX[n];
+		int y = m_iaY[n];
+		int x = m_iaX[n];
 		if(m_iaC[n] >= 0) {
 			m_tug.setColor(m_iaC[n]);
-			m_tug.m_g.fillRect(B,A,m_iaV[n],m_iaW[n]);
+			m_tug.m_g.fillRect(x,y,m_iaV[n],m_iaW[n]);
 		}
 		int i = 0;
 		while(i < 256 && getText(n,i) != -1) {
-			TUW_Text.put(getText(n,i),A,B,m_iaC[n]);
+			TUW_Text.put(getText(n,i),y,x,m_iaC[n]);
 			i = i + 1;
 		}
 	}

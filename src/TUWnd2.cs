@@ -50,10 +50,10 @@ internal class TUWnd2 : TUWnd {
 		while(i < 256) {
 			int nt = n * 256 + i;
 			if(TUWnd.m_iaT[nt] == -1) {
-				int u;
-				int u5 = 12 | 1 << 13;
-				u = s.getBytes().Length * 6 | 1 << 13;
-				TUWnd.m_iaT[nt] = TUW_Text2.add(y,x,u5,u,fc,bc,s);
+				int v;
+				int w = 12 | 1 << 13;
+				v = s.getBytes().Length * 6 | 1 << 13;
+				TUWnd.m_iaT[nt] = TUW_Text2.add(y,x,w,v,fc,bc,s);
 				break;
 			}
 			i = i + 1;
@@ -69,9 +69,9 @@ internal class TUWnd2 : TUWnd {
 	}
 	public static void cmdUp(int n) {
 		swapTextColor(n);
-		int h = m_ia2Pos[n];
+		int prev = m_ia2Pos[n];
 		m_ia2Pos[n] = m_ia2Pos[n] - 1;
-		if(h == 0) {
+		if(prev == 0) {
 			m_ia2Pos[n] = TUWnd.getTextCount(n) - 1;
 		}
 		swapTextColor(n);
@@ -82,18 +82,18 @@ internal class TUWnd2 : TUWnd {
 	public static void put(int n) {
 		TUWnd.put(n);
 		if(m_iaF[n] != -1) {
-			int A;
-			int B;
-			int C;
+			int y;
+			int x;
+			int w;
 			int v = TUWnd.m_iaV[n];
-			C = TUWnd.m_iaW[n];
-			B = TUWnd.m_iaX[n];
-			A = TUWnd.m_iaY[n];
+			w = TUWnd.m_iaW[n];
+			x = TUWnd.m_iaX[n];
+			y = TUWnd.m_iaY[n];
 			TUWnd.m_tug.setColor(m_iaF[n]);
-			TUWnd.m_tug.m_g.drawLine(B + 2,A + 1,B + v - 3,A + 1);
-			TUWnd.m_tug.m_g.drawLine(B + 1,A + 2,B + 1,A + C - 3);
-			TUWnd.m_tug.m_g.drawLine(B + v - 2,A + 2,B + v - 2,A + C - 3);
-			TUWnd.m_tug.m_g.drawLine(B + 2,A + C - 2,B + v - 3,A + C - 2);
+			TUWnd.m_tug.m_g.drawLine(x + 2,y + 1,x + v - 3,y + 1);
+			TUWnd.m_tug.m_g.drawLine(x + 1,y + 2,x + 1,y + w - 3);
+			TUWnd.m_tug.m_g.drawLine(x + v - 2,y + 2,x + v - 2,y + w - 3);
+			TUWnd.m_tug.m_g.drawLine(x + 2,y + w - 2,x + v - 3,y + w - 2);
 		}
 	}
 	public static void setTextFont(int n) {
@@ -119,14 +119,14 @@ internal class TUWnd2 : TUWnd {
 		TUW_Text2._wm_size(y,x);
 	}
 	public static void _wm_size_main(int n) {
-		int A;
-		int B;
-		int C;
-		int D = m_iaVY[n] & 4095;
+		int v;
+		int w;
+		int x;
+		int y = m_iaVY[n] & 4095;
 		if((m_iaVY[n] & 1 << 13) != 0) {
-			TUWnd.m_iaY[n] = D * TUW_Text2.m_iFont / 12;
+			TUWnd.m_iaY[n] = y * TUW_Text2.m_iFont / 12;
 		} else {
-			TUWnd.m_iaY[n] = D * m_iRY / 480;
+			TUWnd.m_iaY[n] = y * m_iRY / 480;
 		}
 		if((m_iaVY[n] & 1 << 12) != 0) {
 			TUWnd.m_iaY[n] = -TUWnd.m_iaY[n];
@@ -134,11 +134,11 @@ internal class TUWnd2 : TUWnd {
 		if((m_iaVY[n] & 1 << 14) != 0) {
 			TUWnd.m_iaY[n] = TUWnd.m_iaY[n] + m_iRY / 2;
 		}
-		C = m_iaVX[n] & 4095;
+		x = m_iaVX[n] & 4095;
 		if((m_iaVX[n] & 1 << 13) != 0) {
-			TUWnd.m_iaX[n] = C * TUW_Text2.m_iFont / 12;
+			TUWnd.m_iaX[n] = x * TUW_Text2.m_iFont / 12;
 		} else {
-			TUWnd.m_iaX[n] = C * m_iRX / 480;
+			TUWnd.m_iaX[n] = x * m_iRX / 480;
 		}
 		if((m_iaVX[n] & 1 << 12) != 0) {
 			TUWnd.m_iaX[n] = -TUWnd.m_iaX[n];
@@ -146,41 +146,41 @@ internal class TUWnd2 : TUWnd {
 		if((m_iaVX[n] & 1 << 14) != 0) {
 			TUWnd.m_iaX[n] = TUWnd.m_iaX[n] + m_iRX / 2;
 		}
-		B = m_iaVW[n] & 4095;
+		w = m_iaVW[n] & 4095;
 		if((m_iaVW[n] & 1 << 13) != 0) {
-			TUWnd.m_iaW[n] = B * TUW_Text2.m_iFont / 12;
+			TUWnd.m_iaW[n] = w * TUW_Text2.m_iFont / 12;
 		} else {
-			TUWnd.m_iaW[n] = B * m_iRY / 480;
+			TUWnd.m_iaW[n] = w * m_iRY / 480;
 		}
-		A = m_iaVV[n] & 4095;
+		v = m_iaVV[n] & 4095;
 		if((m_iaVV[n] & 1 << 13) != 0) {
-			TUWnd.m_iaV[n] = A * TUW_Text2.m_iFont / 12;
+			TUWnd.m_iaV[n] = v * TUW_Text2.m_iFont / 12;
 		} else {
-			TUWnd.m_iaV[n] = A * m_iRX / 480;
+			TUWnd.m_iaV[n] = v * m_iRX / 480;
 		}
 	}
 	public static byte cmdSet(int n,int y,int x) {
-		byte B;
+		byte r;
 		if(y < TUWnd.m_iaY[n]) {
-			B = 0;
+			r = 0;
 		} else if(y >= TUWnd.m_iaY[n] + TUWnd.m_iaW[n]) {
-			B = 0;
+			r = 0;
 		} else if(x < TUWnd.m_iaX[n]) {
-			B = 0;
+			r = 0;
 		} else if(x >= TUWnd.m_iaX[n] + TUWnd.m_iaV[n]) {
-			B = 0;
+			r = 0;
 		} else {
-			int z = searchTextIndex(n,y,x);
-			if(z == -1 || z == m_ia2Pos[n]) {
-				B = 0;
+			int i = searchTextIndex(n,y,x);
+			if(i == -1 || i == m_ia2Pos[n]) {
+				r = 0;
 			} else {
 				swapTextColor(n);
-				m_ia2Pos[n] = z;
+				m_ia2Pos[n] = i;
 				swapTextColor(n);
-				B = 1;
+				r = 1;
 			}
 		}
-		return B;
+		return r;
 	}
 	public static int searchTextIndex(int n,int y,int x) {
 		int i = 0;
