@@ -1318,7 +1318,7 @@ internal partial class MainCanvas : Canvas {
                     this.m_iYesNoY = this.m_iYesNoY + 1;
                 }
                 if (this.m_iYesNoY == 0) {
-                    TUWnd.setTextFC(this.m_iWndYesNo, 1 - TUWnd2.m_ia2Pos[this.m_iWndYesNo], 16777215);
+                    TUWnd.setTextFC(this.m_iWndYesNo, 1 - TUWnd2.m_ia2Pos[this.m_iWndYesNo], WHITE);
                     TUWnd.swapTextColor(this.m_iWndYesNo, TUWnd2.m_ia2Pos[this.m_iWndYesNo]);
                 }
                 else {
@@ -1379,7 +1379,7 @@ internal partial class MainCanvas : Canvas {
                 if (TUWnd2.m_ia2Pos[this.m_iWndYesNo] != 0) {
                     return 0;
                 }
-                TUWnd.setTextFC(this.m_iWndYesNo, 1 - TUWnd2.m_ia2Pos[this.m_iWndYesNo], 16777215);
+                TUWnd.setTextFC(this.m_iWndYesNo, 1 - TUWnd2.m_ia2Pos[this.m_iWndYesNo], WHITE);
                 this.m_iYesNoY = 0;
             }
             this.m_bYesNo = 0;
@@ -1391,7 +1391,7 @@ internal partial class MainCanvas : Canvas {
             }
             else {
                 TUWnd.swapTextColor(iWnd, this.m_iYesNoY + 2);
-                TUWnd.setTextFC(this.m_iWndYesNo, 1 - TUWnd2.m_ia2Pos[this.m_iWndYesNo], 16777215);
+                TUWnd.setTextFC(this.m_iWndYesNo, 1 - TUWnd2.m_ia2Pos[this.m_iWndYesNo], WHITE);
                 if (bSub != 0) {
                     this.m_iYesNoY = 0;
                 }
@@ -1532,8 +1532,8 @@ internal partial class MainCanvas : Canvas {
     }
 
     public Group createGroup_main(int no, int[] ia, int clr) {
-        this.m_praBuilding[no * 2] = this.createPrimitive(ia, clr, 3);
-        this.m_praBuilding[no * 2 + 1] = this.createPrimitive(ia, clr, 4);
+        this.m_praBuilding[no * 2] = this.createPrimitive(ia, clr, Primitive.PRIMITIVE_TRIANGLES);
+        this.m_praBuilding[no * 2 + 1] = this.createPrimitive(ia, clr, Primitive.PRIMITIVE_QUADS);
         Group group = new Group();
         if (this.m_praBuilding[no * 2] != null) {
             group.addElement(this.m_praBuilding[no * 2]);
@@ -1548,7 +1548,7 @@ internal partial class MainCanvas : Canvas {
         int verts;
         Primitive result;
         int count = 0;
-        if (type == 3) {
+        if (type == Primitive.PRIMITIVE_TRIANGLES) {
             verts = 3;
         }
         else {
@@ -1564,7 +1564,7 @@ internal partial class MainCanvas : Canvas {
             result = null;
         }
         else {
-            Primitive prim = new Primitive(type, 2560, count);
+            Primitive prim = new Primitive(type, Primitive.COLOR_PER_FACE | Primitive.NORMAL_PER_FACE, count);
             int[] vertex = prim.getVertexArray();
             int[] colors = prim.getColorArray();
             int face = 0;
@@ -1595,7 +1595,7 @@ internal partial class MainCanvas : Canvas {
 
     public void createNormalArray(Primitive pr) {
         int stride = 12;
-        if (pr.getPrimitiveType() == 3) {
+        if (pr.getPrimitiveType() == Primitive.PRIMITIVE_TRIANGLES) {
             stride = 9;
         }
         int[] normals = pr.getNormalArray();
@@ -2530,7 +2530,7 @@ internal partial class MainCanvas : Canvas {
                         this.develop();
                         this.putDT();
                     }
-                    if (this.m_la[0] == 165542400000L || advanced != chunk) {
+                    if (this.m_la[0] == END_TIME || advanced != chunk) {
                         break;
                     }
                 } while (ms > done);
@@ -2551,13 +2551,13 @@ internal partial class MainCanvas : Canvas {
     public void getTimeString_main(ref J_String a, Calendar c) {
         int width = this.getTextWidth();
         if (width >= 25) {
-            this.createTimeString(ref a, c.@get(4), c.@get(5), c.@get(6), c.@get(7));
+            this.createTimeString(ref a, c.@get(Calendar.YEAR), c.@get(Calendar.MONTH), c.@get(Calendar.DAY_OF_MONTH), c.@get(Calendar.HOUR_OF_DAY));
         }
         else if (width >= 23) {
-            this.createTimeString(ref a, c.@get(4), c.@get(5), c.@get(6));
+            this.createTimeString(ref a, c.@get(Calendar.YEAR), c.@get(Calendar.MONTH), c.@get(Calendar.DAY_OF_MONTH));
         }
         else {
-            this.createTimeString(ref a, c.@get(4), c.@get(5));
+            this.createTimeString(ref a, c.@get(Calendar.YEAR), c.@get(Calendar.MONTH));
         }
         return;
     }
@@ -2910,8 +2910,8 @@ internal partial class MainCanvas : Canvas {
         this.m_trans.lookAt(eye, target, up);
         g3d.setTransform(this.m_trans);
         Light ambient = new Light();
-        ambient.setMode(128);
-        ambient.setColor(16777215);
+        ambient.setMode(Light.AMBIENT);
+        ambient.setColor(WHITE);
         ambient.setIntensity(4f);
         g3d.addLight(ambient, null);
         int fromNoon = (int)(this.m_la[0] % 86400000L);
@@ -2919,8 +2919,8 @@ internal partial class MainCanvas : Canvas {
         int daylight = 32400000 - this.abs(fromNoon);
         if (daylight > 3600000) {
             Light sun = new Light();
-            sun.setMode(129);
-            sun.setColor(16777215);
+            sun.setMode(Light.DIRECTIONAL);
+            sun.setColor(WHITE);
             sun.setIntensity((float)(0.8199999928474426 - 3.24e+07 / (float)daylight / 11d));
             sun.setVector(new Vector3D((float)(-(float)fromNoon / 1000d / 60d / 60d), 2f, -3f));
             g3d.addLight(sun, null);
@@ -3184,7 +3184,7 @@ internal partial class MainCanvas : Canvas {
 
     public void putDiaGraduation() {
         int left = TUWnd.m_iaX[this.m_iWndDiaM] + this.m_iDiaSizeX * 3;
-        this.m_tug.setColor(16777215);
+        this.m_tug.setColor(WHITE);
         for (int half = 0; half < 2; half++) {
             int top = TUWnd.m_iaY[this.m_iWndDiaM] + this.getFontSize() + this.m_iDiaSizeY + this.m_iDiaSizeY * half * 10;
             for (int dy = 0; dy <= this.m_iDiaSizeY * 4; dy = dy + this.m_iDiaSizeY * 4) {

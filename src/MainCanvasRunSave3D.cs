@@ -197,7 +197,7 @@ internal partial class MainCanvas {
         this.m_prSea = this.createQuad(-4096, -4096, 15360 + 8192, 15360 + 8192, -2, 2113696);
         this.m_praGround = new Primitive[900];
         for (int i = 0; i < 900; i++) {
-            this.m_praGround[i] = new Primitive(4, 2560, 64);
+            this.m_praGround[i] = new Primitive(Primitive.PRIMITIVE_QUADS, Primitive.COLOR_PER_FACE | Primitive.NORMAL_PER_FACE, 64);
             int[] v = this.m_praGround[i].getVertexArray();
             for (int k = 0; k < 64; k++) {
                 int x = (i % 30 * 8 + k % 8) * 64;
@@ -212,21 +212,21 @@ internal partial class MainCanvas {
         for (int i = 0; i < 24; i++) {
             this.m_graBuilding[i] = this.createGroup_main(i, this.createBox(24, 24, 16 + i % 12 * 12), this.getMapClr(i + 9));
         }
-        this.m_prPlatform = this.createPrimitive(this.createBox(30, 30, 8), 12599360, 4);
-        this.m_prTrain = this.createPrimitive(this.createBox(32, 10, 12), 16711680, 4);
+        this.m_prPlatform = this.createPrimitive(this.createBox(30, 30, 8), 12599360, Primitive.PRIMITIVE_QUADS);
+        this.m_prTrain = this.createPrimitive(this.createBox(32, 10, 12), 16711680, Primitive.PRIMITIVE_QUADS);
         this.m_prRail = this.createQuad(-32, -4, 32, 4, 1, 12632256);
         this.m_prSelectRegion = this.createQuad(0, 0, 64, 64, 2, 6710886);
-        this.m_prArrow = new Primitive(3, 2560, 1);
+        this.m_prArrow = new Primitive(Primitive.PRIMITIVE_TRIANGLES, Primitive.COLOR_PER_FACE | Primitive.NORMAL_PER_FACE, 1);
         int[] a = { 48, 0, 4, -16, 16, 4, -16, -16, 4 };
         Array.Copy(a, this.m_prArrow.getVertexArray(), 9);
         this.m_prArrow.getColorArray()[0] = 16711680;
         this.createNormalArray(this.m_prArrow);
-        this.m_prCursorP = new Primitive(3, 2560, 1);
-        this.m_prCursorW = new Primitive(2, 0, 12);
+        this.m_prCursorP = new Primitive(Primitive.PRIMITIVE_TRIANGLES, Primitive.COLOR_PER_FACE | Primitive.NORMAL_PER_FACE, 1);
+        this.m_prCursorW = new Primitive(Primitive.PRIMITIVE_LINES, Primitive.NORMAL_NONE, 12);
     }
 
     public Primitive createQuad(int x0, int y0, int x1, int y1, int z, int clr) {
-        Primitive p = new Primitive(4, 2560, 1);
+        Primitive p = new Primitive(Primitive.PRIMITIVE_QUADS, Primitive.COLOR_PER_FACE | Primitive.NORMAL_PER_FACE, 1);
         int[] q = { x0, y0, z, x1, y0, z, x1, y1, z, x0, y1, z };
         Array.Copy(q, p.getVertexArray(), 12);
         p.getColorArray()[0] = clr;

@@ -43,7 +43,7 @@ internal partial class Station {
 	public static int integrate(int my,int mx) {
 		int[] v = null;
 		v = searchStIndexNeighbor(my,mx);
-		int min = 2147483647;
+		int min = int.MaxValue;
 		int i = 0;
 		while(i < v.Length) {
 			if(min > v[i]) {

@@ -1001,13 +1001,13 @@ internal partial class Graphics
             m_hDCC = Module1.CreateCompatibleDC(m_hDCO);
             m_hBMP = Module1.CreateCompatibleBitmap(m_hDCO, (int)m_iSizeX, (int)m_iSizeY);
             Module1.SelectObject(m_hDCC, m_hBMP);
-            Module1.BitBlt(m_hDCC, 0, 0, m_iSizeX, m_iSizeY, m_hDC, 0, 0, 0xcc0020);
+            Module1.BitBlt(m_hDCC, 0, 0, m_iSizeX, m_iSizeY, m_hDC, 0, 0, Module1.SRCCOPY);
         }
         m_hDC = m_hDCC;
     }
     public virtual unsafe void unlock(byte forced)
     {
-        Module1.BitBlt(m_hDCO, 0, 0, m_iSizeX, m_iSizeY, m_hDC, 0, 0, 0xcc0020);
+        Module1.BitBlt(m_hDCO, 0, 0, m_iSizeX, m_iSizeY, m_hDC, 0, 0, Module1.SRCCOPY);
         m_hDC = m_hDCO;
     }
     public void setColor(int c)
@@ -1128,7 +1128,7 @@ internal class Transform
 }
 internal class Light
 {
-    public static int AMBIENT = 128, DIRECTIONAL = 129;
+    public const int AMBIENT = 128, DIRECTIONAL = 129;
     public readonly Vector3D m_v = new Vector3D();
     public int m_iMode;
     public float m_fIntensity;
@@ -1153,7 +1153,7 @@ internal class Light
 }
 internal class Object3D
 {
-    public static int TYPE_PRIMITIVE = 6, TYPE_GROUP = 7;
+    public const int TYPE_PRIMITIVE = 6, TYPE_GROUP = 7;
     public int m_iType;
 
 }
@@ -1164,34 +1164,34 @@ internal class DrawableObject3D : Object3D
 }
 internal class Primitive : DrawableObject3D
 {
-    public static int PRIMITIVE_LINES = 2, PRIMITIVE_TRIANGLES = 3, PRIMITIVE_QUADS = 4;
-    public static int COLOR_PER_PRIMITIVE = 1024, COLOR_PER_FACE = 2048;
-    public static int NORMAL_NONE = 0, NORMAL_PER_FACE = 512;
+    public const int PRIMITIVE_LINES = 2, PRIMITIVE_TRIANGLES = 3, PRIMITIVE_QUADS = 4;
+    public const int COLOR_PER_PRIMITIVE = 1024, COLOR_PER_FACE = 2048;
+    public const int NORMAL_NONE = 0, NORMAL_PER_FACE = 512;
     public int m_iPrimitiveType;
     public Primitive(int type, int param, int n)
     {
         int type_= type;
         this.m_iPrimitiveType = (int)type_;
         m_iCnt = n;
-        m_iType = 6;
+        m_iType = TYPE_PRIMITIVE;
         switch (type_)
         {
-            case 2:
+            case PRIMITIVE_LINES:
                 this.m_color = new int[n];
                 this.m_vertex = new int[n * 6];
                 break;
-            case 3:
+            case PRIMITIVE_TRIANGLES:
                 this.m_color = new int[n];
                 this.m_vertex = new int[n * 9];
-                if ((param & 512) != 0)
+                if ((param & NORMAL_PER_FACE) != 0)
                 {
                     this.m_normal = new int[n * 3];
                 }
                 break;
-            case 4:
+            case PRIMITIVE_QUADS:
                 this.m_color = new int[n];
                 this.m_vertex = new int[n * 12];
-                if ((param & 512) != 0)
+                if ((param & NORMAL_PER_FACE) != 0)
                 {
                     this.m_normal = new int[n * 3];
                 }
@@ -1253,7 +1253,7 @@ internal class Group : DrawableObject3D
     {
         m_oa = new Object3D[256];
         m_iNum = 0;
-        this.m_iType = 7;
+        this.m_iType = TYPE_GROUP;
     }
     public void addElement(Object3D obj)
     {
@@ -1314,10 +1314,10 @@ internal partial class Graphics3D
         int obj_m_iType = obj.m_iType;
         switch (obj_m_iType)
         {
-            case 6:
+            case Object3D.TYPE_PRIMITIVE:
                 renderObject3D_Primitive((Primitive)(obj), transform);
                 break;
-            case 7:
+            case Object3D.TYPE_GROUP:
                 group = (Group)(obj);
                 for (i = 0; i < group.getNumElements(); i++)
                 {

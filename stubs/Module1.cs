@@ -37,7 +37,7 @@ internal static unsafe partial class Module1
         public int x, y;
     }
 
-    private const uint SRCCOPY = 0xCC0020;
+    public const uint SRCCOPY = 0xCC0020;
     private static readonly object locker = new object();
     private static readonly Dictionary<long, object> handles = new Dictionary<long, object>();
     private static long nextId;
