@@ -26,9 +26,7 @@ internal class TUJLib
         }
         b = arrayresize(a, n);
         b[n - 1] = v;
-        {
-            int[] return__arrayadd = b;
-            return return__arrayadd;}
+        return b;
     }
     public static long[] arrayadd(long[] a, long[] b)
     {
@@ -67,12 +65,10 @@ internal class TUJLib
 
         result = new int[length];
         i = 0;
-        //ループ開始　○
         while (i < length) {
             result[i] = v;
             i++;
         }
-        //ループ終了　○
         int copyN;
         if (src != null) {
             if (length < src.Length) {
@@ -82,16 +78,11 @@ internal class TUJLib
             }
             JSystem.arraycopy(src, 0, result, 0, copyN);
         }
-        {
-            int[] return__arrayresize = result;
-            return return__arrayresize;}
+        return result;
     }
     public static int[] arrayresize(int[] src, int length)
     {
-        int[] return__arrayresize;
-        int[] result = arrayresize(src, length, 0);
-        return__arrayresize = result;
-        return return__arrayresize;
+        return arrayresize(src, length, 0);
     }
     public static long[] arrayresize(long[] src, int length, long v)
     {
@@ -99,12 +90,10 @@ internal class TUJLib
         long[] result = null;
         result = new long[length];
         i = 0;
-        //ループ開始　○
         while (i < length) {
             result[i] = v;
             i++;
         }
-        //ループ終了　○
         int copyN;
         if (src != null) {
             if (length < src.Length) {
@@ -114,16 +103,11 @@ internal class TUJLib
             }
             JSystem.arraycopy(src, 0, result, 0, copyN);
         }
-        {
-            long[] return__arrayresize = result;
-            return return__arrayresize;}
+        return result;
     }
     public static long[] arrayresize(long[] src,int length)
     {
-        long[] return__arrayresize;
-        long[] result = arrayresize(src, length, 0L);
-        return__arrayresize = result;
-        return return__arrayresize;
+        return arrayresize(src, length, 0L);
     }
     public static int[] resizeArray(int[] src, int length, int v)
     {
@@ -132,12 +116,10 @@ internal class TUJLib
         
         result = new int[length];
         i = 0;
-        //ループ開始　○
         while (i < length) {
             result[i] = v;
             i++;
         }
-        //ループ終了　○
         int copyN;
         if (src != null) {
             if (length < src.Length) {
@@ -147,16 +129,11 @@ internal class TUJLib
             }
             JSystem.arraycopy(src, 0, result, 0, copyN);
         }
-        {
-            int[] return_resizeArray = result;
-            return return_resizeArray;}
+        return result;
     }
     public static int[] resizeArray(int[] src, int length)
     {
-        int[] return_resizeArray;
-        int[] result = resizeArray(src, length, 0);
-        return_resizeArray = result;
-        return return_resizeArray;
+        return resizeArray(src, length, 0);
     }
     public static short[] arrayresize(short[] src, int length, int v)
     {
@@ -165,12 +142,10 @@ internal class TUJLib
 
         result = new short[length];
         i = 0;
-        //ループ開始　○
         while (i < length) {
             result[i] = (short)v;
             i++;
         }
-        //ループ終了　○
         int copyN;
         if (src != null) {
             if (length < src.Length) {
@@ -180,16 +155,11 @@ internal class TUJLib
             }
             JSystem.arraycopy(src, 0, result, 0, copyN);
         }
-        {
-            short[] return__arrayresize = result;
-            return return__arrayresize;}
+        return result;
     }
     public static short[] arrayresize(short[] src, int length)
     {
-        short[] return__arrayresize;
-        short[] result = arrayresize(src, length, 0);
-        return__arrayresize = result;
-        return return__arrayresize;
+        return arrayresize(src, length, 0);
     }
     public static sbyte[] arrayresize( sbyte[] src, int length, int v)
     {
@@ -198,12 +168,10 @@ internal class TUJLib
 
         result = new sbyte[length];
         i = 0;
-        //ループ開始　○
         while (i < length) {
             result[i] = (sbyte)v;
             i++;
         }
-        //ループ終了　○
         int copyN;
         if (src != null) {
             if (length < src.Length) {
@@ -213,16 +181,11 @@ internal class TUJLib
             }
             JSystem.arraycopy(src, 0, result, 0, copyN);
         }
-        {
-            sbyte[] return__arrayresize = result;
-            return return__arrayresize;}
+        return result;
     }
     public static sbyte[] arrayresize( sbyte[] src, int length)
     {
-        sbyte[] return__arrayresize;
-        sbyte[] result = arrayresize(src, length, 0);
-        return__arrayresize = result;
-        return return__arrayresize;
+        return arrayresize(src, length, 0);
     }
 
     // ベクトルの足し算
@@ -240,9 +203,7 @@ internal class TUJLib
     {
         p[0] += v[0];
         p[1] += v[1];
-        {
-            int[] return_addVector = p;
-            return return_addVector;}
+        return p;
     }
 
     // 配列を合成する
@@ -255,17 +216,13 @@ internal class TUJLib
         result = new int [a.Length + b.Length];
         JSystem.arraycopy(a, 0, result, 0, a.Length);
         n = a.Length;
-        //ループ開始　○
         for (i = 0; i < b.Length; i++) {
             if (searchIndex(a, b[i]) == -1) {
                 result[n] = b[i];
                 n++;
             }
         }
-        //ループ終了　○
-        {
-            int[] return__composeArray = arrayresize(result, n);
-            return return__composeArray;}
+        return arrayresize(result, n);
     }
 
     // 配列内の重複を取り除く
@@ -277,17 +234,13 @@ internal class TUJLib
 
         result = new int[a.Length];
         n = 0;
-        //ループ開始　○
         for (i = 0; i < a.Length; i++) {
             if (searchIndex(result, a[i], n) == -1) {
                 result[n] = a[i];
                 n++;
             }
         }
-        //ループ終了　○
-        { 
-            int[] return_eraseRepeat = arrayresize(result, n);
-            return return_eraseRepeat; }
+        return arrayresize(result, n);
     }
 
     // 配列から検索する
@@ -295,22 +248,17 @@ internal class TUJLib
     {
         int i;
         int searchIndex_result = -1;
-        //ループ開始　×
         for (i = 0; i < s; i++) {
             if (a[i] == x) {
                 searchIndex_result = i;
                 break;
             }
         }
-        //ループ終了　×
         return searchIndex_result;
     }
     public static int searchIndex(int[] a, int x)
     {
-        int return__searchIndex;
-        int result = searchIndex(a, x, a.Length);
-        return__searchIndex = result;
-        return return__searchIndex;
+        return searchIndex(a, x, a.Length);
     }
 
     // 二つの角度が互いにどれぐらい違うか？
@@ -347,13 +295,11 @@ internal class TUJLib
     // 角度を得る
     public static int getAngle(int y0, int x0, int y1, int x1)
     {
-        int return_getAngle = Math.atan2((int)(y1 - y0), (int)(x1 - x0)) * 360 / 4096;
-        return return_getAngle;
+        return Math.atan2((int)(y1 - y0), (int)(x1 - x0)) * 360 / 4096;
     }
     public static int getAngle16from360(int d)
     {
-        int return_getAngle16from360 = (d + 11) * 16 / 360 % 16;
-        return return_getAngle16from360;
+        return (d + 11) * 16 / 360 % 16;
     }
     public static int getAngle360(int y, int x)
     {
@@ -384,17 +330,11 @@ internal class TUJLib
     }
     public static int getAngle360(int[] v)
     {
-        int return__getAngle360;
-        int result = getAngle360(v[0], v[1]);
-        return__getAngle360 = result;
-        return return__getAngle360;
+        return getAngle360(v[0], v[1]);
     }
     public static int getAngle8(int y, int x)
     {
-        int return__getAngle8;
-        int result = (getAngle360(y, x) + 23) / 45 % 8;
-        return__getAngle8 = result;
-        return return__getAngle8;
+        return (getAngle360(y, x) + 23) / 45 % 8;
     }
 
     // 線分の中心点を求める
@@ -405,9 +345,7 @@ internal class TUJLib
         result = new int[2];
         result[0] = (a[0] + b[0]) / 2;
         result[1] = (a[1] + b[1]) / 2;
-        { 
-            int[] return_getCenter = result;
-            return return_getCenter; }
+        return result;
     }
 
     // 最大共約数を得る
@@ -421,7 +359,6 @@ internal class TUJLib
         } else if (a == b) {
             return_getGCD = a;
         } else {
-            //ループ開始　×
             for (; ; ) {
                 w = getGCD_main(a, b);
                 if (w >= 0) {
@@ -435,7 +372,6 @@ internal class TUJLib
                 a = n;
                 b = -w;
             }
-            //ループ終了　×
             return_getGCD = w;
         }
         return return_getGCD;
@@ -469,21 +405,17 @@ internal class TUJLib
         result[1] = (int)(x + vec[1]);
         result[2] = (int)(y - vec[0]);
         result[3] = (int)(x - vec[1]);
-        { 
-            int[] return_getLine_CenterVectorLen = result;
-            return return_getLine_CenterVectorLen; }
+        return result;
     }
 
     // 中心点とベクトルと長さと幅から四角形を求める
     public static int[] getPolygon_CenterVectorLenD(int y, int x, int w, int v, int l, int d)
     {
         int[] line = null;
-        int[] return_getPolygon_CenterVectorLenD;
 
         line = null;
         line = getLine_CenterVectorLen(y, x, w, v, l);
-        return_getPolygon_CenterVectorLenD = getPolygon_LineD(line[0], line[1], line[2], line[3], d);
-        return return_getPolygon_CenterVectorLenD;
+        return getPolygon_LineD(line[0], line[1], line[2], line[3], d);
     }
 
     // 線分から多角形を求める
@@ -536,9 +468,7 @@ internal class TUJLib
             r = (float)l * (float)l;
             result[0] = (int)(Math.sqrt((int)((float)(y * y) * r / (float)p)) * getSign(y));
             result[1] = (int)(Math.sqrt((int)((float)(x * x) * r / (float)p)) * getSign(x));
-            { 
-                int[] return_getVector_Len = result;
-                return return_getVector_Len; }
+            return result;
         }
     }
 
@@ -570,8 +500,7 @@ internal class TUJLib
     // 内積
     public static int getInnerProduct(int y0, int x0, int y1, int x1)
     {
-        int return_getInnerProduct = y0 * y1 + x0 * x1;
-        return return_getInnerProduct;
+        return y0 * y1 + x0 * x1;
     }
 
     // 線分の方程式
@@ -588,9 +517,7 @@ internal class TUJLib
             result[1] = -result[1];
             result[2] = -result[2];
         }
-        { 
-            int[] return_getLineEquation_point = result;
-            return return_getLineEquation_point; }
+        return result;
     }
     public static int[] getLineEquation_slant(int y, int x, int w, int v)
     {
@@ -600,20 +527,17 @@ internal class TUJLib
         result[0] = w;
         result[1] = v;
         result[2] = (int)(((int)(-(int)(w * y))) - ((int)(v * x)));
-        { 
-            int[] return_getLineEquation_slant = result;
-            return return_getLineEquation_slant; }
+        return result;
     }
     public static int[] getPerpendicularLength2(int y, int x, int[] a)
     {
-        int[] result = null, return_getPerpendicularLength2;
+        int[] result = null;
 
         result = null;
         result = new int[2];
         result[0] = (int)((int)((int)((int)(a[0] * y)) + ((int)((int)(a[1] * x)))) + a[2]);
         result[1] = (int)((int)((int)(a[0] * a[0])) + ((int)(a[1] * a[1])));
-        return_getPerpendicularLength2 = result;
-        return return_getPerpendicularLength2;
+        return result;
     }
 
     // 線分の交差点
@@ -645,9 +569,7 @@ internal class TUJLib
         result = arrayadd(result, getCrossOfSegment(rfy, rfx, rty, rfx, lfy, lfx, lty, ltx));
         result = arrayadd(result, getCrossOfSegment(rfy, rtx, rty, rtx, lfy, lfx, lty, ltx));
         result = arrayadd(result, getCrossOfSegment(rty, rfx, rty, rtx, lfy, lfx, lty, ltx));
-        { 
-            long[] return_getCrossOfRect = result;
-            return return_getCrossOfRect; }
+        return result;
     }
 
     // 交点を求める
@@ -711,8 +633,7 @@ internal class TUJLib
 
     public static long[] getCrossOfSegment(int[] a0, int[] a1)
     {
-        long[] return_getCrossOfSegment = getCrossOfSegment((int)a0[0], (int)a0[1], (int)a0[2], (int)a0[3], (int)a1[0], (int)a1[1], (int)a1[2], (int)a1[3]);
-        return return_getCrossOfSegment;
+        return getCrossOfSegment((int)a0[0], (int)a0[1], (int)a0[2], (int)a0[3], (int)a1[0], (int)a1[1], (int)a1[2], (int)a1[3]);
     }
 
     // 桁数を得る
@@ -787,11 +708,9 @@ internal class TUJLib
         int[] p0 = null;
         int[] p1 = null;
         {
-            long[] return_getPointOfSlant;
             p0 = TUJLib.getLineEquation_point(fy, fx, ty, tx);
             p1 = TUJLib.getLineEquation_slant(y, x, -p0[1], p0[0]);
-            return_getPointOfSlant = TUJLib.getPointOfIntersection(p0, p1);
-            return return_getPointOfSlant;
+            return TUJLib.getPointOfIntersection(p0, p1);
         }
     }
 
@@ -859,31 +778,23 @@ internal class TUJLib
     public static int strlen(sbyte[] a, int off, int len)
     {
         int i;
-        int return_m_strlen;
-        //ループ開始　○
         for (i = 0; off + i < a.Length && i < len; i++) {
             if (a[off + i] == 0) {
                 break;
             }
         }
 
-        //ループ終了　○
-        return_m_strlen = i;
-        return return_m_strlen;
+        return i;
     }
     public static int[] subVector(int[] v0, int[] v1)
     {
         v0[0] -= v1[0];
         v0[1] -= v1[1];
-        {
-            int[] return_subVector = v0;
-            return return_subVector;
-        }
+        return v0;
     }
     public static float sqrt_f(float f)
     {
-        float return_sqrt_f = FastMath.sqrt((float)f);
-        return return_sqrt_f;
+        return FastMath.sqrt((float)f);
     }
     public static int toBitFromASB(sbyte[] asb, int n)
     {
@@ -898,8 +809,7 @@ internal class TUJLib
     public static int toBitFromSBYTE(sbyte sb, int n)
     {
         n = 1 << n;
-        int return_toBitFromSBYTE = (toUnsigned(sb) & n) / n;
-        return return_toBitFromSBYTE;
+        return (toUnsigned(sb) & n) / n;
     }
     public static int toByteAry(sbyte[] sba, int idx, J_String s, int len)
     {
@@ -918,15 +828,13 @@ internal class TUJLib
     public static sbyte[] toByteAryNull(sbyte[] sba, int idx, J_String s, int len)
     {
         {
-            sbyte[] return_toByteAryNull;
             int n;
             J_String s2 = new J_String(s);
             n = TUJLib.toByteAry(sba, idx, s2, len);
             if (n < len) {
                 sba[idx + n] = 0;
             }
-            return_toByteAryNull = sba;
-            return return_toByteAryNull;
+            return sba;
         }
     }
     public static int toUnsigned(sbyte sb)
@@ -1070,18 +978,15 @@ internal class Vector3D
     }
     public float getX()
     {
-        float return_getX = m_x;
-        return return_getX;
+        return m_x;
     }
     public float getY()
     {
-        float return_getY = m_y;
-        return return_getY;
+        return m_y;
     }
     public float getZ()
     {
-        float return_getZ = m_z;
-        return return_getZ;
+        return m_z;
     }
 }
 internal class Transform
@@ -1170,11 +1075,10 @@ internal class Primitive : DrawableObject3D
     public int m_iPrimitiveType;
     public Primitive(int type, int param, int n)
     {
-        int type_= type;
-        this.m_iPrimitiveType = (int)type_;
+        this.m_iPrimitiveType = type;
         m_iCnt = n;
         m_iType = TYPE_PRIMITIVE;
-        switch (type_)
+        switch (type)
         {
             case PRIMITIVE_LINES:
                 this.m_color = new int[n];
@@ -1206,23 +1110,19 @@ internal class Primitive : DrawableObject3D
     }
     public int[] getColorArray()
     {
-        int[] return_getColorArray = m_color;
-        return return_getColorArray;
+        return m_color;
     }
     public int[] getNormalArray()
     {
-        int[] return_getNormalArray = m_normal;
-        return return_getNormalArray;
+        return m_normal;
     }
     public int getPrimitiveType()
     {
-        int return_getPrimitiveType = m_iPrimitiveType;
-        return return_getPrimitiveType;
+        return m_iPrimitiveType;
     }
     public int[] getVertexArray()
     {
-        int[] return_getVertexArray = m_vertex;
-        return return_getVertexArray;
+        return m_vertex;
     }
     public static void normalize(int[] ary, int index)
     {
@@ -1241,8 +1141,7 @@ internal class Primitive : DrawableObject3D
     }
     public int size()
     {
-        int return_size = m_color.Length;
-        return return_size;
+        return m_color.Length;
     }
 }
 internal class Group : DrawableObject3D
@@ -1262,13 +1161,11 @@ internal class Group : DrawableObject3D
     }
     public Object3D getElement(int index)
     {
-        Object3D return_getElement = m_oa[index];
-        return return_getElement;
+        return m_oa[index];
     }
     public int getNumElements()
     {
-        int return_getNumElements = m_iNum;
-        return return_getNumElements;
+        return m_iNum;
     }
 }
 internal partial class Graphics3D
@@ -1311,8 +1208,7 @@ internal partial class Graphics3D
         int i;
         Group group = null;
 
-        int obj_m_iType = obj.m_iType;
-        switch (obj_m_iType)
+        switch (obj.m_iType)
         {
             case Object3D.TYPE_PRIMITIVE:
                 renderObject3D_Primitive((Primitive)(obj), transform);

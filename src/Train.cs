@@ -89,8 +89,6 @@ class Train
     }
 	public static void leave(int n, int ms)
 	{
-        int n512 = n * 512;
-
         if (m_DiaIdx[n] == -1) { m_DiaIdx[n] = 0; m_aDiaFo[n * 512 + m_DiaIdx[n]] = m_NF[n]; }
 
 		m_aDiaLe[n * 512 + m_DiaIdx[n]] = ms;
