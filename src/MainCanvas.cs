@@ -219,18 +219,18 @@ internal partial class MainCanvas : Canvas {
         int state = this.getKeypadState();
         for (int key = 0; key < 19; key++) {
             if ((state & MainCanvas.m_iaKA[key]) == 0) {
-                if ((int)MainCanvas.m_swaKey[key] > 0) {
+                if (MainCanvas.m_swaKey[key] > 0) {
                     MainCanvas.m_swaKey[key] = 0;
                 }
                 else {
                     int step;
-                    if (ms < (int)MainCanvas.m_swaKey[key] + 32768) {
+                    if (ms < MainCanvas.m_swaKey[key] + 32768) {
                         step = ms;
                     }
                     else {
-                        step = (int)MainCanvas.m_swaKey[key] + 32768;
+                        step = MainCanvas.m_swaKey[key] + 32768;
                     }
-                    MainCanvas.m_swaKey[key] = (short)((int)MainCanvas.m_swaKey[key] - step);
+                    MainCanvas.m_swaKey[key] = (short)(MainCanvas.m_swaKey[key] - step);
                 }
                 MainCanvas.m_sbaKey[key] = 0;
             }
@@ -240,9 +240,9 @@ internal partial class MainCanvas : Canvas {
                     MainCanvas.m_swaKey[key] = 0;
                 }
                 else {
-                    MainCanvas.m_swaKey[key] = (short)((int)MainCanvas.m_swaKey[key] + ms);
+                    MainCanvas.m_swaKey[key] = (short)(MainCanvas.m_swaKey[key] + ms);
                     MainCanvas.m_sbaKey[key] = 2;
-                    if ((int)MainCanvas.m_swaKey[key] >= 192) {
+                    if (MainCanvas.m_swaKey[key] >= 192) {
                         MainCanvas.m_swaKey[key] = 160;
                         MainCanvas.m_sbaKey[key] = 3;
                     }
@@ -458,7 +458,7 @@ internal partial class MainCanvas : Canvas {
     public void setABit(sbyte[] asb, int ib, int d) {
         int index = ib / 8;
         int mask = 1 << ib % 8;
-        asb[index] = (sbyte)((int)asb[index] & 255 - mask);
+        asb[index] = (sbyte)(asb[index] & 255 - mask);
         asb[index] = (sbyte)((int)asb[index] | mask * d);
         return;
     }
@@ -562,12 +562,12 @@ internal partial class MainCanvas : Canvas {
     public void trainGetOff(int n, int st) {
         for (int slot = 0; slot < 16; slot++) {
             int idx = n * 16 + slot;
-            int paH = (int)Train.m_aPaH[idx];
-            int paO = (int)Train.m_aPaO[idx];
+            int paH = Train.m_aPaH[idx];
+            int paO = Train.m_aPaO[idx];
             if (paH + paO == 0) {
                 return;
             }
-            int fromSt = (int)Station.m_aSS[idx];
+            int fromSt = Station.m_aSS[idx];
             int dist = this.distance(fromSt, st);
             if (st == fromSt) {
                 int clampH, clampO;
@@ -594,8 +594,8 @@ internal partial class MainCanvas : Canvas {
                 }
                 int offH = this.trainGetOff_main(st, 0, paH);
                 int offO = this.trainGetOff_main(st, 1, paO);
-                Train.m_aPaH[idx] = (short)((int)Train.m_aPaH[idx] - offH);
-                Train.m_aPaO[idx] = (short)((int)Train.m_aPaO[idx] - offO);
+                Train.m_aPaH[idx] = (short)(Train.m_aPaH[idx] - offH);
+                Train.m_aPaO[idx] = (short)(Train.m_aPaO[idx] - offO);
                 Station.m_PTM[fromSt] = Station.m_PTM[fromSt] + (offH + offO);
                 Station.m_PTM[st] = Station.m_PTM[st] + (offH + offO);
                 Station.m_PDH[fromSt] = Station.m_PDH[fromSt] + offH;
@@ -603,11 +603,11 @@ internal partial class MainCanvas : Canvas {
                 Station.m_PDO[fromSt] = Station.m_PDO[fromSt] + offO;
                 Station.m_PDO[st] = Station.m_PDO[st] + offH;
                 int income = dist * (offH + offO) / 5;
-                this.addFund((long)income);
-                Train.m_IncomeD[n] = Train.m_IncomeD[n] + (long)income * 300000L;
-                Train.m_IncomeM[n] = Train.m_IncomeM[n] + (long)income * 300000L;
-                Train.m_IncomeY[n] = Train.m_IncomeY[n] + (long)income * 300000L;
-                if ((int)Train.m_aPaH[idx] + (int)Train.m_aPaO[idx] > 0) {
+                this.addFund(income);
+                Train.m_IncomeD[n] = Train.m_IncomeD[n] + income * 300000L;
+                Train.m_IncomeM[n] = Train.m_IncomeM[n] + income * 300000L;
+                Train.m_IncomeY[n] = Train.m_IncomeY[n] + income * 300000L;
+                if (Train.m_aPaH[idx] + Train.m_aPaO[idx] > 0) {
                     continue;
                 }
             }
@@ -625,8 +625,8 @@ internal partial class MainCanvas : Canvas {
 
     public int trainGetOff_main(int s, int t, int p) {
         int remaining = p;
-        int sy = (int)Station.m_Y[s];
-        int sx = (int)Station.m_X[s];
+        int sy = Station.m_Y[s];
+        int sx = Station.m_X[s];
         for (int radius = 1; radius < 16; radius++) {
             for (int dy = -radius; dy <= radius; dy++) {
                 if (remaining == 0) {
@@ -702,7 +702,7 @@ internal partial class MainCanvas : Canvas {
 
     public int[] advanceTrain_nextCount(int ms) {
         int count = 0;
-        int[] events = new int[((int)Train.size() + 1)];
+        int[] events = new int[Train.size() + 1];
         while (ms > 0) {
             int step = (int)(10000L - this.m_la[0] % 10000L);
             int limit;
@@ -714,13 +714,13 @@ internal partial class MainCanvas : Canvas {
             }
             step = Train.researchNextCount(limit);
             ms = ms - step;
-            this.m_la[0] = this.m_la[0] + (long)step;
+            this.m_la[0] = this.m_la[0] + step;
             events[0] = events[0] + step;
             for (int t = 0; t < Train.size(); t++) {
                 if (Train.isArrange(t) == 0) {
                     continue;
                 }
-                int speed = (int)Train.m_SP[t];
+                int speed = Train.m_SP[t];
                 if (speed < 0) {
                     Train.m_SP[t] = Train.m_SP[t] + step;
                     if (Train.m_SP[t] == 0) {
@@ -732,28 +732,28 @@ internal partial class MainCanvas : Canvas {
                     continue;
                 }
                 int accel = 0;
-                int margin = (int)Train.getMaxSP_um(t) - speed;
-                int runCost = (int)Train.getMaxSP_km(t) / 10;
+                int margin = Train.getMaxSP_um(t) - speed;
+                int runCost = Train.getMaxSP_km(t) / 10;
                 if (margin > 0) {
-                    accel = (int)Train.getAcceleration(t);
+                    accel = Train.getAcceleration(t);
                     runCost = runCost * 3;
                     int newSpeed;
-                    if ((int)Train.getMaxSP_um(t) < speed + accel * step) {
-                        newSpeed = (int)Train.getMaxSP_um(t);
+                    if (Train.getMaxSP_um(t) < speed + accel * step) {
+                        newSpeed = Train.getMaxSP_um(t);
                     }
                     else {
                         newSpeed = speed + accel * step;
                     }
                     Train.m_SP[t] = newSpeed;
                 }
-                if (Train.advance(t, (long)speed * (long)step + (long)accel * (long)step * (long)step / 2L) != 0) {
+                if (Train.advance(t, (long)speed * step + (long)accel * step * step / 2L) != 0) {
                     count++;
                     events[count] = t;
                 }
-                this.m_la[2] = this.m_la[2] + (long)runCost * (long)step;
-                Train.m_IncomeD[t] = Train.m_IncomeD[t] - (long)runCost * (long)step;
-                Train.m_IncomeM[t] = Train.m_IncomeM[t] - (long)runCost * (long)step;
-                Train.m_IncomeY[t] = Train.m_IncomeY[t] - (long)runCost * (long)step;
+                this.m_la[2] = this.m_la[2] + (long)runCost * step;
+                Train.m_IncomeD[t] = Train.m_IncomeD[t] - (long)runCost * step;
+                Train.m_IncomeM[t] = Train.m_IncomeM[t] - (long)runCost * step;
+                Train.m_IncomeY[t] = Train.m_IncomeY[t] - (long)runCost * step;
             }
             if (count > 0 || this.m_la[0] % 10000L == 0) {
                 break;
@@ -775,14 +775,14 @@ internal partial class MainCanvas : Canvas {
     }
 
     public void buyTochi() {
-        this.selectRegion(this.m_iFY, this.m_iFX, (int)this.m_swa[1], (int)this.m_swa[2], 0);
+        this.selectRegion(this.m_iFY, this.m_iFX, this.m_swa[1], this.m_swa[2], 0);
         this.m_la[3] = this.m_la[3] + this.m_sqwCost;
         this.addFund(-this.m_sqwCost);
         return;
     }
 
     public void sellTochi() {
-        this.selectRegion(this.m_iFY, this.m_iFX, (int)this.m_swa[1], (int)this.m_swa[2], -3);
+        this.selectRegion(this.m_iFY, this.m_iFX, this.m_swa[1], this.m_swa[2], -3);
         this.m_la[3] = this.m_la[3] - this.m_sqwCost;
         this.addFund(this.m_sqwCost * 95L / 100L);
         return;
@@ -790,8 +790,8 @@ internal partial class MainCanvas : Canvas {
 
     public byte buyTrain() {
         byte result;
-        int cost = this.getCostTrain((int)this.m_iBuyTrain);
-        if (this.m_la[1] + this.m_la[3] < (long)cost) {
+        int cost = this.getCostTrain(this.m_iBuyTrain);
+        if (this.m_la[1] + this.m_la[3] < cost) {
             result = 0;
         }
         else {
@@ -807,7 +807,7 @@ internal partial class MainCanvas : Canvas {
             limit = maxTrains;
             int slot;
             for (slot = 0; slot < limit; slot++) {
-                if ((int)Train.size() <= slot || (int)Train.m_aRN[slot * 2] == -2) {
+                if (Train.size() <= slot || Train.m_aRN[slot * 2] == -2) {
                     break;
                 }
             }
@@ -815,7 +815,7 @@ internal partial class MainCanvas : Canvas {
                 result = 0;
             }
             else {
-                this.m_la[3] = this.m_la[3] + (long)(cost * 8 / 10);
+                this.m_la[3] = this.m_la[3] + cost * 8 / 10;
                 this.addFund(-(long)cost);
                 if (Train.size() <= slot) {
                     Train.resize(slot + 1);
@@ -823,7 +823,7 @@ internal partial class MainCanvas : Canvas {
                 Train.m_n[slot] = (short)number;
                 Train.m_aRN[slot * 2] = -1;
                 Train.m_Typ[slot] = (sbyte)this.m_iBuyTrain;
-                Train.m_Clr[slot] = (int)this.BuyTrainClr[this.m_iBuyTrain];
+                Train.m_Clr[slot] = this.BuyTrainClr[this.m_iBuyTrain];
                 Train.m_IncomeD[slot] = 0L;
                 Train.m_IncomeM[slot] = 0L;
                 Train.m_IncomeY[slot] = 0L;
@@ -834,14 +834,14 @@ internal partial class MainCanvas : Canvas {
     }
 
     public int getCostTrain(int n) {
-        int cost = (int)((long)this.pow_2_8(n * 4) * 20000L / 256000L * 1000L);
+        int cost = (int)(this.pow_2_8(n * 4) * 20000L / 256000L * 1000L);
         return cost;
     }
 
     public void sellTrain(int n) {
-        int cost = this.getCostTrain((int)Train.m_Typ[n]);
-        this.m_la[3] = this.m_la[3] - (long)(cost * 8 / 10);
-        this.addFund((long)(cost * 7 / 10));
+        int cost = this.getCostTrain(Train.m_Typ[n]);
+        this.m_la[3] = this.m_la[3] - cost * 8 / 10;
+        this.addFund(cost * 7 / 10);
         Train.m_aRN[n * 2] = -2;
         return;
     }
@@ -849,7 +849,7 @@ internal partial class MainCanvas : Canvas {
     public int checkArrowKey() {
         int result;
         if (MainCanvas.m_sbaKey[0] == 1 || MainCanvas.m_sbaKey[1] == 1 || MainCanvas.m_sbaKey[2] == 1 || MainCanvas.m_sbaKey[3] == 1) {
-            int[] angles = Rail.getAllAngle16((int)this.m_swa[1], (int)this.m_swa[2]);
+            int[] angles = Rail.getAllAngle16(this.m_swa[1], this.m_swa[2]);
             int next = TUJLib.searchIndex(angles, this.m_iArrow) + 1;
             if (next == angles.Length) {
                 next = 0;
@@ -873,42 +873,42 @@ internal partial class MainCanvas : Canvas {
         int result, top, scrollX, scrollY;
         if (this.m_sba[6] == 0) {
             if ((MainCanvas.m_sbaKey[0] & 1) == 1) {
-                if ((int)this.m_swa[1] + 1 < 240) {
-                    this.m_swa[1] = (short)((int)this.m_swa[1] + 1);
-                    if (this.getCursorY((int)this.m_swa[1]) >= this.getHeight() - this.getFontSize() - this.m_iBlockSize) {
-                        this.m_swa[5] = (short)((int)this.m_swa[5] + 64);
+                if (this.m_swa[1] + 1 < 240) {
+                    this.m_swa[1] = (short)(this.m_swa[1] + 1);
+                    if (this.getCursorY(this.m_swa[1]) >= this.getHeight() - this.getFontSize() - this.m_iBlockSize) {
+                        this.m_swa[5] = (short)(this.m_swa[5] + 64);
                     }
                 }
                 this.m_iMsgWait = 0;
                 this.repaint();
             }
             if ((MainCanvas.m_sbaKey[1] & 1) == 1) {
-                if ((int)this.m_swa[1] > 0) {
-                    this.m_swa[1] = (short)((int)this.m_swa[1] - 1);
-                    top = (int)this.m_sba[4] & 3;
+                if (this.m_swa[1] > 0) {
+                    this.m_swa[1] = (short)(this.m_swa[1] - 1);
+                    top = this.m_sba[4] & 3;
                     top = top * (this.getFontSize() * 2);
-                    if (this.getCursorY((int)this.m_swa[1]) < top + this.getFontSize()) {
-                        this.m_swa[5] = (short)((int)this.m_swa[5] - 64);
+                    if (this.getCursorY(this.m_swa[1]) < top + this.getFontSize()) {
+                        this.m_swa[5] = (short)(this.m_swa[5] - 64);
                     }
                 }
                 this.m_iMsgWait = 0;
                 this.repaint();
             }
             if ((MainCanvas.m_sbaKey[2] & 1) == 1) {
-                if ((int)this.m_swa[2] > 0) {
-                    this.m_swa[2] = (short)((int)this.m_swa[2] - 1);
-                    if (this.getCursorX((int)this.m_swa[2]) < this.m_iBlockSize) {
-                        this.m_swa[6] = (short)((int)this.m_swa[6] - 64);
+                if (this.m_swa[2] > 0) {
+                    this.m_swa[2] = (short)(this.m_swa[2] - 1);
+                    if (this.getCursorX(this.m_swa[2]) < this.m_iBlockSize) {
+                        this.m_swa[6] = (short)(this.m_swa[6] - 64);
                     }
                 }
                 this.m_iMsgWait = 0;
                 this.repaint();
             }
             if ((MainCanvas.m_sbaKey[3] & 1) == 1) {
-                if ((int)this.m_swa[2] + 1 < 240) {
-                    this.m_swa[2] = (short)((int)this.m_swa[2] + 1);
-                    if (this.getCursorX((int)this.m_swa[2]) > this.getWidth() - this.m_iBlockSize * 2) {
-                        this.m_swa[6] = (short)((int)this.m_swa[6] + 64);
+                if (this.m_swa[2] + 1 < 240) {
+                    this.m_swa[2] = (short)(this.m_swa[2] + 1);
+                    if (this.getCursorX(this.m_swa[2]) > this.getWidth() - this.m_iBlockSize * 2) {
+                        this.m_swa[6] = (short)(this.m_swa[6] + 64);
                     }
                 }
                 this.m_iMsgWait = 0;
@@ -925,26 +925,26 @@ internal partial class MainCanvas : Canvas {
         }
         else {
             if (MainCanvas.m_sbaKey[0] > 0) {
-                this.m_sdwa[12] = this.m_sdwa[12] + (int)this.m_swa[0] * ms * 2;
-                this.m_sdwa[13] = this.m_sdwa[13] + (int)this.m_swa[0] * ms * 2;
+                this.m_sdwa[12] = this.m_sdwa[12] + this.m_swa[0] * ms * 2;
+                this.m_sdwa[13] = this.m_sdwa[13] + this.m_swa[0] * ms * 2;
                 this.m_iMsgWait = 0;
                 this.repaint();
             }
             if (MainCanvas.m_sbaKey[1] > 0) {
-                this.m_sdwa[12] = this.m_sdwa[12] - (int)this.m_swa[0] * ms * 2;
-                this.m_sdwa[13] = this.m_sdwa[13] - (int)this.m_swa[0] * ms * 2;
+                this.m_sdwa[12] = this.m_sdwa[12] - this.m_swa[0] * ms * 2;
+                this.m_sdwa[13] = this.m_sdwa[13] - this.m_swa[0] * ms * 2;
                 this.m_iMsgWait = 0;
                 this.repaint();
             }
             if (MainCanvas.m_sbaKey[2] > 0) {
-                this.m_sdwa[12] = this.m_sdwa[12] + (int)this.m_swa[0] * ms * 2;
-                this.m_sdwa[13] = this.m_sdwa[13] - (int)this.m_swa[0] * ms * 2;
+                this.m_sdwa[12] = this.m_sdwa[12] + this.m_swa[0] * ms * 2;
+                this.m_sdwa[13] = this.m_sdwa[13] - this.m_swa[0] * ms * 2;
                 this.m_iMsgWait = 0;
                 this.repaint();
             }
             if (MainCanvas.m_sbaKey[3] > 0) {
-                this.m_sdwa[12] = this.m_sdwa[12] - (int)this.m_swa[0] * ms * 2;
-                this.m_sdwa[13] = this.m_sdwa[13] + (int)this.m_swa[0] * ms * 2;
+                this.m_sdwa[12] = this.m_sdwa[12] - this.m_swa[0] * ms * 2;
+                this.m_sdwa[13] = this.m_sdwa[13] + this.m_swa[0] * ms * 2;
                 this.m_iMsgWait = 0;
                 this.repaint();
             }
@@ -1008,54 +1008,54 @@ internal partial class MainCanvas : Canvas {
         int snap, rx, ry, result, top, scrollX, scrollY;
         if (this.m_sba[6] == 0) {
             if ((MainCanvas.m_sbaKey[0] & 1) == 1) {
-                if ((int)this.m_swa[3] + 32 < 15360) {
-                    this.m_swa[3] = (short)((int)this.m_swa[3] + 32);
+                if (this.m_swa[3] + 32 < 15360) {
+                    this.m_swa[3] = (short)(this.m_swa[3] + 32);
                     if (this.m_swa[3] % 64 != 0 && this.m_swa[4] % 64 != 0) {
-                        this.m_swa[3] = (short)((int)this.m_swa[3] + 32);
+                        this.m_swa[3] = (short)(this.m_swa[3] + 32);
                     }
-                    if (this.getSYfromRY((int)this.m_swa[3]) >= this.getHeight() - this.getFontSize() - this.m_iBlockSize) {
-                        this.m_swa[5] = (short)((int)this.m_swa[5] + 64);
+                    if (this.getSYfromRY(this.m_swa[3]) >= this.getHeight() - this.getFontSize() - this.m_iBlockSize) {
+                        this.m_swa[5] = (short)(this.m_swa[5] + 64);
                     }
                 }
                 this.m_iMsgWait = 0;
                 this.repaint();
             }
             if ((MainCanvas.m_sbaKey[1] & 1) == 1) {
-                if ((int)this.m_swa[3] > 0) {
-                    this.m_swa[3] = (short)((int)this.m_swa[3] - 32);
+                if (this.m_swa[3] > 0) {
+                    this.m_swa[3] = (short)(this.m_swa[3] - 32);
                     if (this.m_swa[3] % 64 != 0 && this.m_swa[4] % 64 != 0) {
-                        this.m_swa[3] = (short)((int)this.m_swa[3] - 32);
+                        this.m_swa[3] = (short)(this.m_swa[3] - 32);
                     }
-                    top = (int)this.m_sba[4] & 3;
+                    top = this.m_sba[4] & 3;
                     top = top * (this.getFontSize() * 2);
-                    if (this.getSYfromRY((int)this.m_swa[3]) < top + this.getFontSize()) {
-                        this.m_swa[5] = (short)((int)this.m_swa[5] - 64);
+                    if (this.getSYfromRY(this.m_swa[3]) < top + this.getFontSize()) {
+                        this.m_swa[5] = (short)(this.m_swa[5] - 64);
                     }
                 }
                 this.m_iMsgWait = 0;
                 this.repaint();
             }
             if ((MainCanvas.m_sbaKey[2] & 1) == 1) {
-                if ((int)this.m_swa[4] > 0) {
-                    this.m_swa[4] = (short)((int)this.m_swa[4] - 32);
+                if (this.m_swa[4] > 0) {
+                    this.m_swa[4] = (short)(this.m_swa[4] - 32);
                     if (this.m_swa[3] % 64 != 0 && this.m_swa[4] % 64 != 0) {
-                        this.m_swa[4] = (short)((int)this.m_swa[4] - 32);
+                        this.m_swa[4] = (short)(this.m_swa[4] - 32);
                     }
-                    if (this.getSXfromRX((int)this.m_swa[4]) < this.m_iBlockSize) {
-                        this.m_swa[6] = (short)((int)this.m_swa[6] - 64);
+                    if (this.getSXfromRX(this.m_swa[4]) < this.m_iBlockSize) {
+                        this.m_swa[6] = (short)(this.m_swa[6] - 64);
                     }
                 }
                 this.m_iMsgWait = 0;
                 this.repaint();
             }
             if ((MainCanvas.m_sbaKey[3] & 1) == 1) {
-                if ((int)this.m_swa[4] + 32 < 15360) {
-                    this.m_swa[4] = (short)((int)this.m_swa[4] + 32);
+                if (this.m_swa[4] + 32 < 15360) {
+                    this.m_swa[4] = (short)(this.m_swa[4] + 32);
                     if (this.m_swa[3] % 64 != 0 && this.m_swa[4] % 64 != 0) {
-                        this.m_swa[4] = (short)((int)this.m_swa[4] + 32);
+                        this.m_swa[4] = (short)(this.m_swa[4] + 32);
                     }
-                    if (this.getSXfromRX((int)this.m_swa[4]) > this.getWidth() - this.m_iBlockSize * 2) {
-                        this.m_swa[6] = (short)((int)this.m_swa[6] + 64);
+                    if (this.getSXfromRX(this.m_swa[4]) > this.getWidth() - this.m_iBlockSize * 2) {
+                        this.m_swa[6] = (short)(this.m_swa[6] + 64);
                     }
                 }
                 this.m_iMsgWait = 0;
@@ -1076,31 +1076,31 @@ internal partial class MainCanvas : Canvas {
                     this.repaint();
                 }
             }
-            this.m_swa[1] = (short)((int)this.m_swa[3] / 64);
-            this.m_swa[2] = (short)((int)this.m_swa[4] / 64);
+            this.m_swa[1] = (short)(this.m_swa[3] / 64);
+            this.m_swa[2] = (short)(this.m_swa[4] / 64);
         }
         else {
             if (MainCanvas.m_sbaKey[0] > 0) {
-                this.m_sdwa[12] = this.m_sdwa[12] + (int)this.m_swa[0] * ms * 2;
-                this.m_sdwa[13] = this.m_sdwa[13] + (int)this.m_swa[0] * ms * 2;
+                this.m_sdwa[12] = this.m_sdwa[12] + this.m_swa[0] * ms * 2;
+                this.m_sdwa[13] = this.m_sdwa[13] + this.m_swa[0] * ms * 2;
                 this.m_iMsgWait = 0;
                 this.repaint();
             }
             if (MainCanvas.m_sbaKey[1] > 0) {
-                this.m_sdwa[12] = this.m_sdwa[12] - (int)this.m_swa[0] * ms * 2;
-                this.m_sdwa[13] = this.m_sdwa[13] - (int)this.m_swa[0] * ms * 2;
+                this.m_sdwa[12] = this.m_sdwa[12] - this.m_swa[0] * ms * 2;
+                this.m_sdwa[13] = this.m_sdwa[13] - this.m_swa[0] * ms * 2;
                 this.m_iMsgWait = 0;
                 this.repaint();
             }
             if (MainCanvas.m_sbaKey[2] > 0) {
-                this.m_sdwa[12] = this.m_sdwa[12] + (int)this.m_swa[0] * ms * 2;
-                this.m_sdwa[13] = this.m_sdwa[13] - (int)this.m_swa[0] * ms * 2;
+                this.m_sdwa[12] = this.m_sdwa[12] + this.m_swa[0] * ms * 2;
+                this.m_sdwa[13] = this.m_sdwa[13] - this.m_swa[0] * ms * 2;
                 this.m_iMsgWait = 0;
                 this.repaint();
             }
             if (MainCanvas.m_sbaKey[3] > 0) {
-                this.m_sdwa[12] = this.m_sdwa[12] - (int)this.m_swa[0] * ms * 2;
-                this.m_sdwa[13] = this.m_sdwa[13] + (int)this.m_swa[0] * ms * 2;
+                this.m_sdwa[12] = this.m_sdwa[12] - this.m_swa[0] * ms * 2;
+                this.m_sdwa[13] = this.m_sdwa[13] + this.m_swa[0] * ms * 2;
                 this.m_iMsgWait = 0;
                 this.repaint();
             }
@@ -1407,15 +1407,15 @@ internal partial class MainCanvas : Canvas {
     }
 
     public void constructRail() {
-        this.extendRail(TUJLib.getAngle360((int)this.m_swa[3] - this.m_iFY, (int)this.m_swa[4] - this.m_iFX), 1);
+        this.extendRail(TUJLib.getAngle360(this.m_swa[3] - this.m_iFY, this.m_swa[4] - this.m_iFX), 1);
         this.addFund(-this.m_sqwCost);
         this.saveAuto();
         return;
     }
 
     public int constructStation() {
-        int my = (int)this.m_swa[1];
-        int mx = (int)this.m_swa[2];
+        int my = this.m_swa[1];
+        int mx = this.m_swa[2];
         int index = Station.addStBuild(my, mx);
         int result;
         if (index == -1) {
@@ -1424,7 +1424,7 @@ internal partial class MainCanvas : Canvas {
         else {
             if (this.getMapTyp(my, mx) != 0) {
                 int landValue = this.getLandValue(my, mx);
-                this.m_la[3] = this.m_la[3] + (long)landValue;
+                this.m_la[3] = this.m_la[3] + landValue;
                 this.addFund(-(long)landValue);
             }
             this.setMapTyp(my, mx, 8, index);
@@ -1436,13 +1436,13 @@ internal partial class MainCanvas : Canvas {
     }
 
     public int constructForm() {
-        int index = Rail.addForm((int)this.m_swa[1], (int)this.m_swa[2]);
+        int index = Rail.addForm(this.m_swa[1], this.m_swa[2]);
         int result;
         if (index == -1) {
             result = -1;
         }
         else {
-            this.setMapIdx((int)this.m_swa[1], (int)this.m_swa[2], index);
+            this.setMapIdx(this.m_swa[1], this.m_swa[2], index);
             result = index;
         }
         return result;
@@ -1587,8 +1587,8 @@ internal partial class MainCanvas : Canvas {
     }
 
     public Vector3D createNormalArray(int[] ia, int idx) {
-        Vector3D edge1 = new Vector3D((float)(ia[idx + 3] - ia[idx]), (float)(ia[idx + 4] - ia[idx + 1]), (float)(ia[idx + 5] - ia[idx + 2]));
-        Vector3D edge2 = new Vector3D((float)(ia[idx + 6] - ia[idx]), (float)(ia[idx + 7] - ia[idx + 1]), (float)(ia[idx + 8] - ia[idx + 2]));
+        Vector3D edge1 = new Vector3D(ia[idx + 3] - ia[idx], ia[idx + 4] - ia[idx + 1], ia[idx + 5] - ia[idx + 2]);
+        Vector3D edge2 = new Vector3D(ia[idx + 6] - ia[idx], ia[idx + 7] - ia[idx + 1], ia[idx + 8] - ia[idx + 2]);
         edge1.cross(edge2);
         return edge1;
     }
@@ -1611,16 +1611,16 @@ internal partial class MainCanvas : Canvas {
 
     public void develop() {
         for (int st = 0; st < Station.size(); st++) {
-            if ((int)Station.m_Y[st] == -1) {
+            if (Station.m_Y[st] == -1) {
                 continue;
             }
             int office = 0;
             int range = 256;
             int bonus = 0;
-            int demand = (int)Station.m_PDH[st];
-            if ((int)Station.m_PDH[st] < (int)Station.m_PDO[st]) {
+            int demand = Station.m_PDH[st];
+            if (Station.m_PDH[st] < Station.m_PDO[st]) {
                 office = 1;
-                demand = (int)Station.m_PDO[st] / 2;
+                demand = Station.m_PDO[st] / 2;
                 bonus = -1;
                 range = 128;
             }
@@ -1629,8 +1629,8 @@ internal partial class MainCanvas : Canvas {
             }
             int dy = this.RND_get(range) * this.RND_get(range) / 4096 * (this.RND_get(2) * 2 - 1);
             int dx = this.RND_get(range) * this.RND_get(range) / 4096 * (this.RND_get(2) * 2 - 1);
-            int ty = dy + (int)Station.m_Y[st];
-            int tx = dx + (int)Station.m_X[st];
+            int ty = dy + Station.m_Y[st];
+            int tx = dx + Station.m_X[st];
             int evictCost = this.eviction(ty, tx);
             if (office == 1) {
                 if (this.getMapTyp(ty - 1, tx) >= 21) {
@@ -1678,12 +1678,12 @@ internal partial class MainCanvas : Canvas {
             this.constructBuilding(ty, tx, level - 1 + office * 12 + 9);
         }
         for (int k = 0; k < 64; k++) {
-            int yx = (int)this.RndMap[this.m_sdwa[14]];
+            int yx = this.RndMap[this.m_sdwa[14]];
             int my = yx / 240;
             int mx = yx % 240;
             if (this.m_sbaMapTyp[yx] == 8) {
-                int station = (int)StBuild.m_st[this.m_sdwaMapIdx[yx]];
-                if ((int)this.m_sbaMapVal[yx] < Math.Sqrt(Station.m_PLM[station]) && (int)this.m_sbaMapVal[yx] < 127) {
+                int station = StBuild.m_st[this.m_sdwaMapIdx[yx]];
+                if (this.m_sbaMapVal[yx] < Math.Sqrt(Station.m_PLM[station]) && this.m_sbaMapVal[yx] < 127) {
                     this.addMapVal(yx, 1);
                 }
                 else {
@@ -1692,13 +1692,13 @@ internal partial class MainCanvas : Canvas {
             }
             else {
                 int value = this.searchNeiLandVal(yx) - 1;
-                if (this.isMapRoad((int)this.m_sbaMapTyp[yx]) == 0) {
+                if (this.isMapRoad(this.m_sbaMapTyp[yx]) == 0) {
                     value = value - 1;
                 }
-                if ((int)this.m_sbaMapVal[yx] < value) {
+                if (this.m_sbaMapVal[yx] < value) {
                     this.setMapVal(yx, value);
                 }
-                if ((int)this.m_sbaMapVal[yx] > 1) {
+                if (this.m_sbaMapVal[yx] > 1) {
                     int road = this.getRoadExtends(yx);
                     if (road != -1) {
                         this.setMapTyp(my, mx, road);
@@ -1756,8 +1756,8 @@ internal partial class MainCanvas : Canvas {
     }
 
     public int distance(int a, int b) {
-        int dy = (int)Station.m_Y[a] - (int)Station.m_Y[b];
-        int dx = (int)Station.m_X[a] - (int)Station.m_X[b];
+        int dy = Station.m_Y[a] - Station.m_Y[b];
+        int dx = Station.m_X[a] - Station.m_X[b];
         int dist = (int)Math.Sqrt(dy * dy + dx * dx);
         return dist;
     }
@@ -1928,9 +1928,9 @@ internal partial class MainCanvas : Canvas {
                 break;
             }
             int price = this.getPrice(cellY, cellX);
-            this.m_sqwCost = this.m_sqwCost + (long)(price + 36);
+            this.m_sqwCost = this.m_sqwCost + (price + 36);
             if (s != 0 && step > 0) {
-                this.m_la[3] = this.m_la[3] + (long)price;
+                this.m_la[3] = this.m_la[3] + price;
                 this.addFund(-(long)price);
                 this.setMapTyp(cellY, cellX, 4, -1);
             }
@@ -2011,12 +2011,12 @@ internal partial class MainCanvas : Canvas {
     }
 
     public long getUfM(int a) {
-        long result = (long)a * 1152L * 1000L * 1000L * 16L + 9216000000L;
+        long result = a * 1152L * 1000L * 1000L * 16L + 9216000000L;
         return result;
     }
 
     public long getUfR(int a) {
-        long result = (long)a * 1152L * 1000L * 250L;
+        long result = a * 1152L * 1000L * 250L;
         return result;
     }
 
@@ -2033,7 +2033,7 @@ internal partial class MainCanvas : Canvas {
     public int getRYfromSY(int y) {
         y = y - this.getHeight() / 2;
         y = y * 64 / this.m_iBlockSize;
-        int result = y + (int)this.m_swa[5];
+        int result = y + this.m_swa[5];
         return result;
     }
 
@@ -2043,7 +2043,7 @@ internal partial class MainCanvas : Canvas {
     }
 
     public short getRYfromMYC(int y) {
-        short result = (short)((int)this.getRYfromMY(y) + 32);
+        short result = (short)(this.getRYfromMY(y) + 32);
         return result;
     }
 
@@ -2058,12 +2058,12 @@ internal partial class MainCanvas : Canvas {
     }
 
     public int getPYfromMY_AY() {
-        int result = this.getPYfromMY((int)this.m_swa[1]);
+        int result = this.getPYfromMY(this.m_swa[1]);
         return result;
     }
 
     public int getSYfromRY(int y) {
-        y = y - (int)this.m_swa[5];
+        y = y - this.m_swa[5];
         y = y * this.m_iBlockSize / 64;
         int result = y + this.getHeight() / 2;
         return result;
@@ -2087,7 +2087,7 @@ internal partial class MainCanvas : Canvas {
     public int getRXfromSX(int x) {
         x = x - this.getWidth() / 2;
         x = x * 64 / this.m_iBlockSize;
-        int result = x + (int)this.m_swa[6];
+        int result = x + this.m_swa[6];
         return result;
     }
 
@@ -2097,7 +2097,7 @@ internal partial class MainCanvas : Canvas {
     }
 
     public short getRXfromMXC(int x) {
-        short result = (short)((int)this.getRXfromMX(x) + 32);
+        short result = (short)(this.getRXfromMX(x) + 32);
         return result;
     }
 
@@ -2107,12 +2107,12 @@ internal partial class MainCanvas : Canvas {
     }
 
     public int getSXfromMX_AX() {
-        int result = this.getSXfromMX((int)this.m_swa[2]);
+        int result = this.getSXfromMX(this.m_swa[2]);
         return result;
     }
 
     public int getSXfromRX(int x) {
-        x = x - (int)this.m_swa[6];
+        x = x - this.m_swa[6];
         x = x * this.m_iBlockSize / 64;
         int result = x + this.getWidth() / 2;
         return result;
@@ -2163,7 +2163,7 @@ internal partial class MainCanvas : Canvas {
     }
 
     public int getHour(int ams) {
-        int hour = (int)((this.m_la[0] + (long)ams) / 1000L / 60L / 60L);
+        int hour = (int)((this.m_la[0] + ams) / 1000L / 60L / 60L);
         return hour;
     }
 
@@ -2238,7 +2238,7 @@ internal partial class MainCanvas : Canvas {
             value = -1;
         }
         else {
-            value = (int)Building.m_in[this.m_sdwaMapIdx[y * 240 + x]];
+            value = Building.m_in[this.m_sdwaMapIdx[y * 240 + x]];
         }
         return value;
     }
@@ -2249,7 +2249,7 @@ internal partial class MainCanvas : Canvas {
             value = -1;
         }
         else {
-            value = (int)Building.m_out[this.m_sdwaMapIdx[y * 240 + x]];
+            value = Building.m_out[this.m_sdwaMapIdx[y * 240 + x]];
         }
         return value;
     }
@@ -2260,14 +2260,14 @@ internal partial class MainCanvas : Canvas {
             value = -1;
         }
         else {
-            value = (int)this.m_sbaMapVal[y * 240 + x];
+            value = this.m_sbaMapVal[y * 240 + x];
         }
         return value;
     }
 
     public int getMapTrain(int y, int x) {
         for (int t = 0; t < Train.size(); t++) {
-            if (this.getMfU((long)Train.m_aMY[t * 2]) == y && this.getMfU((long)Train.m_aMX[t * 2]) == x) {
+            if (this.getMfU(Train.m_aMY[t * 2]) == y && this.getMfU(Train.m_aMX[t * 2]) == x) {
                 return t;
             }
         }
@@ -2280,7 +2280,7 @@ internal partial class MainCanvas : Canvas {
             typ = -1;
         }
         else {
-            typ = (int)this.m_sbaMapTyp[y * 240 + x];
+            typ = this.m_sbaMapTyp[y * 240 + x];
         }
         return typ;
     }
@@ -2298,7 +2298,7 @@ internal partial class MainCanvas : Canvas {
 
     public int getRoadExtends(int a) {
         int result;
-        int typ = (int)this.m_sbaMapTyp[a];
+        int typ = this.m_sbaMapTyp[a];
         if (typ == 4 || typ == 8 || typ == 7) {
             result = -1;
         }
@@ -2447,8 +2447,8 @@ internal partial class MainCanvas : Canvas {
         this.m_iDiaSizeX = this.getWidth() / 80;
         byte changed;
         int previous = this.m_iBlockSize;
-        this.m_swa[0] = (short)((int)this.m_swa[0] + a);
-        if ((int)this.m_swa[0] < 1) {
+        this.m_swa[0] = (short)(this.m_swa[0] + a);
+        if (this.m_swa[0] < 1) {
             this.m_swa[0] = 7;
         }
         int minSide;
@@ -2466,24 +2466,24 @@ internal partial class MainCanvas : Canvas {
             minSize = minSide / 240;
         }
         int size;
-        if (minSide * 8 / (int)this.m_swa[0] / 20 > minSize) {
-            size = minSide * 8 / (int)this.m_swa[0] / 20;
+        if (minSide * 8 / this.m_swa[0] / 20 > minSize) {
+            size = minSide * 8 / this.m_swa[0] / 20;
         }
         else {
             size = minSize;
         }
         this.m_iBlockSize = size;
         while (this.getPYfromMY_AY() < this.getFontSize() + this.m_iBlockSize) {
-            this.m_swa[1] = (short)((int)this.m_swa[1] - 1);
+            this.m_swa[1] = (short)(this.m_swa[1] - 1);
         }
         while (this.getPYfromMY_AY() > this.getHeight() - this.getFontSize()) {
-            this.m_swa[1] = (short)((int)this.m_swa[1] + 1);
+            this.m_swa[1] = (short)(this.m_swa[1] + 1);
         }
         while (this.getSXfromMX_AX() > this.getWidth() - this.m_iBlockSize * 2) {
-            this.m_swa[2] = (short)((int)this.m_swa[2] - 1);
+            this.m_swa[2] = (short)(this.m_swa[2] - 1);
         }
         while (this.getSXfromMX_AX() < this.m_iBlockSize) {
-            this.m_swa[2] = (short)((int)this.m_swa[2] + 1);
+            this.m_swa[2] = (short)(this.m_swa[2] + 1);
         }
         if (previous == this.m_iBlockSize && (this.m_iBlockSize != minSize || a <= 0)) {
             changed = 0;
@@ -2506,7 +2506,7 @@ internal partial class MainCanvas : Canvas {
         }
         else {
             int done = 0;
-            if (ms == 0 || (int)this.m_sba[2] > 0) {
+            if (ms == 0 || this.m_sba[2] > 0) {
                 result = 0;
             }
             else {
@@ -2518,11 +2518,11 @@ internal partial class MainCanvas : Canvas {
                     else {
                         chunk = 3600000;
                     }
-                    long hour = (long)this.getHour(chunk);
-                    if (hour != (long)this.getHour()) {
+                    long hour = this.getHour(chunk);
+                    if (hour != this.getHour()) {
                         chunk = (int)(3600000L - this.m_la[0] % 3600000L);
                     }
-                    hour = (long)this.getHour();
+                    hour = this.getHour();
                     int advanced = this.advanceTrain(chunk);
                     done = done + advanced;
                     if (this.getHour() != hour) {
@@ -2660,7 +2660,7 @@ internal partial class MainCanvas : Canvas {
                 TUWnd2.put(this.m_iWndDate);
                 TUWnd2.put(this.m_iWndTime);
                 if (this.m_sba[4] != 0) {
-                    fundRows = (int)this.m_sba[4] & 3;
+                    fundRows = this.m_sba[4] & 3;
                     if (this.m_sba[4] == 4) {
                         fundRows = 1;
                     }
@@ -2781,12 +2781,12 @@ internal partial class MainCanvas : Canvas {
     }
 
     public int getCursorY(int y) {
-        int result = (y - (int)this.m_swa[5] / 64) * this.m_iBlockSize + this.getHeight() / 2;
+        int result = (y - this.m_swa[5] / 64) * this.m_iBlockSize + this.getHeight() / 2;
         return result;
     }
 
     public int getCursorX(int x) {
-        int result = (x - (int)this.m_swa[6] / 64) * this.m_iBlockSize + this.getWidth() / 2;
+        int result = (x - this.m_swa[6] / 64) * this.m_iBlockSize + this.getWidth() / 2;
         return result;
     }
 
@@ -2895,8 +2895,8 @@ internal partial class MainCanvas : Canvas {
         Module1.wglMakeCurrent(this.m_gl.m_hDC, Module1.g_hRC);
         Module1.glClear(16640u);
         Module1.glLoadIdentity();
-        int viewH = (int)this.m_swa[0] * 128;
-        int viewW = (int)this.m_swa[0] * 128;
+        int viewH = this.m_swa[0] * 128;
+        int viewW = this.m_swa[0] * 128;
         if (this.getWidth() < this.getHeight()) {
             viewH = viewH * this.getHeight() / this.getWidth();
         }
@@ -2904,8 +2904,8 @@ internal partial class MainCanvas : Canvas {
             viewW = viewW * this.getWidth() / this.getHeight();
         }
         g3d.setParallelView(viewW, viewH);
-        Vector3D eye = new Vector3D((float)(this.m_sdwa[13] / 25 - 1000), (float)(this.m_sdwa[12] / 25 - 1000), 815f);
-        Vector3D target = new Vector3D((float)(this.m_sdwa[13] / 25), (float)(this.m_sdwa[12] / 25), 0f);
+        Vector3D eye = new Vector3D(this.m_sdwa[13] / 25 - 1000, this.m_sdwa[12] / 25 - 1000, 815f);
+        Vector3D target = new Vector3D(this.m_sdwa[13] / 25, this.m_sdwa[12] / 25, 0f);
         Vector3D up = new Vector3D(0f, 0f, 1f);
         this.m_trans.lookAt(eye, target, up);
         g3d.setTransform(this.m_trans);
@@ -2934,10 +2934,10 @@ internal partial class MainCanvas : Canvas {
             viewMax = viewW;
         }
         int range = viewMax / 64;
-        int minY = (int)this.m_swa[1] - range;
-        int minX = (int)this.m_swa[2] - range;
-        int maxY = (int)this.m_swa[1] + range;
-        int maxX = (int)this.m_swa[2] + range;
+        int minY = this.m_swa[1] - range;
+        int minX = this.m_swa[2] - range;
+        int maxY = this.m_swa[1] + range;
+        int maxX = this.m_swa[2] + range;
         for (int gy = 0; gy < 30; gy++) {
             for (int gx = 0; gx < 30; gx++) {
                 if (gy * 8 + 7 < minY || gy * 8 > maxY || gx * 8 + 7 < minX || gx * 8 > maxX) {
@@ -2965,11 +2965,11 @@ internal partial class MainCanvas : Canvas {
             if (StBuild.isValid(k) == 0) {
                 continue;
             }
-            if ((int)StBuild.m_my[k] < minY || (int)StBuild.m_my[k] > maxY || (int)StBuild.m_mx[k] < minX || (int)StBuild.m_mx[k] > maxX) {
+            if (StBuild.m_my[k] < minY || StBuild.m_my[k] > maxY || StBuild.m_mx[k] < minX || StBuild.m_mx[k] > maxX) {
                 continue;
             }
             Transform platformTrans = new Transform();
-            platformTrans.translate((int)StBuild.m_mx[k] * 64 + 32, (int)StBuild.m_my[k] * 64 + 32, 0f);
+            platformTrans.translate(StBuild.m_mx[k] * 64 + 32, StBuild.m_my[k] * 64 + 32, 0f);
             g3d.renderObject3D(this.m_prPlatform, platformTrans);
         }
         for (int t = 0; t < Train.size(); t++) {
@@ -2979,7 +2979,7 @@ internal partial class MainCanvas : Canvas {
             if (Train.getMY(t, 0) < minY || Train.getMY(t, 0) > maxY || Train.getMX(t, 0) < minX || Train.getMX(t, 0) > maxX) {
                 continue;
             }
-            this.setPrimitiveTrainClr((int)Train.m_Clr[t]);
+            this.setPrimitiveTrainClr(Train.m_Clr[t]);
             Transform trainTrans = new Transform();
             trainTrans.translate(Train.getRCX(t), Train.getRCY(t), 0f);
             trainTrans.rotate(0f, 0f, 1f, TUJLib.getAngle360(Train.getVector(t)));
@@ -3040,7 +3040,7 @@ internal partial class MainCanvas : Canvas {
         }
         if (this.m_iArrow != -1) {
             Transform arrowTrans = new Transform();
-            arrowTrans.translate(this.getRXfromMX((int)this.m_swa[2]), this.getRYfromMY((int)this.m_swa[1]), 0f);
+            arrowTrans.translate(this.getRXfromMX(this.m_swa[2]), this.getRYfromMY(this.m_swa[1]), 0f);
             arrowTrans.rotate(0f, 0f, 1f, this.m_iArrow * 360 / 16);
             g3d.renderObject3D(this.m_prArrow, arrowTrans);
         }
@@ -3064,8 +3064,8 @@ internal partial class MainCanvas : Canvas {
         vertex[6] = this.m_sdwa[13] / 25 - 20;
         vertex[7] = this.m_sdwa[12] / 25 + 20;
         vertex[8] = 120;
-        int ry = (int)this.m_swa[1] * 64;
-        int rx = (int)this.m_swa[2] * 64;
+        int ry = this.m_swa[1] * 64;
+        int rx = this.m_swa[2] * 64;
         vertex = this.m_prCursorW.getVertexArray();
         vertex[0] = rx - 7;
         vertex[1] = ry - 7;
@@ -3157,7 +3157,7 @@ internal partial class MainCanvas : Canvas {
     }
 
     public void putPlan() {
-        this.extendRail(TUJLib.getAngle360((int)this.m_swa[3] - this.m_iFY, (int)this.m_swa[4] - this.m_iFX), 0);
+        this.extendRail(TUJLib.getAngle360(this.m_swa[3] - this.m_iFY, this.m_swa[4] - this.m_iFX), 0);
         return;
     }
 
@@ -3306,20 +3306,20 @@ internal partial class MainCanvas : Canvas {
         this.m_sdwa[13] = Train.getRCX(this.m_iTrainIdx) * 25;
         this.m_swa[5] = (short)Train.getRCY(this.m_iTrainIdx);
         this.m_swa[6] = (short)Train.getRCX(this.m_iTrainIdx);
-        this.m_swa[1] = (short)((int)this.m_sdwa[12] / 1600);
-        this.m_swa[2] = (short)((int)this.m_sdwa[13] / 1600);
+        this.m_swa[1] = (short)(this.m_sdwa[12] / 1600);
+        this.m_swa[2] = (short)(this.m_sdwa[13] / 1600);
         return;
     }
 
     public void setMapIdxAll() {
         for (int k = 0; k < Building.size(); k++) {
             if (Building.isValid(k) != 0) {
-                this.setMapIdx((int)Building.m_my[k], (int)Building.m_mx[k], k);
+                this.setMapIdx(Building.m_my[k], Building.m_mx[k], k);
             }
         }
         for (int k = 0; k < StBuild.size(); k++) {
             if (StBuild.isValid(k) != 0) {
-                this.setMapIdx((int)StBuild.m_my[k], (int)StBuild.m_mx[k], k);
+                this.setMapIdx(StBuild.m_my[k], StBuild.m_mx[k], k);
             }
         }
         for (int my = 0; my < 240; my++) {
@@ -3430,24 +3430,24 @@ internal partial class MainCanvas : Canvas {
     }
 
     public void removeRail() {
-        Bunki.removeM((int)this.m_swa[1], (int)this.m_swa[2]);
-        Train.setNonPlacement_Rail(Rail.remove((int)this.m_swa[1], (int)this.m_swa[2]));
-        this.setMapTyp((int)this.m_swa[1], (int)this.m_swa[2], 0);
+        Bunki.removeM(this.m_swa[1], this.m_swa[2]);
+        Train.setNonPlacement_Rail(Rail.remove(this.m_swa[1], this.m_swa[2]));
+        this.setMapTyp(this.m_swa[1], this.m_swa[2], 0);
         this.addFund(-100L);
         this.saveAuto();
         return;
     }
 
     public void removeForm() {
-        Station.removeForm((int)this.m_swa[1], (int)this.m_swa[2]);
-        this.setMapTyp((int)this.m_swa[1], (int)this.m_swa[2], 4, -1);
+        Station.removeForm(this.m_swa[1], this.m_swa[2]);
+        this.setMapTyp(this.m_swa[1], this.m_swa[2], 4, -1);
         this.addFund(-1000L);
         return;
     }
 
     public void removeStBuild() {
-        Station.removeStBuild((int)this.m_swa[1], (int)this.m_swa[2]);
-        this.setMapTyp((int)this.m_swa[1], (int)this.m_swa[2], 0);
+        Station.removeStBuild(this.m_swa[1], this.m_swa[2]);
+        this.setMapTyp(this.m_swa[1], this.m_swa[2], 0);
         this.addFund(-1000L);
         return;
     }
@@ -3617,8 +3617,8 @@ internal partial class MainCanvas : Canvas {
         if (station == -1) {
             return;
         }
-        int sy = (int)Station.m_Y[station];
-        int sx = (int)Station.m_X[station];
+        int sy = Station.m_Y[station];
+        int sx = Station.m_X[station];
         Station.m_aSS[slot] = (sbyte)station;
         int takenO = 0;
         int takenH = 0;
@@ -3721,7 +3721,7 @@ internal partial class MainCanvas : Canvas {
     }
 
     public int searchPointIndexM() {
-        int index = Bunki.searchIndexM((int)this.m_swa[1], (int)this.m_swa[2]);
+        int index = Bunki.searchIndexM(this.m_swa[1], this.m_swa[2]);
         return index;
     }
 
@@ -3731,7 +3731,7 @@ internal partial class MainCanvas : Canvas {
     }
 
     public int searchFormIndex() {
-        int index = Form.searchIndex((int)this.m_swa[1], (int)this.m_swa[2]);
+        int index = Form.searchIndex(this.m_swa[1], this.m_swa[2]);
         return index;
     }
 
@@ -3741,25 +3741,25 @@ internal partial class MainCanvas : Canvas {
     }
 
     public int searchStationIndex() {
-        int index = this.searchStationIndex((int)this.m_swa[1], (int)this.m_swa[2]);
+        int index = this.searchStationIndex(this.m_swa[1], this.m_swa[2]);
         return index;
     }
 
     public int searchStIndex() {
-        int index = Station.searchStIndex((int)this.m_swa[1], (int)this.m_swa[2]);
+        int index = Station.searchStIndex(this.m_swa[1], this.m_swa[2]);
         return index;
     }
 
     public void addFund(long l) {
         if (l < 0L) {
-            this.m_sdwa[6] = (int)((long)this.m_sdwa[6] - l);
-            this.m_sdwa[7] = (int)((long)this.m_sdwa[7] - l);
-            this.m_sdwa[8] = (int)((long)this.m_sdwa[8] - l);
+            this.m_sdwa[6] = (int)(this.m_sdwa[6] - l);
+            this.m_sdwa[7] = (int)(this.m_sdwa[7] - l);
+            this.m_sdwa[8] = (int)(this.m_sdwa[8] - l);
         }
         else {
-            this.m_sdwa[0] = (int)((long)this.m_sdwa[0] + l);
-            this.m_sdwa[1] = (int)((long)this.m_sdwa[1] + l);
-            this.m_sdwa[2] = (int)((long)this.m_sdwa[2] + l);
+            this.m_sdwa[0] = (int)(this.m_sdwa[0] + l);
+            this.m_sdwa[1] = (int)(this.m_sdwa[1] + l);
+            this.m_sdwa[2] = (int)(this.m_sdwa[2] + l);
         }
         this.setFund(this.m_la[1] + l);
         return;
@@ -3800,7 +3800,7 @@ internal partial class MainCanvas : Canvas {
         }
         int index = this.m_sdwaMapIdx[y * 240 + x];
         Building.m_out[index] = (sbyte)(Building.m_out[index] + p);
-        if ((int)Building.m_out[index] < 0) {
+        if (Building.m_out[index] < 0) {
             Building.m_out[index] = 0;
         }
         return;
@@ -3823,7 +3823,7 @@ internal partial class MainCanvas : Canvas {
     }
 
     public void addMapVal(int yx, int a) {
-        this.setMapVal(yx, (int)this.m_sbaMapVal[yx] + a);
+        this.setMapVal(yx, this.m_sbaMapVal[yx] + a);
         return;
     }
 
@@ -3850,8 +3850,8 @@ internal partial class MainCanvas : Canvas {
     }
 
     public void setRYXfromAYX() {
-        this.m_swa[3] = (short)this.getRYfromMY((int)this.m_swa[1]);
-        this.m_swa[4] = (short)this.getRXfromMX((int)this.m_swa[2]);
+        this.m_swa[3] = this.getRYfromMY(this.m_swa[1]);
+        this.m_swa[4] = this.getRXfromMX(this.m_swa[2]);
         return;
     }
 
@@ -3868,15 +3868,15 @@ internal partial class MainCanvas : Canvas {
             return;
         }
         this.m_sba[6] = 0;
-        this.m_swa[5] = (short)((int)this.m_swa[1] * 64);
-        this.m_swa[6] = (short)((int)this.m_swa[2] * 64);
+        this.m_swa[5] = (short)(this.m_swa[1] * 64);
+        this.m_swa[6] = (short)(this.m_swa[2] * 64);
         return;
     }
 
     public void to3D() {
         this.m_sba[6] = 1;
-        this.m_sdwa[12] = (int)this.m_swa[1] * 1600 + 800;
-        this.m_sdwa[13] = (int)this.m_swa[2] * 1600 + 800;
+        this.m_sdwa[12] = this.m_swa[1] * 1600 + 800;
+        this.m_sdwa[13] = this.m_swa[2] * 1600 + 800;
         return;
     }
 

@@ -69,7 +69,7 @@ internal partial class MainCanvas {
     // 地図のセルのカーソル (土地の選択中は範囲と値段も)
     public void putCursorM(Graphics g) {
         if (this.m_iFY != -1 && this.m_iFT != 0) {
-            this.selectRegion(this.m_iFY, this.m_iFX, (int)this.m_swa[1], (int)this.m_swa[2], this.m_iCmdNow == CMD_TOCHI_BUY ? -1 : -2);
+            this.selectRegion(this.m_iFY, this.m_iFX, this.m_swa[1], this.m_swa[2], this.m_iCmdNow == CMD_TOCHI_BUY ? -1 : -2);
             this.putCost();
         }
         if (this.m_sba[6] == 1 || this.m_bTrainLock != 0) {
@@ -101,8 +101,8 @@ internal partial class MainCanvas {
             return;
         }
         int d = this.m_iBlockSize / 4 + 2;
-        int x = this.getSXfromRX((int)this.m_swa[4]);
-        int y = this.getPYfromRY((int)this.m_swa[3]);
+        int x = this.getSXfromRX(this.m_swa[4]);
+        int y = this.getPYfromRY(this.m_swa[3]);
         this.m_tug.setColor(16711680);
         g.drawRect(x - d, y - d, d * 2, d * 2);
         g.drawLine(x - d, y, x + d, y);

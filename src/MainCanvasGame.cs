@@ -56,11 +56,11 @@ internal partial class MainCanvas {
         }
         else if (this.m_iArrow != -1) {
             int r = this.checkArrowKey();
-            if (r == 1 && Rail.searchArrowM((int)this.m_swa[1], (int)this.m_swa[2], this.getVY(this.m_iArrow), this.getVX(this.m_iArrow)) == -1) {
+            if (r == 1 && Rail.searchArrowM(this.m_swa[1], this.m_swa[2], this.getVY(this.m_iArrow), this.getVX(this.m_iArrow)) == -1) {
                 this.putMsg("Cannot place the train that way");
             }
             else if (r == 1) {
-                Train.setRail(this.m_iTrainSel, (int)this.m_swa[1], (int)this.m_swa[2], this.getVY(this.m_iArrow), this.getVX(this.m_iArrow));
+                Train.setRail(this.m_iTrainSel, this.m_swa[1], this.m_swa[2], this.getVY(this.m_iArrow), this.getVX(this.m_iArrow));
                 this.closeAll();
                 this.putMsg("Train placed");
             }
@@ -86,8 +86,8 @@ internal partial class MainCanvas {
             }
             return;
         }
-        int my = (int)this.m_swa[1];
-        int mx = (int)this.m_swa[2];
+        int my = this.m_swa[1];
+        int mx = this.m_swa[2];
         if (r == -1) {
             if (this.m_iFY != -1) {
                 this.m_iFY = -1;
@@ -223,8 +223,8 @@ internal partial class MainCanvas {
             }
         }
         else if (this.m_iFY == -1) {
-            this.m_iFY = (int)this.m_swa[3];
-            this.m_iFX = (int)this.m_swa[4];
+            this.m_iFY = this.m_swa[3];
+            this.m_iFX = this.m_swa[4];
             this.m_iFT = 0;
         }
         else {
@@ -560,7 +560,7 @@ internal partial class MainCanvas {
                 break;
             case 4:
                 this.m_iCmdNow = CMD_TRAIN_SELL;
-                this.ask("Sell the train for " + this.toMoney(this.getCostTrain((int)Train.m_Typ[n]) * 7 / 10) + "?");
+                this.ask("Sell the train for " + this.toMoney(this.getCostTrain(Train.m_Typ[n]) * 7 / 10) + "?");
                 break;
             case 5:
             case 6:

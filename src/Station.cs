@@ -24,7 +24,7 @@ internal partial class Station {
 		return c;
 	}
 	public static J_String getName_Form(int n) {
-		J_String c = getName((int)Form.m_st[n]);
+		J_String c = getName(Form.m_st[n]);
 		return c;
 	}
 	public static int getStIndexNeighbor(int my,int mx) {

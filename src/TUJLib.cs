@@ -295,7 +295,7 @@ internal class TUJLib
     // 角度を得る
     public static int getAngle(int y0, int x0, int y1, int x1)
     {
-        return Math.atan2((int)(y1 - y0), (int)(x1 - x0)) * 360 / 4096;
+        return Math.atan2(y1 - y0, x1 - x0) * 360 / 4096;
     }
     public static int getAngle16from360(int d)
     {
@@ -317,7 +317,7 @@ internal class TUJLib
             if (a == 0) {
                 return__getAngle360 = -1;
             } else {
-                float cos = (float)( (float)x / (float)sqrt_f((float)a));
+                float cos = (float)(x / (float)sqrt_f((float)a));
                 p = (int)(FastMath.acos(cos) + 0.5);
                 if (y >= 0) {
                     return__getAngle360 = p;
@@ -401,10 +401,10 @@ internal class TUJLib
         result = null;
         vec = getVector_Len(w, v, l);
         result = new int[4];
-        result[0] = (int)(y + vec[0]);
-        result[1] = (int)(x + vec[1]);
-        result[2] = (int)(y - vec[0]);
-        result[3] = (int)(x - vec[1]);
+        result[0] = y + vec[0];
+        result[1] = x + vec[1];
+        result[2] = y - vec[0];
+        result[3] = x - vec[1];
         return result;
     }
 
@@ -428,26 +428,26 @@ internal class TUJLib
             int dx2, dy2, l2, dy, dd, dx;
             int[] return_getPolygon_LineD;
 
-            dx = (int)(x1 - x0);
-            dy = (int)(y1 - y0);
-            dd = (int)(d * d);
-            dx2 = (int)(dx * dx);
-            dy2 = (int)(dy * dy);
-            l2 = (int)dx2 + dy2;
+            dx = x1 - x0;
+            dy = y1 - y0;
+            dd = d * d;
+            dx2 = dx * dx;
+            dy2 = dy * dy;
+            l2 = dx2 + dy2;
             if (l2 == 0) {
                 return_getPolygon_LineD = null;
             } else {
-                l2 = (int)l2 * 2;
-                dy = (int)(Math.sqrt(((int)(((int)(dy2 * dd)) + l2)) / (int)((int)l2 * 2)) * getSign(dy));
-                dx = (int)(Math.sqrt(((int)(((int)(dx2 * dd)) + l2)) / (int)((int)l2 * 2)) * getSign(dx));
-                result[0] = (int)(y0 - dx);
-                result[1] = (int)(x0 + dy);
-                result[2] = (int)(y0 + dx);
-                result[3] = (int)(x0 - dy);
-                result[4] = (int)(y1 + dx);
-                result[5] = (int)(x1 - dy);
-                result[6] = (int)(y1 - dx);
-                result[7] = (int)(x1 + dy);
+                l2 = l2 * 2;
+                dy = Math.sqrt((dy2 * dd + l2) / (l2 * 2)) * getSign(dy);
+                dx = Math.sqrt((dx2 * dd + l2) / (l2 * 2)) * getSign(dx);
+                result[0] = y0 - dx;
+                result[1] = x0 + dy;
+                result[2] = y0 + dx;
+                result[3] = x0 - dy;
+                result[4] = y1 + dx;
+                result[5] = x1 - dy;
+                result[6] = y1 - dx;
+                result[7] = x1 + dy;
                 return_getPolygon_LineD = result;
             }
             return return_getPolygon_LineD;
@@ -464,10 +464,10 @@ internal class TUJLib
             float r;
             int p;
 
-            p = (int)((int)(y * y) + (int)(x * x));
-            r = (float)l * (float)l;
-            result[0] = (int)(Math.sqrt((int)((float)(y * y) * r / (float)p)) * getSign(y));
-            result[1] = (int)(Math.sqrt((int)((float)(x * x) * r / (float)p)) * getSign(x));
+            p = y * y + x * x;
+            r = (float)l * l;
+            result[0] = Math.sqrt((int)(y * y * r / p)) * getSign(y);
+            result[1] = Math.sqrt((int)(x * x * r / p)) * getSign(x);
             return result;
         }
     }
@@ -479,7 +479,7 @@ internal class TUJLib
 
         x = y1 - y0;
         n = x1 - x0;
-        n = Math.sqrt((int)(x * x + n * n));
+        n = Math.sqrt(x * x + n * n);
         return n;
     }
 
@@ -509,9 +509,9 @@ internal class TUJLib
         int[] result = null;
 
         result = new int[3];
-        result[0] = (int)(x1 - x0);
-        result[1] = (int)(y0 - y1);
-        result[2] = (int)(((int)(x0 * y1)) - ((int)(x1 * y0)));
+        result[0] = x1 - x0;
+        result[1] = y0 - y1;
+        result[2] = x0 * y1 - x1 * y0;
         if (result[0] < 0) {
             result[0] = -result[0];
             result[1] = -result[1];
@@ -526,7 +526,7 @@ internal class TUJLib
         result = new int[3];
         result[0] = w;
         result[1] = v;
-        result[2] = (int)(((int)(-(int)(w * y))) - ((int)(v * x)));
+        result[2] = -(w * y) - v * x;
         return result;
     }
     public static int[] getPerpendicularLength2(int y, int x, int[] a)
@@ -535,8 +535,8 @@ internal class TUJLib
 
         result = null;
         result = new int[2];
-        result[0] = (int)((int)((int)((int)(a[0] * y)) + ((int)((int)(a[1] * x)))) + a[2]);
-        result[1] = (int)((int)((int)(a[0] * a[0])) + ((int)(a[1] * a[1])));
+        result[0] = a[0] * y + a[1] * x + a[2];
+        result[1] = a[0] * a[0] + a[1] * a[1];
         return result;
     }
 
@@ -548,9 +548,9 @@ internal class TUJLib
 
         result = null;
         result = new long[3];
-        result[0] = (long)a[1] * (long)b[0] - (long)a[0] * (long)b[1];
-        result[1] = (long)a[2] * (long)b[1] - (long)a[1] * (long)b[2];
-        result[2] = (long)a[0] * (long)b[2] - (long)a[2] * (long)b[0];
+        result[0] = (long)a[1] * b[0] - (long)a[0] * b[1];
+        result[1] = (long)a[2] * b[1] - (long)a[1] * b[2];
+        result[2] = (long)a[0] * b[2] - (long)a[2] * b[0];
         if (result[0] == 0) {
             return_getPointOfIntersection = null;
         } else {
@@ -588,11 +588,11 @@ internal class TUJLib
             return_getCrossOfSegment = null;
         } else {
             int cy_0, cx_0, r0, cy_1, cx_1, r1;
-            cy_0 = (int)((int)(fy0 + ty0) / 2);
-            cx_0 = (int)((int)(fx0 + tx0) / 2);
+            cy_0 = (fy0 + ty0) / 2;
+            cx_0 = (fx0 + tx0) / 2;
             r0 = getLength(cy_0, cx_0, fy0, fx0);
-            cy_1 = (int)((int)(fy1 + ty1) / 2);
-            cx_1 = (int)((int)(fx1 + tx1) / 2);
+            cy_1 = (fy1 + ty1) / 2;
+            cx_1 = (fx1 + tx1) / 2;
             r1 = getLength(cy_1, cx_1, fy1, fx1);
             if (result[0] == 0)
             {
@@ -633,7 +633,7 @@ internal class TUJLib
 
     public static long[] getCrossOfSegment(int[] a0, int[] a1)
     {
-        return getCrossOfSegment((int)a0[0], (int)a0[1], (int)a0[2], (int)a0[3], (int)a1[0], (int)a1[1], (int)a1[2], (int)a1[3]);
+        return getCrossOfSegment(a0[0], a0[1], a0[2], a0[3], a1[0], a1[1], a1[2], a1[3]);
     }
 
     // 桁数を得る
@@ -884,8 +884,8 @@ internal partial class Graphics
     {
         HPEN__* pen = Module1.CreatePen(0, 1, (uint)(m_iColor));
         void* tmp = Module1.SelectObject(m_hDC, pen);
-        Module1.MoveToEx(m_hDC, (int)x1, (int)y1, null);
-        Module1.LineTo(m_hDC, (int)x2, (int)y2);
+        Module1.MoveToEx(m_hDC, x1, y1, null);
+        Module1.LineTo(m_hDC, x2, y2);
         Module1.SelectObject(m_hDC, tmp);
         Module1.DeleteObject(pen);
         fillRect(x2, y2, 1, 1);
@@ -907,7 +907,7 @@ internal partial class Graphics
         if (m_hDCC == null)
         {
             m_hDCC = Module1.CreateCompatibleDC(m_hDCO);
-            m_hBMP = Module1.CreateCompatibleBitmap(m_hDCO, (int)m_iSizeX, (int)m_iSizeY);
+            m_hBMP = Module1.CreateCompatibleBitmap(m_hDCO, m_iSizeX, m_iSizeY);
             Module1.SelectObject(m_hDCC, m_hBMP);
             Module1.BitBlt(m_hDCC, 0, 0, m_iSizeX, m_iSizeY, m_hDC, 0, 0, Module1.SRCCOPY);
         }
@@ -920,7 +920,7 @@ internal partial class Graphics
     }
     public void setColor(int c)
     {
-        m_iColor = (int)c;
+        m_iColor = c;
     }
     public virtual void setFont(DJFont f)
     {
@@ -928,8 +928,8 @@ internal partial class Graphics
     }
     public void _wm_size(int y, int x)
     {
-        m_iSizeY = (int)y;
-        m_iSizeX = (int)x;
+        m_iSizeY = y;
+        m_iSizeX = x;
         _deleteDCC();
     }
     public unsafe void _deleteDCC()
@@ -1135,9 +1135,9 @@ internal class Primitive : DrawableObject3D
         norm = x * x + y * y + z * z;
         norm = (float)(Math.sqrt((float)(0x1000000 / norm)));
 
-        ary[index] = (int)((float)x * norm);
-        ary[index + 1] = (int)((float)y * norm);
-        ary[index + 2] = (int)((float)z * norm);
+        ary[index] = (int)(x * norm);
+        ary[index + 1] = (int)(y * norm);
+        ary[index + 2] = (int)(z * norm);
     }
     public int size()
     {
@@ -1197,7 +1197,7 @@ internal partial class Graphics3D
     }
     public void m_glNormal3iv(int[] v, int i)
     {
-        Module1.glNormal3f((float)((((float)v[i]) / (float)((float)4096))), (float)((((float)v[i + 1]) / (float)((float)4096))), (float)((((float)v[i + 2]) / (float)((float)4096))));
+        Module1.glNormal3f((float)(v[i] / 4096f), (float)(v[i + 1] / 4096f), (float)(v[i + 2] / 4096f));
     }
     public void m_glVertex3iv(int[] v, int i)
     {

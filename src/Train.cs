@@ -721,7 +721,7 @@ class Train
 			}
 
 			{
-				float a = (float)(TUJLib.sqrt_f(bl) - (float)spn);
+				float a = (float)(TUJLib.sqrt_f(bl) - spn);
 
 				ms = 1 > (int)((double)a / acc) ? 1 : (int)((double)a / acc);
 			}
@@ -760,7 +760,7 @@ class Train
 	{
 		m_aRN[n] ^= 0x4000;
 
-		m_aRP[n] = (long)Rail.length_um(m_aRN[n] & 4095) - m_aRP[n];
+		m_aRP[n] = Rail.length_um(m_aRN[n] & 4095) - m_aRP[n];
 	}
 	public static int searchMYX(int y, int x)
 	{
@@ -905,7 +905,7 @@ class Train
 		int  n2 = n * 2;
 
 		m_aRN[n2 + 1] = (short)rb;
-		m_aRN[n2 + 0] = (short)m_aRN[n2 + 1];
+		m_aRN[n2 + 0] = m_aRN[n2 + 1];
 
 		m_aRP[n2 + 0] = (long)Rail.getPos(rb, y, x) * 1152 * 1000 * 250 - 9100800000;
 		m_aRP[n2 + 1] = m_aRP[n2 + 0] + 18201600000;
