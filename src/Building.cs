@@ -96,8 +96,6 @@ class Building
     }
     public static int size()
     {
-        int r = m_type.Length;
-
-        return r;
+        return m_type.Length;
     }
 }

@@ -248,9 +248,7 @@ class Bunki
     }
     public static int searchIndex(int[] yx)
     {
-        int r = Bunki.searchIndex(yx[0], yx[1]);
-
-        return r;
+        return Bunki.searchIndex(yx[0], yx[1]);
     }
 
     public static int searchIndexM(int my, int mx)

@@ -66,8 +66,7 @@ internal class Form {
 		if(size() <= n) {
 			resize(n + 1);
 		}
-		sbyte d = m_DD[n * 144 + t];
-		return d;
+		return m_DD[n * 144 + t];
 	}
 	public static int getIndex_Rail(int n,long l) {
 		int i = 0;
@@ -102,8 +101,7 @@ internal class Form {
 		return r;
 	}
 	public static int remove(int my,int mx) {
-		int n = remove(searchIndex(my,mx));
-		return n;
+		return remove(searchIndex(my,mx));
 	}
 	public static int remove(int n) {
 		int st;
@@ -197,7 +195,6 @@ internal class Form {
 		return n;
 	}
 	public static int size() {
-		int n = m_st.Length;
-		return n;
+		return m_st.Length;
 	}
 }

@@ -759,8 +759,7 @@ internal partial class MainCanvas : Canvas {
                 break;
             }
         }
-        int[] result = TUJLib.arrayresize(events, count + 1);
-        return result;
+        return TUJLib.arrayresize(events, count + 1);
     }
 
     public int advanceTrain_timeRequired(int v, int s) {
@@ -1232,8 +1231,7 @@ internal partial class MainCanvas : Canvas {
             }
             this.repaint();
         }
-        int result = this.checkWndKey(iWnd);
-        return result;
+        return this.checkWndKey(iWnd);
     }
 
     public byte isMouseClickL() {
@@ -2001,121 +1999,99 @@ internal partial class MainCanvas : Canvas {
     }
 
     public int getMfU(long a) {
-        int result = (int)((a + 626065408L) / 18432000000L);
-        return result;
+        return (int)((a + 626065408L) / 18432000000L);
     }
 
     public int getRfU(long a) {
-        int result = (int)((a + 144000000L) / 288000000L);
-        return result;
+        return (int)((a + 144000000L) / 288000000L);
     }
 
     public long getUfM(int a) {
-        long result = a * 1152L * 1000L * 1000L * 16L + 9216000000L;
-        return result;
+        return a * 1152L * 1000L * 1000L * 16L + 9216000000L;
     }
 
     public long getUfR(int a) {
-        long result = a * 1152L * 1000L * 250L;
-        return result;
+        return a * 1152L * 1000L * 250L;
     }
 
     public int getMYfromSY(int y) {
-        int result = this.getMYfromRY(this.getRYfromSY(y));
-        return result;
+        return this.getMYfromRY(this.getRYfromSY(y));
     }
 
     public int getMYfromRY(int y) {
-        int result = y / 64;
-        return result;
+        return y / 64;
     }
 
     public int getRYfromSY(int y) {
         y = y - this.getHeight() / 2;
         y = y * 64 / this.m_iBlockSize;
-        int result = y + this.m_swa[5];
-        return result;
+        return y + this.m_swa[5];
     }
 
     public short getRYfromMY(int y) {
-        short result = (short)(y * 64);
-        return result;
+        return (short)(y * 64);
     }
 
     public short getRYfromMYC(int y) {
-        short result = (short)(this.getRYfromMY(y) + 32);
-        return result;
+        return (short)(this.getRYfromMY(y) + 32);
     }
 
     public int getSYfromMY(int y) {
-        int result = this.getSYfromRY(y * 64);
-        return result;
+        return this.getSYfromRY(y * 64);
     }
 
     public int getPYfromMY(int y) {
-        int result = this.getHeight() - this.getSYfromMY(y) - 1;
-        return result;
+        return this.getHeight() - this.getSYfromMY(y) - 1;
     }
 
     public int getPYfromMY_AY() {
-        int result = this.getPYfromMY(this.m_swa[1]);
-        return result;
+        return this.getPYfromMY(this.m_swa[1]);
     }
 
     public int getSYfromRY(int y) {
         y = y - this.m_swa[5];
         y = y * this.m_iBlockSize / 64;
-        int result = y + this.getHeight() / 2;
-        return result;
+        return y + this.getHeight() / 2;
     }
 
     public int getPYfromRY(int y) {
-        int result = this.getHeight() - this.getSYfromRY(y) - 1;
-        return result;
+        return this.getHeight() - this.getSYfromRY(y) - 1;
     }
 
     public int getMXfromSX(int x) {
-        int result = this.getMXfromRX(this.getRXfromSX(x));
-        return result;
+        return this.getMXfromRX(this.getRXfromSX(x));
     }
 
     public int getMXfromRX(int x) {
-        int result = x / 64;
-        return result;
+        return x / 64;
     }
 
     public int getRXfromSX(int x) {
         x = x - this.getWidth() / 2;
         x = x * 64 / this.m_iBlockSize;
-        int result = x + this.m_swa[6];
-        return result;
+        return x + this.m_swa[6];
     }
 
     public short getRXfromMX(int x) {
-        short result = (short)(x * 64);
-        return result;
+        return (short)(x * 64);
     }
 
     public short getRXfromMXC(int x) {
-        short result = (short)(this.getRXfromMX(x) + 32);
-        return result;
+        return (short)(this.getRXfromMX(x) + 32);
     }
 
     public int getSXfromMX(int x) {
-        int result = this.getSXfromRX(x * 64);
-        return result;
+        return this.getSXfromRX(x * 64);
     }
 
     public int getSXfromMX_AX() {
-        int result = this.getSXfromMX(this.m_swa[2]);
-        return result;
+        return this.getSXfromMX(this.m_swa[2]);
     }
 
     public int getSXfromRX(int x) {
         x = x - this.m_swa[6];
         x = x * this.m_iBlockSize / 64;
-        int result = x + this.getWidth() / 2;
-        return result;
+        return x + this.getWidth() / 2;
     }
 
     public int getDiaTime() {
@@ -2781,13 +2757,11 @@ internal partial class MainCanvas : Canvas {
     }
 
     public int getCursorY(int y) {
-        int result = (y - this.m_swa[5] / 64) * this.m_iBlockSize + this.getHeight() / 2;
-        return result;
+        return (y - this.m_swa[5] / 64) * this.m_iBlockSize + this.getHeight() / 2;
     }
 
     public int getCursorX(int x) {
-        int result = (x - this.m_swa[6] / 64) * this.m_iBlockSize + this.getWidth() / 2;
-        return result;
+        return (x - this.m_swa[6] / 64) * this.m_iBlockSize + this.getWidth() / 2;
     }
 
     public int getPrice(int my, int mx) {
@@ -2886,8 +2860,7 @@ internal partial class MainCanvas : Canvas {
     }
 
     public byte isPlugin(int n) {
-        byte result = 1;
-        return result;
+        return 1;
     }
 
     public unsafe void putMap3D() {

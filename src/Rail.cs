@@ -44,8 +44,7 @@ class Rail
 
     public static int diffAngle360(int n0, int n1)
     {
-        int d = TUJLib.diffAngle360(getAngle360(n0), getAngle360(n1));
-        return d;
+        return TUJLib.diffAngle360(getAngle360(n0), getAngle360(n1));
     }
     /// <summary>
     /// yx で線路の区切りを行う。
@@ -107,8 +106,7 @@ class Rail
             na[i * 2 + 1] = TUJLib.getAngle16from360((a + 180) % 360);
         }
 
-        int[] rna = TUJLib.eraseRepeat(na);
-        return rna;
+        return TUJLib.eraseRepeat(na);
     }
 
     /// <summary>
@@ -165,9 +163,7 @@ class Rail
     /// <returns></returns>
     public static int getAngle360(int n, int y, int x)
     {
-        int a = TUJLib.getAngle360(getVector(n, y, x));
-
-        return a;
+        return TUJLib.getAngle360(getVector(n, y, x));
     }
 
     /// <summary>
@@ -178,9 +174,7 @@ class Rail
     /// <returns></returns>
     public static int getAngle360(int n, int[] yx)
     {
-        int a = TUJLib.getAngle360(getVector(n, yx));
-
-        return a;
+        return TUJLib.getAngle360(getVector(n, yx));
     }
 
     /// <summary>
@@ -192,9 +186,7 @@ class Rail
     /// <returns></returns>
     public static int getAngle360(int n)
     {
-        int a = TUJLib.getAngle360(getVector(n));
-
-        return a;
+        return TUJLib.getAngle360(getVector(n));
     }
 
     public static int getForm(int y, int x)
@@ -981,9 +973,7 @@ class Rail
 
     public static int[] searchRailEnd(int[] yx)
     {
-        int[] r = searchRailEnd(yx[0], yx[1]);
-
-        return r;
+        return searchRailEnd(yx[0], yx[1]);
     }
 
     /// <summary>

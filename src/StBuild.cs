@@ -42,8 +42,7 @@ internal class StBuild {
 		return r;
 	}
 	public static int remove(int my,int mx) {
-		int n = remove(searchIndex(my,mx));
-		return n;
+		return remove(searchIndex(my,mx));
 	}
 	public static int remove(int i) {
 		int n;

@@ -8,24 +8,19 @@ internal partial class Station {
 	public static sbyte[] m_aSS;
 	public static sbyte[] m_sName;
 	public static int addForm(int rn,long rp,int my,int mx) {
-		int n = Form.add(getStIndexNeighbor(my,mx),rn,rp,my,mx);
-		return n;
+		return Form.add(getStIndexNeighbor(my,mx),rn,rp,my,mx);
 	}
 	public static int addStBuild(int my,int mx) {
-		int n = StBuild.add(my,mx,getStIndexNeighbor(my,mx));
-		return n;
+		return StBuild.add(my,mx,getStIndexNeighbor(my,mx));
 	}
 	public static J_String getName(int my,int mx) {
-		J_String c = getName(searchStIndex(my,mx));
-		return c;
+		return getName(searchStIndex(my,mx));
 	}
 	public static J_String getName(int n) {
-		J_String c = new J_String(m_sName,n * 18,TUJLib.strlen(m_sName,n * 18,18));
-		return c;
+		return new J_String(m_sName,n * 18,TUJLib.strlen(m_sName,n * 18,18));
 	}
 	public static J_String getName_Form(int n) {
-		J_String c = getName(Form.m_st[n]);
-		return c;
+		return getName(Form.m_st[n]);
 	}
 	public static int getStIndexNeighbor(int my,int mx) {
 		int[] neighbors = null;
@@ -60,8 +55,7 @@ internal partial class Station {
 			}
 			i = i + 1;
 		}
-		int r = min;
-		return r;
+		return min;
 	}
 	public static byte isOriginStBuild(int my,int mx) {
 		byte n;
@@ -164,15 +158,13 @@ internal partial class Station {
 		return n;
 	}
 	public static int[] searchStIndexNeighbor(int my,int mx) {
-		int[] n = TUJLib.arrayadd(StBuild.searchStIndexNeighbor(my,mx),Form.searchStIndexNeighbor(my,mx));
-		return n;
+		return TUJLib.arrayadd(StBuild.searchStIndexNeighbor(my,mx),Form.searchStIndexNeighbor(my,mx));
 	}
 	public static void setName(int n,J_String s) {
 		J_String name = new J_String(s);
 		TUJLib.toByteAryNull(m_sName,n * 18,name,18);
 	}
 	public static int size() {
-		int n = m_Y.Length;
-		return n;
+		return m_Y.Length;
 	}
 }

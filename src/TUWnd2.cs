@@ -21,8 +21,7 @@ internal class TUWnd2 : TUWnd {
 		TUW_Text2.init();
 	}
 	public static int add(int y,int x,int w,int v) {
-		int n = add(y,x,w,v,-1);
-		return n;
+		return add(y,x,w,v,-1);
 	}
 	public static int add(int y,int x,int w,int v,int c) {
 		int n = TUWnd.add(y,x,w,v,c);

@@ -97,22 +97,16 @@ class Train
 
 	public static int getAcceleration(int n)
 	{
-		int r = 40;
-
-		return r;
+		return 40;
 	}
 	public static int getAngle360(int n)
 	{
-		int r = TUJLib.getAngle360(getVector(n));
-
-		return r;
+		return TUJLib.getAngle360(getVector(n));
 	}
 
 	public static int getAngle16(int n)
 	{
-		int r = TUJLib.getAngle16from360(getAngle360(n));
-
-		return r;
+		return TUJLib.getAngle16from360(getAngle360(n));
 	}
     public static int getDiaIdx(int n)
     {
@@ -132,9 +126,7 @@ class Train
     }
 	public static int getDiaFo(int n, int i)
 	{
-		int r = m_aDiaFo[n * 512 + i];
-
-		return r;
+		return m_aDiaFo[n * 512 + i];
 	}
 	public static int getDiaAr(int n, int i)
 	{
@@ -170,15 +162,11 @@ class Train
 	}
 	public static int getMaxSP_km(int n)
 	{
-		int r = (m_Typ[n] + 8) * 50;
-
-		return r;
+		return (m_Typ[n] + 8) * 50;
 	}
 	public static int getMaxSP_um(int n)
 	{
-		int r = getMaxSP_km(n) * 2000;
-
-		return r;
+		return getMaxSP_km(n) * 2000;
 	}
 	public static int[] getMYX(int n, int p)
 	{
@@ -192,42 +180,30 @@ class Train
 	}
 	public static int getMY(int n, int p)
 	{
-		int r = m_aMY[n * 2 + p];
-
-		return r;
+		return m_aMY[n * 2 + p];
 	}
 	public static int getMX(int n, int p)
 	{
-		int r = m_aMX[n * 2 + p];
-
-		return r;
+		return m_aMX[n * 2 + p];
 	}
 
 	public static int[] getRYX(int n, int p)
 	{
 		int n2 = n * 2 + p;
 
-        int[] r = Rail.getPos(m_aRN[n2], (int)(m_aRP[n2] / 1152 / 1000 / 250));
-
-		return r;
+        return Rail.getPos(m_aRN[n2], (int)(m_aRP[n2] / 1152 / 1000 / 250));
 	}
 	public static int[] getRCYX(int n)
 	{
-		int[] r = TUJLib.getCenter(getRYX(n, 0), getRYX(n, 1));
-
-		return r;
+		return TUJLib.getCenter(getRYX(n, 0), getRYX(n, 1));
 	}
 	public static int getRCY(int n)
 	{
-		int r = (m_aRY[n * 2] + m_aRY[n * 2 + 1]) / 2;
-
-		return r;
+		return (m_aRY[n * 2] + m_aRY[n * 2 + 1]) / 2;
 	}
 	public static int getRCX(int n)
 	{
-		int r = (m_aRX[n * 2] + m_aRX[n * 2 + 1]) / 2;
-
-		return r;
+		return (m_aRX[n * 2] + m_aRX[n * 2 + 1]) / 2;
 	}
 	public static int getTakeP(int n)
 	{
@@ -246,27 +222,19 @@ class Train
 	}
 	public static int getTakeRate(int n)
 	{
-		int r = getTakeP(n);
-
-		return r;
+		return getTakeP(n);
 	}
 	public static int[] getVector(int n)
 	{
-		int[] r = TUJLib.subVector(getRYX(n, 0), getRYX(n, 1));
-
-		return r;
+		return TUJLib.subVector(getRYX(n, 0), getRYX(n, 1));
 	}
 	public static int getVY(int n)
 	{
-		int r =  getVector(n)[0];
-
-		return r;
+		return  getVector(n)[0];
 	}
 	public static int getVX(int n)
 	{
-		int r =  getVector(n)[1];
-
-		return r;
+		return  getVector(n)[1];
 	}
 	public static byte isArrange(int n)
 	{
@@ -458,9 +426,7 @@ class Train
 	}
 	public static byte isNonPlacementFromNo(int n)
 	{
-		byte r = isNonPlacement(toIndex(n));
-
-		return r;
+		return isNonPlacement(toIndex(n));
 	}
 	public static byte isNonPurchase(int n)
 	{
@@ -486,9 +452,7 @@ class Train
 
 	public static byte isNonPurchaseFromNo(int n)
 	{
-		byte r = isNonPurchase(toIndex(n));
-
-		return r;
+		return isNonPurchase(toIndex(n));
 	}
 	public static byte renewMYX(int n)
 	{
@@ -798,16 +762,12 @@ class Train
 	}
 	public static int searchFormIndex(int n)
 	{
-		int r = Form.searchIndex(getMY(n, 0), getMX(n, 0));
-
-		return r;
+		return Form.searchIndex(getMY(n, 0), getMX(n, 0));
 	}
 
 	public static int searchStIndex(int n)
 	{
-		int r = Form.searchStIndex(getMY(n, 0), getMX(n, 0));
-
-		return r;
+		return Form.searchStIndex(getMY(n, 0), getMX(n, 0));
 	}
 	public static int searchTakeIndex(int n)
 	{
@@ -933,9 +893,7 @@ class Train
 	}
 	public static int size()
 	{
-		int r = m_n.Length;
-
-		return r;
+		return m_n.Length;
 	}
 	public static void swap_aRN(int a, int b)
 	{
