@@ -40,7 +40,13 @@ internal partial class MainCanvas {
 
     public void advanceTrain_event(int n) {
         int n2 = n * 2;
-        if (Train.m_aRP[n2] <= 0) {
+        if (Train.m_NP[n] <= 0 && Train.m_NF[n] != -1 && Train.m_SP[n] > 0 && Form.getDD(Train.m_NF[n], this.getDiaTime()) != 0) {
+            int fn = Train.m_NF[n];
+            Train.arrive(n, this.getDiaRecordTime(), fn);
+            this.trainGetOff(n, Form.m_st[fn]);
+            Train.m_SP[n] = -Form.getDD(fn, this.getDiaTime()) * 60000;
+        }
+        else if (Train.m_aRP[n2] <= 0) {
             int next = this.searchNextRail(Train.m_aRN[n2]);
             if (next == -2) {
                 Train.reverse(n);
@@ -48,12 +54,6 @@ internal partial class MainCanvas {
             else {
                 Train.moveRail(n, next);
             }
-        }
-        else if (Train.m_NF[n] != -1 && Train.m_SP[n] > 0 && Form.getDD(Train.m_NF[n], this.getDiaTime()) != 0) {
-            int fn = Train.m_NF[n];
-            Train.arrive(n, this.getDiaRecordTime(), fn);
-            this.trainGetOff(n, Form.m_st[fn]);
-            Train.m_SP[n] = -Form.getDD(fn, this.getDiaTime()) * 60000;
         }
         else {
             Train.searchForm(n);

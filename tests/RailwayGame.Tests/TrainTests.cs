@@ -164,6 +164,26 @@ public class TrainTests : Fresh
     }
 
     [Fact]
+    public void ATrainStopsAtAPlatformOnTheEndCellBeforeTurningBack()
+    {
+        MainCanvas c = Line();
+        c.m_swa[1] = 100;
+        c.m_swa[2] = 123; // the line's east end cell
+        c.constructForm();
+        int f = Form.searchIndex(100, 123);
+        c.buyTrain();
+        Train.setRail(0, 100, 121, 0, 2);
+        int dir = Train.m_aRN[0] & 0x4000;
+        bool stopped = false;
+        for (int k = 0; k < 60 && (Train.m_aRN[0] & 0x4000) == dir; k++) {
+            c.advanceTrain(5000);
+            stopped |= Train.m_SP[0] < 0 && Train.m_NF[0] == f;
+        }
+        Assert.True(stopped, "stopped at the end platform");
+        Assert.NotEqual(dir, Train.m_aRN[0] & 0x4000);
+    }
+
+    [Fact]
     public void TwoTrainsInOneCellStopTheClock()
     {
         MainCanvas c = Line();
